@@ -1,0 +1,730 @@
+using System;
+using System.Collections.ObjectModel;
+using UnityEngine;
+using Fabric.Twitter;
+using SweetMeat;
+using UnityEngine.Events;
+
+[RequireComponent(typeof(PlayFabBackend))]
+[RequireComponent(typeof(TwitterBackend))]
+public class Backend : MonoBehaviour {
+
+    # region members
+
+    private PlayFabBackend playFabBackend;
+    private TwitterBackend twitterBackend;
+    private MoPubBackend adBackend;
+    private IAPurchaser storeBackend;
+    private SocialBackend social;
+    private bool connected;
+
+    public bool IsConnected {
+        get { return connected; }
+    }
+
+    public bool IsSocialLoggedIn {
+        get {return social.IsAuthenticated; }
+    }
+
+    public Action successfulConnectionListeners;
+    public Action failedConnectionListeners;
+    public Action<string> successfulPurchaseListeners;
+    public Action<string, string> failedPurchaseListeners;
+    public Action canceledPurchaseListeners;
+    public Action<int> successfulAdRewardRequestListeners;
+    public Action<string> failedAdRewardRequestListeners;
+    public Action<int> successfulShareRewardRequestListeners;
+    public Action<string> failedShareRewardRequestListeners;
+    public Action<int> successfulCoinBoxListeners;
+    public Action<string> failedCoinBoxListeners;
+    public Action<int> successfulChestListeners;
+    public Action<string> failedChestListeners;
+    public Action<string> successfulMysteryBoxListeners;
+    public Action<string> failedMysteryBoxListeners;
+    public Action<string> failedDailyMissionListeners;
+    public Action<int> successfulDailyMissionListeners;
+    public Action closedAdrenalineShotVideoListeners;
+    public Action failedAdrenalineShotVideoListeners;
+    public Action closedChestVideoListeners;
+    public Action failedChestVideoListeners;
+    public Action closedRewardedVideoListeners;
+    public Action failedRewardedVideoListeners;
+    public Action dismissedEndScreenInterstitialListeners;
+    public Action twitterSuccessfulConnectionListeners;
+    public Action twitterFailedConnectionListeners;
+    public Action twitterDisconnectionListeners;
+    public Action<Tweet> pushedTweetsListeners;
+    public Action<Tweet> updatedTweetsListeners;
+    public Action successfulSocialLoginListeners;
+    public Action failedSocialLoginListeners;
+
+    public string TwitterHandler {
+        get { return twitterBackend.UserHandler; }
+    }
+
+    private bool manualBuying;
+    private bool muted;
+
+    # endregion
+
+    # region inits
+
+    /// <summary>
+    /// All backends are fetched in Awake so that OnEnable, which runs after Awake, can subscribe to
+    /// them. The PlayFab and Twitter backends are guaranteed by RequireComponent. The ad, store and
+    /// social backends must be added to the same GameObject by hand, or OnEnable will fail when it
+    /// subscribes to them.
+    /// </summary>
+    private void Awake() {
+        playFabBackend = GetComponent<PlayFabBackend>();
+        twitterBackend = GetComponent<TwitterBackend>();
+        adBackend = GetComponent<MoPubBackend>();
+        storeBackend = GetComponent<IAPurchaser>();
+        social = GetComponent<SocialBackend>();
+    }
+
+    /// <summary>
+    /// Every subscription here has a matching removal in OnDisable. Keep the two lists in step, or
+    /// a disabled hub will still receive events, or re-enabling it will add a duplicate handler.
+    /// </summary>
+    private void OnEnable() {
+        playFabBackend.successfulConnectionListeners += SuccessfulPlayFabConnection;
+        playFabBackend.failedConnectionListeners += FailedPlayFabConnection;
+
+        playFabBackend.successfulAdRewardRequestListeners += SuccessfulAdRewardRequest;
+        playFabBackend.failedAdRewardRequestListeners += FailedAdRewardRequest;
+        playFabBackend.successfulShareRewardRequestListeners += SuccessfulShareRewardRequest;
+        playFabBackend.failedShareRewardRequestListeners += FailedShareRewardRequest;
+        playFabBackend.successfulRewardListeners += SuccessfulCoinBox;
+        playFabBackend.failedRewardListeners += FailedCoinBox;
+        playFabBackend.successfulChestListeners += SuccessfulChest;
+        playFabBackend.failedChestListeners += FailedChest;
+        playFabBackend.successfulDailyMissionRewardListeners += SuccessfulDailyMission;
+        playFabBackend.failedDailyMissionRewardListeners += FailedDailyMission;
+        playFabBackend.successfulMysteryBoxListeners += SuccessfulMysteryBox;
+        playFabBackend.failedMysteryBoxListeners += FailedMysteryBox;
+
+        storeBackend.OnValidatedPurchase += SuccessfulPurchase;
+        storeBackend.OnInvalidPurchase += InvalidPurchase;
+        storeBackend.OnPurchaseFailure += FailedPurchase;
+        storeBackend.OnPurchaseCancelation += CanceledPurchase;
+
+        adBackend.seenAdrenalineShotVideoListeners += SeenAdrenalineShotVideo;
+        adBackend.failedAdrenalineShotVideoListeners += FailedAdrenalineShotVideo;
+        adBackend.seenRewardVideoListeners += SeenRewardedVideo;
+        adBackend.failedRewardVideoListeners += FailedRewardedVideo;
+        adBackend.seenEndScreenInterstitialListeners += SeenEndScreenInterstitial;
+        // The chest handlers subscribe to the same reward-video events as the rewarded handlers,
+        // so every reward-video close or failure raises both the rewarded and the chest listeners
+        // of this class.
+        adBackend.seenRewardVideoListeners += SeenChestVideo;
+        adBackend.failedRewardVideoListeners += FailedChestVideo;
+
+        twitterBackend.pushedTweetsListeners += PushedTweet;
+        twitterBackend.updatedTweetsListeners += UpdatedTweet;
+
+        social.AuthenticateSuccess += SuccessfulSocialLogin;
+        social.AuthenticateFailed += FailedSocialLogin;
+    }
+
+
+    /// <summary>
+    /// Removing handlers that were never added is harmless for delegates, so this order does not
+    /// need to match OnEnable.
+    /// </summary>
+    private void OnDisable() {
+        playFabBackend.successfulConnectionListeners -= SuccessfulPlayFabConnection;
+        playFabBackend.failedConnectionListeners -= FailedPlayFabConnection;
+
+        playFabBackend.successfulAdRewardRequestListeners -= SuccessfulAdRewardRequest;
+        playFabBackend.failedAdRewardRequestListeners -= FailedAdRewardRequest;
+        playFabBackend.successfulShareRewardRequestListeners -= SuccessfulShareRewardRequest;
+        playFabBackend.failedShareRewardRequestListeners -= FailedShareRewardRequest;
+        playFabBackend.successfulRewardListeners -= SuccessfulCoinBox;
+        playFabBackend.failedRewardListeners -= FailedCoinBox;
+        playFabBackend.successfulChestListeners -= SuccessfulChest;
+        playFabBackend.failedChestListeners -= FailedChest;
+        playFabBackend.successfulDailyMissionRewardListeners -= SuccessfulDailyMission;
+        playFabBackend.failedDailyMissionRewardListeners -= FailedDailyMission;
+        playFabBackend.successfulMysteryBoxListeners -= SuccessfulMysteryBox;
+        playFabBackend.failedMysteryBoxListeners -= FailedMysteryBox;
+
+        storeBackend.OnValidatedPurchase -= SuccessfulPurchase;
+        storeBackend.OnInvalidPurchase -= InvalidPurchase;
+        storeBackend.OnPurchaseFailure -= FailedPurchase;
+        storeBackend.OnPurchaseCancelation -= CanceledPurchase;
+
+        adBackend.seenAdrenalineShotVideoListeners -= SeenAdrenalineShotVideo;
+        adBackend.failedAdrenalineShotVideoListeners -= FailedAdrenalineShotVideo;
+        adBackend.seenRewardVideoListeners -= SeenRewardedVideo;
+        adBackend.failedRewardVideoListeners -= FailedRewardedVideo;
+        adBackend.seenEndScreenInterstitialListeners -= SeenEndScreenInterstitial;
+        adBackend.seenRewardVideoListeners -= SeenChestVideo;
+        adBackend.failedRewardVideoListeners -= FailedChestVideo;
+
+        twitterBackend.pushedTweetsListeners -= PushedTweet;
+        twitterBackend.updatedTweetsListeners -= UpdatedTweet;
+
+        social.AuthenticateSuccess -= SuccessfulSocialLogin;
+        social.AuthenticateFailed -= FailedSocialLogin;
+    }
+
+    private void PushedTweet(Tweet tweet) {
+        if(pushedTweetsListeners != null) {
+            pushedTweetsListeners(tweet);
+        }
+    }
+
+    private void UpdatedTweet(Tweet tweet) {
+        if(updatedTweetsListeners != null) {
+            updatedTweetsListeners(tweet);
+        }
+    }
+
+    public ReadOnlyCollection<Tweet> GetTweetsFeed() {
+        return twitterBackend.GetFeed();
+    }
+
+    # endregion
+
+    # region connection
+
+    /// <summary>
+    /// The Twitter and store backends are initialized only after the game server accepts the
+    /// player, so purchases and the tweet feed never start before there is an account to credit.
+    /// </summary>
+    private void SuccessfulPlayFabConnection() {
+        // The flag is set before listeners run, so a listener that checks IsConnected already sees
+        // true.
+        connected = true;
+        twitterBackend.Initialize();
+        storeBackend.InitializePurchasing();
+
+        if(successfulConnectionListeners != null) {
+            successfulConnectionListeners();
+        }
+    }
+
+    private void FailedPlayFabConnection() {
+        connected = false;
+
+        if(failedConnectionListeners != null) {
+            failedConnectionListeners();
+        }
+    }
+
+    private void SuccessfulSocialLogin() {
+        if(successfulSocialLoginListeners != null) {
+            successfulSocialLoginListeners();
+        }
+    }
+
+    private void FailedSocialLogin() {
+        if(failedSocialLoginListeners != null) {
+            failedSocialLoginListeners();
+        }
+    }
+
+    #endregion
+
+    # region backend api
+
+    public void Initialize() {
+        playFabBackend.AuthenticateUser();
+        // A player who was never asked, or whose stored SocialPrompted value is 1, is signed in to
+        // the social service at startup. Any other stored value skips the automatic sign-in, and
+        // LoginToSocial must then be called explicitly.
+        if(!PlayerPrefs.HasKey("SocialPrompted") || PlayerPrefs.GetInt("SocialPrompted") == 1) {
+            LoginToSocial();
+        }
+    }
+
+    public void LoginToSocial() {
+        social.Authenticate();
+    }
+
+    public void ShowAchievementsUI() {
+        social.ShowAchievementsUI();
+    }
+
+    /// <summary>
+    /// An empty id is forwarded as is to the social backend.
+    /// </summary>
+    public void ShowScoreUI(string id = "") {
+        social.ShowScoreUI(id);
+    }
+
+    public void DispatchAchievement(string id) {
+        social.DispatchAchievement(id);
+    }
+
+    public void IncrementAchievement(string id, double value) {
+        social.IncrementAchievement(id, value);
+    }
+
+    public void SubmitScore(int value, string id) {
+        social.SubmitScore(value, id);
+    }
+        
+    public void RequestAdReward() {
+        playFabBackend.RequestAdReward();
+    }
+
+    public void RequestShareReward() {
+        playFabBackend.RequestShareReward();
+    }
+
+    public void ClaimCoinBox() {
+        playFabBackend.ClaimReward();
+    }
+
+    public void ClaimChest() {
+        playFabBackend.ClaimChest();
+    }
+
+    public void ClaimDailyMissionReward() {
+        playFabBackend.ClaimDailyMissionReward();
+    }
+
+    public void ClaimMysteryBox() {
+        playFabBackend.BuyMisteryBox();
+    }
+
+    /// <summary>
+    /// Tweet coins and distance are forwarded unchanged to the game server.
+    /// </summary>
+    public void PushGameResult(int tweetCoinsCollected, float distanceTraveled) {
+        playFabBackend.PushGameResult(tweetCoinsCollected, distanceTraveled);
+    }
+
+    public void IncrementDailyMission(string id, int value) {
+        playFabBackend.IncrementDailyMission(id, value);
+    }
+
+    # endregion
+
+    # region twitter api
+
+    public void ConnectWithTwitter(string twitterHandle) {
+        playFabBackend.ConnectWithTwitter(twitterHandle);
+    }
+
+    public void LoginWithTwitter() {
+        // The gears stay visible until one of the two login handlers hides them.
+        Dialogs.ShowGears(0.4f);
+        // These handlers are added for a single login attempt. The success path removes them
+        // again, so repeated calls to LoginWithTwitter do not stack duplicate links to the game
+        // server account.
+        twitterBackend.successfulLoginListeners += LinkTwitterAndPlayFabAccounts;
+        twitterBackend.failedLoginListeners += FailedTwitterLogin;
+        twitterBackend.AuthenticateUser();
+    }
+
+    private void LinkTwitterAndPlayFabAccounts(TwitterSession session) {
+        Dialogs.HideGears(0.25f);
+        twitterBackend.successfulLoginListeners -= LinkTwitterAndPlayFabAccounts;
+        twitterBackend.failedLoginListeners -= FailedTwitterLogin;
+        // The game server account is linked with the Twitter user name from the new session. The
+        // connection listeners are raised after the link request is issued, not after it
+        // completes.
+        playFabBackend.ConnectWithTwitter(session.userName);
+        if(twitterSuccessfulConnectionListeners != null) {
+            twitterSuccessfulConnectionListeners();
+        }
+    }
+
+    /// <summary>
+    /// Shows the error dialog and raises the failure listeners after a Twitter login attempt fails.
+    /// </summary>
+    private void FailedTwitterLogin(ApiError error) {
+        Debug.Log("Twitter login error: " + error.code);
+        Dialogs.HideGears(0.25f);
+        Dialogs.ShowError(I18N.Dialogs.Get("twitterLoginError", I18NBundle.CaseType.FIRST_LETTER_UPPER), I18N.Dialogs.Get("ok", I18NBundle.CaseType.ALL_UPPER), 
+            delegate {
+                Dialogs.CloseDialog(0.4f);
+            });
+        if(twitterFailedConnectionListeners != null) {
+            twitterFailedConnectionListeners();
+        }
+    }
+
+    /// <summary>
+    /// Logs out locally first, then clears the link on the game server, then notifies listeners.
+    /// </summary>
+    public void DisconnectFromTwitter() {
+        twitterBackend.LogOut();
+        playFabBackend.DisconnectFromTwitter();
+
+        if(twitterDisconnectionListeners != null) {
+            twitterDisconnectionListeners();
+        }
+    }
+
+    public void ForceTweetsFetch() {
+        twitterBackend.ForceFetch();
+    }
+
+    public Tweet PopTweet() {
+        return twitterBackend.PopTweet();
+    }
+
+    public Tweet PeekTweet() {
+        return twitterBackend.PeekTweet();
+    }
+
+    /// <summary>
+    /// The share is recorded in analytics before the composer opens.
+    /// </summary>
+    public void ComposeAppCard() {
+        AnalyticsBackend.SharedDeath();
+        twitterBackend.ComposeAppCard();
+    }
+
+    # endregion
+
+    # region iap
+
+    public void BuyCharacter(string handler) {
+        // This marks the purchase as started from the UI. Only such purchases hide the loading
+        // gears, show error dialogs and report the character to the game server. Store callbacks
+        // that arrive without a manual buy, for example from restoration, only reach the
+        // listeners.
+        manualBuying = true;
+        Dialogs.ShowGears(0.4f);
+        storeBackend.BuyNonConsumable(handler);
+    }
+
+    public void RestartTutorials() {
+        playFabBackend.RestartTutorials();
+    }
+
+    public void CharacterBought() {
+        playFabBackend.CharacterBought();
+    }
+
+    /// <summary>
+    /// The local last-seen time is stored in UTC before the game server is notified, so the local
+    /// record does not depend on the server call.
+    /// </summary>
+    public void VideoAdSeen() {
+        Player.SetLastVideoAdSeenTime(DateTime.UtcNow);
+        playFabBackend.VideoAdSeen();
+    }
+
+    public void CompleteRunningTutorial() {
+        playFabBackend.CompleteRunningTutorial();
+    }
+
+    public void CompleteCoinBoxTutorial() {
+        playFabBackend.CompleteRewardTutorial();
+    }
+
+    public void CompleteChestTutorial() {
+        playFabBackend.CompleteChestTutorial();
+    }
+
+    public void CompleteMysteryBoxTutorial() {
+        playFabBackend.CompleteMysteryBoxTutorial();
+    }
+    
+    public void CompleteTwitterTutorial() {
+        playFabBackend.CompleteTwitterTutorial();
+    }
+
+    public void RestoreiOSPurchases() {
+
+    }
+
+    /// <summary>
+    /// Results of the restoration go to the callbacks the caller passes in, not to the purchase
+    /// listeners of this class.
+    /// </summary>
+    public void GrantItemOnRestorePurchase(string itemId, Action<string> successfulRestorationCallback, Action<string, string> failedRestorationCallback) {
+        playFabBackend.RestorePurchase(itemId, successfulRestorationCallback, failedRestorationCallback);
+    }
+
+    public void DisablePurchaseRestoration() {
+        storeBackend.DisablePurchaseRestoration();
+    }
+
+    # endregion
+
+    #region playfab backend
+
+    private void SuccessfulAdRewardRequest(int reward) {
+        if(successfulAdRewardRequestListeners != null) {
+            successfulAdRewardRequestListeners(reward);
+        }
+    }
+
+    private void FailedAdRewardRequest(string reason) {
+        if(failedAdRewardRequestListeners != null) {
+            failedAdRewardRequestListeners(reason);
+        }
+    }
+
+    private void SuccessfulShareRewardRequest(int reward) {
+        if(successfulShareRewardRequestListeners != null) {
+            successfulShareRewardRequestListeners(reward);
+        }
+    }
+
+    private void FailedShareRewardRequest(string reason) {
+        if(failedShareRewardRequestListeners != null) {
+            failedShareRewardRequestListeners(reason);
+        }
+    }
+
+    private void SuccessfulCoinBox(int reward) {
+        if(successfulCoinBoxListeners != null) {
+            successfulCoinBoxListeners(reward);
+        }
+    }
+
+    private void FailedCoinBox(string reason) {
+        if(failedCoinBoxListeners != null) {
+            failedCoinBoxListeners(reason);
+        }
+    }
+
+    private void SuccessfulChest(int reward) {
+        if(successfulChestListeners != null) {
+            successfulChestListeners(reward);
+        }
+    }
+
+    private void FailedChest(string reason) {
+        if(failedChestListeners != null) {
+            failedChestListeners(reason);
+        }
+    }
+
+    private void SuccessfulDailyMission(int reward) {
+        if(successfulDailyMissionListeners != null) {
+            successfulDailyMissionListeners(reward);
+        }
+    }
+
+    private void FailedDailyMission(string reason) {
+        if(failedDailyMissionListeners != null) {
+            failedDailyMissionListeners(reason);
+        }
+    }
+
+    private void SuccessfulMysteryBox(string characterHandler) {
+        if(successfulMysteryBoxListeners != null) {
+            successfulMysteryBoxListeners(characterHandler);
+        }
+    }
+
+    private void FailedMysteryBox(string reason) {
+        if(failedMysteryBoxListeners != null) {
+            failedMysteryBoxListeners(reason);
+        }
+    }
+
+    #endregion
+
+    #region store backend
+
+    /// <summary>
+    /// A validated purchase reports CharacterBought to the game server only when it came from
+    /// BuyCharacter. Every outcome handler clears manualBuying so the next callback is not mistaken
+    /// for a manual buy.
+    /// </summary>
+    private void SuccessfulPurchase(string itemId) {
+        if(manualBuying) {
+            Dialogs.HideGears(0.25f);
+            CharacterBought();
+        }
+        manualBuying = false;
+        
+        if(successfulPurchaseListeners != null) {
+            successfulPurchaseListeners(itemId);
+        }
+    }
+
+    /// <summary>
+    /// An invalid purchase and a store failure show the same retry-later dialog to the player, but
+    /// only for manual buys.
+    /// </summary>
+    private void InvalidPurchase(string itemId, string reason) {
+        if(manualBuying) {
+            Dialogs.HideGears(0.25f);
+            Dialogs.ShowError(I18N.Dialogs.Get("temporaryUnavailable", I18NBundle.CaseType.FIRST_LETTER_UPPER), I18N.Dialogs.Get("tryLater", I18NBundle.CaseType.ALL_UPPER), 
+                delegate {
+                    Dialogs.CloseDialog(0.4f);
+                });
+        }
+        manualBuying = false;
+
+        if(failedPurchaseListeners != null) {
+            failedPurchaseListeners(itemId, reason);
+        }
+    }
+
+    private void FailedPurchase(string s) {
+        if(manualBuying) {
+            Dialogs.HideGears(0.25f);
+            Dialogs.ShowError(I18N.Dialogs.Get("temporaryUnavailable", I18NBundle.CaseType.FIRST_LETTER_UPPER), I18N.Dialogs.Get("tryLater", I18NBundle.CaseType.ALL_UPPER), 
+                delegate {
+                    Dialogs.CloseDialog(0.4f);
+                });
+        }
+        manualBuying = false;
+        
+        if(failedPurchaseListeners != null) {
+            // A store failure carries no item id, so listeners receive null as the item and the
+            // failure text as the reason.
+            failedPurchaseListeners(null, s);
+        }
+    }
+
+    /// <summary>
+    /// A cancellation hides the gears without any dialog, because the player chose to stop.
+    /// </summary>
+    private void CanceledPurchase() {
+        if(manualBuying) {
+            Dialogs.HideGears(0.25f);
+        }
+        manualBuying = false;
+
+        if(canceledPurchaseListeners != null) {
+            canceledPurchaseListeners();
+        }
+    }
+
+    #endregion
+
+    # region ad backend
+
+    /// <summary>
+    /// Game audio is switched off at once before the ad plays. The muted flag records that this
+    /// class did the muting, so audio that was already muted by something else is not turned back
+    /// on afterwards.
+    /// </summary>
+    public void ShowAdrenalineShotVideoAd() {
+        if(!AudioSnapshots.Muted) {
+            AudioSnapshots.TurnOff(0f, false);
+            muted = true;
+        }
+        adBackend.ShowAdrenalineShotVideoAd();
+    }
+
+    public bool IsAdrenalineShotVideoReady() {
+        return adBackend.AdrenalineShotVideoReady;
+    }
+
+    /// <summary>
+    /// Audio fades back in over one second only if this class muted it when the ad started.
+    /// </summary>
+    private void SeenAdrenalineShotVideo(string adUnitId) {
+        if(muted) {
+            AudioSnapshots.TurnOn(1f, false);
+        }
+        if(closedAdrenalineShotVideoListeners != null) {
+            closedAdrenalineShotVideoListeners();
+        }
+    }
+
+    /// <summary>
+    /// A failed ad restores audio the same way as a finished one, so a failure does not leave the
+    /// game silent.
+    /// </summary>
+    private void FailedAdrenalineShotVideo(string adUnitId) {
+        if(muted) {
+            AudioSnapshots.TurnOn(1f, false);
+        }
+        if(failedAdrenalineShotVideoListeners != null) {
+            failedAdrenalineShotVideoListeners();
+        }
+    }
+
+    /// <summary>
+    /// Uses the same mute-then-show order as the adrenaline shot ad.
+    /// </summary>
+    public void ShowChestVideoAd() {
+        if(!AudioSnapshots.Muted) {
+            AudioSnapshots.TurnOff(0f, false);
+            muted = true;
+        }
+        adBackend.ShowChestVideoAd();
+    }
+
+    public bool IsChestVideoReady() {
+        return adBackend.ChestVideoReady;
+    }
+
+    private void SeenChestVideo(string adUnitId) {
+        if(muted) {
+            AudioSnapshots.TurnOn(1f, false);
+        }
+        if(closedChestVideoListeners != null) {
+            closedChestVideoListeners();
+        }
+    }
+
+    private void FailedChestVideo(string adUnitId) {
+        if(muted) {
+            AudioSnapshots.TurnOn(1f, false);
+        }
+        if(failedChestVideoListeners != null) {
+            failedChestVideoListeners();
+        }
+    }
+
+
+
+    /// <summary>
+    /// Uses the same mute-then-show order as the adrenaline shot ad.
+    /// </summary>
+    public void ShowRewardedVideoAd() {
+        if(!AudioSnapshots.Muted) {
+            AudioSnapshots.TurnOff(0f, false);
+            muted = true;
+        }
+        adBackend.ShowRewardedVideoAd();
+    }
+
+    public bool IsRewardedVideoReady() {
+        return adBackend.RewardedVideoReady;
+    }
+
+    private void SeenRewardedVideo(string adUnitId) {
+        if(muted) {
+            AudioSnapshots.TurnOn( 1f, false);
+        }
+        if(closedRewardedVideoListeners != null) {
+            closedRewardedVideoListeners();
+        }
+    }
+
+    private void FailedRewardedVideo(string adUnitId) {
+        if(muted) {
+            AudioSnapshots.TurnOn(1f, false );
+        }
+        if(failedRewardedVideoListeners != null) {
+            failedRewardedVideoListeners();
+        }
+    }
+
+    public bool IsEndScreenInterstitialReady() {
+        return adBackend.EndScreenInterstitialReady;
+    }
+
+    /// <summary>
+    /// Interstitials are shown without muting, and their dismissal handler does not touch audio.
+    /// </summary>
+    public void ShowEndScreenInterstitial() {
+        adBackend.ShowEndscreenInterstitialAd();
+    }
+
+    private void SeenEndScreenInterstitial(string adUnitId) {
+        if(dismissedEndScreenInterstitialListeners != null) {
+            dismissedEndScreenInterstitialListeners();
+        }
+    }
+
+    #endregion
+
+}

@@ -1,0 +1,7 @@
+public abstract class CharacterMovementStateMachine : StateAdapter<CharacterController>
+{
+    /// <summary>
+    /// Protected, so only concrete movement states can be created.
+    /// </summary>
+    protected CharacterMovementStateMachine() { }
+}
