@@ -2,18 +2,20 @@ using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
+namespace SweetMeat;
+
 /// <summary>
 /// Drives scene changes one at a time: the old scene plays its outro, the preloader shows while the
 /// new scene loads, then the new scene plays its intro.
 /// </summary>
 public class Scenes : MonoBehaviour
 {
-    public string preloaderSceneName = "Preloader Scene";
+    public static string preloaderSceneName = "Preloader Scene";
     public string autoSceneName = "First Scene";
 
-    private SceneDescriptor preloader;
-    private SceneDescriptor current;
-    private SceneDescriptor desired;
+    private static SceneDescriptor preloader;
+    private static SceneDescriptor current;
+    private static SceneDescriptor desired;
 
     private float accum;
 
@@ -162,7 +164,7 @@ public class Scenes : MonoBehaviour
     }
 
     // tries to load the given scene, returns true if it is possible
-    public bool Load(string sceneName)
+    public static bool Load(string sceneName)
     {
         if (desired != null)
         {
@@ -185,7 +187,7 @@ public class Scenes : MonoBehaviour
     /// <summary>
     /// Throws when no scene is current and the desired one is not loaded yet.
     /// </summary>
-    public SceneController CurrentController
+    public static SceneController CurrentController
     {
         get
         {

@@ -1,0 +1,52 @@
+// Stand-in for the app store's billing service (no store here): nothing is paid unless a test says so.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Billing
+{
+    public static class Store
+    {
+        // Test API: the next purchase is paid (cleared when used); otherwise purchases fail.
+        public static bool NextPurchaseSucceeds;
+
+        static int generation;
+
+        // Engine.Reset makes purchases unpaid again and drops answers still on their way.
+        static Store()
+        {
+            Engine.resetListeners += delegate
+            {
+                NextPurchaseSucceeds = false;
+                generation++;
+            };
+        }
+
+        // Answers on the next frame: paid gets a receipt, failed gets the reason.
+        public static void Purchase(string productId, Action<string> paid, Action<string> failed)
+        {
+            bool ok = NextPurchaseSucceeds;
+            NextPurchaseSucceeds = false;
+            int gen = generation;
+            Action tick = null;
+            tick = delegate
+            {
+                Engine.updateListeners -= tick;
+                if (gen != generation)
+                {
+                    return;
+                }
+                Debug.Log("Store: purchase of " + productId + (ok ? " paid" : " failed"));
+                if (ok && paid != null) paid("{\"productId\":\"" + productId + "\",\"orderId\":\"" + Guid.NewGuid() + "\"}");
+                if (!ok && failed != null) failed("PaymentDeclined");
+            };
+            Engine.updateListeners += tick;
+        }
+
+        // Products bought earlier on this account: none.
+        public static List<string> Restore()
+        {
+            return new List<string>();
+        }
+    }
+}
