@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using SweetMeat;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -16,7 +17,7 @@ public static class Host
 {
     public const float FRAME = 1f / 60f;
 
-    private static string activeSceneName;
+    private static string loadedScenes;
     private static Dictionary<FieldInfo, object> initialStatics;
     private static readonly MethodInfo MEMBERWISE_CLONE = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
@@ -28,8 +29,12 @@ public static class Host
     {
         Engine.Reset();
         ResetStatics(typeof(SceneController).Assembly);
-        activeSceneName = null;
+        loadedScenes = null;
 
+        Backend.successfulConnectionListeners += () => Console.WriteLine("[host] connected to the game server: " + Player.TweetCoins + " coins, high score " + Player.HighScore);
+        Backend.failedConnectionListeners += () => Console.WriteLine("[host] the connection to the game server failed");
+
+        Prefabs.Register();
         PreloaderScene.Register();
         PlayScene.Register();
         BootScene.Build();
@@ -86,11 +91,16 @@ public static class Host
     public static void Step()
     {
         Engine.Step(FRAME);
-        string name = SceneManager.GetActiveScene().name;
-        if (name != activeSceneName)
+        string scenes = string.Empty;
+        for (int i = 0; i < SceneManager.sceneCount; i++)
         {
-            activeSceneName = name;
-            Console.WriteLine("[host] active scene: " + name);
+            Scene scene = SceneManager.GetSceneAt(i);
+            scenes += (i > 0 ? ", " : string.Empty) + scene.name + (scene == SceneManager.GetActiveScene() ? " (active)" : string.Empty);
+        }
+        if (scenes != loadedScenes)
+        {
+            loadedScenes = scenes;
+            Console.WriteLine("[host] scenes: " + scenes);
         }
     }
 
@@ -111,7 +121,7 @@ public static class Host
         foreach (GameObject gameObject in AllObjects())
         {
             Button button = gameObject.GetComponent<Button>();
-            if (gameObject.name == name && gameObject.activeInHierarchy && button != null && button.enabled && button.interactable)
+            if (gameObject.name == name && button != null && button.enabled && button.interactable && OnScreen(gameObject, true))
             {
                 button.onClick.Invoke();
                 Step();
@@ -154,7 +164,7 @@ public static class Host
         builder.AppendLine("[show] scene " + SceneManager.GetActiveScene().name);
         foreach (GameObject gameObject in AllObjects())
         {
-            if (!gameObject.activeInHierarchy)
+            if (!OnScreen(gameObject, false))
             {
                 continue;
             }
@@ -198,6 +208,26 @@ public static class Host
             }
         }
         return null;
+    }
+
+    /// <summary>
+    /// Active, and not faded out (or, for a press, not made non-interactable) by a CanvasGroup above it.
+    /// </summary>
+    private static bool OnScreen(GameObject gameObject, bool pressable)
+    {
+        if (!gameObject.activeInHierarchy)
+        {
+            return false;
+        }
+        for (Transform transform = gameObject.transform; transform != null; transform = transform.parent)
+        {
+            CanvasGroup group = transform.GetComponent<CanvasGroup>();
+            if (group != null && (group.alpha < 0.01f || (pressable && !group.interactable)))
+            {
+                return false;
+            }
+        }
+        return true;
     }
 
     private static void Collect(Transform transform, List<GameObject> objects)

@@ -1,3 +1,4 @@
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -10,8 +11,10 @@ public static class PreloaderScene
     {
         SceneManager.RegisterScene("Preloader Scene", () =>
         {
-            GameObject sceneManager = new GameObject("Preloader Scene Manager");
+            GameObject sceneManager = Wiring.Make("Preloader Scene Manager", null, typeof(PreloaderSceneController));
             sceneManager.tag = "SceneManager";
+            Wiring.Set(sceneManager.GetComponent<PreloaderSceneController>(), "introTime", 0.5f);
+            Wiring.Set(sceneManager.GetComponent<PreloaderSceneController>(), "outroTime", 0.5f);
         });
     }
 }

@@ -4,6 +4,9 @@ using UnityEngine;
 using Fabric.Twitter;
 using SweetMeat;
 using UnityEngine.Events;
+using SweetMeat.IAP;
+
+namespace SweetMeat;
 
 [RequireComponent(typeof(PlayFabBackend))]
 [RequireComponent(typeof(TwitterBackend))]
@@ -11,59 +14,59 @@ public class Backend : MonoBehaviour {
 
     # region members
 
-    private PlayFabBackend playFabBackend;
-    private TwitterBackend twitterBackend;
-    private MoPubBackend adBackend;
-    private IAPurchaser storeBackend;
-    private SocialBackend social;
-    private bool connected;
+    private static PlayFabBackend playFabBackend;
+    private static TwitterBackend twitterBackend;
+    private static MoPubBackend adBackend;
+    private static IAPurchaser storeBackend;
+    private static SocialBackend social;
+    private static bool connected;
 
-    public bool IsConnected {
+    public static bool IsConnected {
         get { return connected; }
     }
 
-    public bool IsSocialLoggedIn {
+    public static bool IsSocialLoggedIn {
         get {return social.IsAuthenticated; }
     }
 
-    public Action successfulConnectionListeners;
-    public Action failedConnectionListeners;
-    public Action<string> successfulPurchaseListeners;
-    public Action<string, string> failedPurchaseListeners;
-    public Action canceledPurchaseListeners;
-    public Action<int> successfulAdRewardRequestListeners;
-    public Action<string> failedAdRewardRequestListeners;
-    public Action<int> successfulShareRewardRequestListeners;
-    public Action<string> failedShareRewardRequestListeners;
-    public Action<int> successfulCoinBoxListeners;
-    public Action<string> failedCoinBoxListeners;
-    public Action<int> successfulChestListeners;
-    public Action<string> failedChestListeners;
-    public Action<string> successfulMysteryBoxListeners;
-    public Action<string> failedMysteryBoxListeners;
-    public Action<string> failedDailyMissionListeners;
-    public Action<int> successfulDailyMissionListeners;
-    public Action closedAdrenalineShotVideoListeners;
-    public Action failedAdrenalineShotVideoListeners;
-    public Action closedChestVideoListeners;
-    public Action failedChestVideoListeners;
-    public Action closedRewardedVideoListeners;
-    public Action failedRewardedVideoListeners;
-    public Action dismissedEndScreenInterstitialListeners;
-    public Action twitterSuccessfulConnectionListeners;
-    public Action twitterFailedConnectionListeners;
-    public Action twitterDisconnectionListeners;
-    public Action<Tweet> pushedTweetsListeners;
-    public Action<Tweet> updatedTweetsListeners;
-    public Action successfulSocialLoginListeners;
-    public Action failedSocialLoginListeners;
+    public static Action successfulConnectionListeners;
+    public static Action failedConnectionListeners;
+    public static Action<string> successfulPurchaseListeners;
+    public static Action<string, string> failedPurchaseListeners;
+    public static Action canceledPurchaseListeners;
+    public static Action<int> successfulAdRewardRequestListeners;
+    public static Action<string> failedAdRewardRequestListeners;
+    public static Action<int> successfulShareRewardRequestListeners;
+    public static Action<string> failedShareRewardRequestListeners;
+    public static Action<int> successfulCoinBoxListeners;
+    public static Action<string> failedCoinBoxListeners;
+    public static Action<int> successfulChestListeners;
+    public static Action<string> failedChestListeners;
+    public static Action<string> successfulMysteryBoxListeners;
+    public static Action<string> failedMysteryBoxListeners;
+    public static Action<string> failedDailyMissionListeners;
+    public static Action<int> successfulDailyMissionListeners;
+    public static Action closedAdrenalineShotVideoListeners;
+    public static Action failedAdrenalineShotVideoListeners;
+    public static Action closedChestVideoListeners;
+    public static Action failedChestVideoListeners;
+    public static Action closedRewardedVideoListeners;
+    public static Action failedRewardedVideoListeners;
+    public static Action dismissedEndScreenInterstitialListeners;
+    public static Action twitterSuccessfulConnectionListeners;
+    public static Action twitterFailedConnectionListeners;
+    public static Action twitterDisconnectionListeners;
+    public static Action<Tweet> pushedTweetsListeners;
+    public static Action<Tweet> updatedTweetsListeners;
+    public static Action successfulSocialLoginListeners;
+    public static Action failedSocialLoginListeners;
 
-    public string TwitterHandler {
+    public static string TwitterHandler {
         get { return twitterBackend.UserHandler; }
     }
 
-    private bool manualBuying;
-    private bool muted;
+    private static bool manualBuying;
+    private static bool muted;
 
     # endregion
 
@@ -169,19 +172,19 @@ public class Backend : MonoBehaviour {
         social.AuthenticateFailed -= FailedSocialLogin;
     }
 
-    private void PushedTweet(Tweet tweet) {
+    private static void PushedTweet(Tweet tweet) {
         if(pushedTweetsListeners != null) {
             pushedTweetsListeners(tweet);
         }
     }
 
-    private void UpdatedTweet(Tweet tweet) {
+    private static void UpdatedTweet(Tweet tweet) {
         if(updatedTweetsListeners != null) {
             updatedTweetsListeners(tweet);
         }
     }
 
-    public ReadOnlyCollection<Tweet> GetTweetsFeed() {
+    public static ReadOnlyCollection<Tweet> GetTweetsFeed() {
         return twitterBackend.GetFeed();
     }
 
@@ -193,7 +196,7 @@ public class Backend : MonoBehaviour {
     /// The Twitter and store backends are initialized only after the game server accepts the
     /// player, so purchases and the tweet feed never start before there is an account to credit.
     /// </summary>
-    private void SuccessfulPlayFabConnection() {
+    private static void SuccessfulPlayFabConnection() {
         // The flag is set before listeners run, so a listener that checks IsConnected already sees
         // true.
         connected = true;
@@ -205,7 +208,7 @@ public class Backend : MonoBehaviour {
         }
     }
 
-    private void FailedPlayFabConnection() {
+    private static void FailedPlayFabConnection() {
         connected = false;
 
         if(failedConnectionListeners != null) {
@@ -213,13 +216,13 @@ public class Backend : MonoBehaviour {
         }
     }
 
-    private void SuccessfulSocialLogin() {
+    private static void SuccessfulSocialLogin() {
         if(successfulSocialLoginListeners != null) {
             successfulSocialLoginListeners();
         }
     }
 
-    private void FailedSocialLogin() {
+    private static void FailedSocialLogin() {
         if(failedSocialLoginListeners != null) {
             failedSocialLoginListeners();
         }
@@ -229,7 +232,7 @@ public class Backend : MonoBehaviour {
 
     # region backend api
 
-    public void Initialize() {
+    public static void Initialize() {
         playFabBackend.AuthenticateUser();
         // A player who was never asked, or whose stored SocialPrompted value is 1, is signed in to
         // the social service at startup. Any other stored value skips the automatic sign-in, and
@@ -239,65 +242,65 @@ public class Backend : MonoBehaviour {
         }
     }
 
-    public void LoginToSocial() {
+    public static void LoginToSocial() {
         social.Authenticate();
     }
 
-    public void ShowAchievementsUI() {
+    public static void ShowAchievementsUI() {
         social.ShowAchievementsUI();
     }
 
     /// <summary>
     /// An empty id is forwarded as is to the social backend.
     /// </summary>
-    public void ShowScoreUI(string id = "") {
+    public static void ShowScoreUI(string id = "") {
         social.ShowScoreUI(id);
     }
 
-    public void DispatchAchievement(string id) {
+    public static void DispatchAchievement(string id) {
         social.DispatchAchievement(id);
     }
 
-    public void IncrementAchievement(string id, double value) {
+    public static void IncrementAchievement(string id, double value) {
         social.IncrementAchievement(id, value);
     }
 
-    public void SubmitScore(int value, string id) {
+    public static void SubmitScore(int value, string id) {
         social.SubmitScore(value, id);
     }
         
-    public void RequestAdReward() {
+    public static void RequestAdReward() {
         playFabBackend.RequestAdReward();
     }
 
-    public void RequestShareReward() {
+    public static void RequestShareReward() {
         playFabBackend.RequestShareReward();
     }
 
-    public void ClaimCoinBox() {
+    public static void ClaimCoinBox() {
         playFabBackend.ClaimReward();
     }
 
-    public void ClaimChest() {
+    public static void ClaimChest() {
         playFabBackend.ClaimChest();
     }
 
-    public void ClaimDailyMissionReward() {
+    public static void ClaimDailyMissionReward() {
         playFabBackend.ClaimDailyMissionReward();
     }
 
-    public void ClaimMysteryBox() {
+    public static void ClaimMysteryBox() {
         playFabBackend.BuyMisteryBox();
     }
 
     /// <summary>
     /// Tweet coins and distance are forwarded unchanged to the game server.
     /// </summary>
-    public void PushGameResult(int tweetCoinsCollected, float distanceTraveled) {
+    public static void PushGameResult(int tweetCoinsCollected, float distanceTraveled) {
         playFabBackend.PushGameResult(tweetCoinsCollected, distanceTraveled);
     }
 
-    public void IncrementDailyMission(string id, int value) {
+    public static void IncrementDailyMission(string id, int value) {
         playFabBackend.IncrementDailyMission(id, value);
     }
 
@@ -305,11 +308,11 @@ public class Backend : MonoBehaviour {
 
     # region twitter api
 
-    public void ConnectWithTwitter(string twitterHandle) {
+    public static void ConnectWithTwitter(string twitterHandle) {
         playFabBackend.ConnectWithTwitter(twitterHandle);
     }
 
-    public void LoginWithTwitter() {
+    public static void LoginWithTwitter() {
         // The gears stay visible until one of the two login handlers hides them.
         Dialogs.ShowGears(0.4f);
         // These handlers are added for a single login attempt. The success path removes them
@@ -320,7 +323,7 @@ public class Backend : MonoBehaviour {
         twitterBackend.AuthenticateUser();
     }
 
-    private void LinkTwitterAndPlayFabAccounts(TwitterSession session) {
+    private static void LinkTwitterAndPlayFabAccounts(TwitterSession session) {
         Dialogs.HideGears(0.25f);
         twitterBackend.successfulLoginListeners -= LinkTwitterAndPlayFabAccounts;
         twitterBackend.failedLoginListeners -= FailedTwitterLogin;
@@ -336,7 +339,7 @@ public class Backend : MonoBehaviour {
     /// <summary>
     /// Shows the error dialog and raises the failure listeners after a Twitter login attempt fails.
     /// </summary>
-    private void FailedTwitterLogin(ApiError error) {
+    private static void FailedTwitterLogin(ApiError error) {
         Debug.Log("Twitter login error: " + error.code);
         Dialogs.HideGears(0.25f);
         Dialogs.ShowError(I18N.Dialogs.Get("twitterLoginError", I18NBundle.CaseType.FIRST_LETTER_UPPER), I18N.Dialogs.Get("ok", I18NBundle.CaseType.ALL_UPPER), 
@@ -351,7 +354,7 @@ public class Backend : MonoBehaviour {
     /// <summary>
     /// Logs out locally first, then clears the link on the game server, then notifies listeners.
     /// </summary>
-    public void DisconnectFromTwitter() {
+    public static void DisconnectFromTwitter() {
         twitterBackend.LogOut();
         playFabBackend.DisconnectFromTwitter();
 
@@ -360,22 +363,22 @@ public class Backend : MonoBehaviour {
         }
     }
 
-    public void ForceTweetsFetch() {
+    public static void ForceTweetsFetch() {
         twitterBackend.ForceFetch();
     }
 
-    public Tweet PopTweet() {
+    public static Tweet PopTweet() {
         return twitterBackend.PopTweet();
     }
 
-    public Tweet PeekTweet() {
+    public static Tweet PeekTweet() {
         return twitterBackend.PeekTweet();
     }
 
     /// <summary>
     /// The share is recorded in analytics before the composer opens.
     /// </summary>
-    public void ComposeAppCard() {
+    public static void ComposeAppCard() {
         AnalyticsBackend.SharedDeath();
         twitterBackend.ComposeAppCard();
     }
@@ -384,7 +387,7 @@ public class Backend : MonoBehaviour {
 
     # region iap
 
-    public void BuyCharacter(string handler) {
+    public static void BuyCharacter(string handler) {
         // This marks the purchase as started from the UI. Only such purchases hide the loading
         // gears, show error dialogs and report the character to the game server. Store callbacks
         // that arrive without a manual buy, for example from restoration, only reach the
@@ -394,11 +397,11 @@ public class Backend : MonoBehaviour {
         storeBackend.BuyNonConsumable(handler);
     }
 
-    public void RestartTutorials() {
+    public static void RestartTutorials() {
         playFabBackend.RestartTutorials();
     }
 
-    public void CharacterBought() {
+    public static void CharacterBought() {
         playFabBackend.CharacterBought();
     }
 
@@ -406,32 +409,32 @@ public class Backend : MonoBehaviour {
     /// The local last-seen time is stored in UTC before the game server is notified, so the local
     /// record does not depend on the server call.
     /// </summary>
-    public void VideoAdSeen() {
+    public static void VideoAdSeen() {
         Player.SetLastVideoAdSeenTime(DateTime.UtcNow);
         playFabBackend.VideoAdSeen();
     }
 
-    public void CompleteRunningTutorial() {
+    public static void CompleteRunningTutorial() {
         playFabBackend.CompleteRunningTutorial();
     }
 
-    public void CompleteCoinBoxTutorial() {
+    public static void CompleteCoinBoxTutorial() {
         playFabBackend.CompleteRewardTutorial();
     }
 
-    public void CompleteChestTutorial() {
+    public static void CompleteChestTutorial() {
         playFabBackend.CompleteChestTutorial();
     }
 
-    public void CompleteMysteryBoxTutorial() {
+    public static void CompleteMysteryBoxTutorial() {
         playFabBackend.CompleteMysteryBoxTutorial();
     }
     
-    public void CompleteTwitterTutorial() {
+    public static void CompleteTwitterTutorial() {
         playFabBackend.CompleteTwitterTutorial();
     }
 
-    public void RestoreiOSPurchases() {
+    public static void RestoreiOSPurchases() {
 
     }
 
@@ -439,11 +442,11 @@ public class Backend : MonoBehaviour {
     /// Results of the restoration go to the callbacks the caller passes in, not to the purchase
     /// listeners of this class.
     /// </summary>
-    public void GrantItemOnRestorePurchase(string itemId, Action<string> successfulRestorationCallback, Action<string, string> failedRestorationCallback) {
+    public static void GrantItemOnRestorePurchase(string itemId, Action<string> successfulRestorationCallback, Action<string, string> failedRestorationCallback) {
         playFabBackend.RestorePurchase(itemId, successfulRestorationCallback, failedRestorationCallback);
     }
 
-    public void DisablePurchaseRestoration() {
+    public static void DisablePurchaseRestoration() {
         storeBackend.DisablePurchaseRestoration();
     }
 
@@ -451,73 +454,73 @@ public class Backend : MonoBehaviour {
 
     #region playfab backend
 
-    private void SuccessfulAdRewardRequest(int reward) {
+    private static void SuccessfulAdRewardRequest(int reward) {
         if(successfulAdRewardRequestListeners != null) {
             successfulAdRewardRequestListeners(reward);
         }
     }
 
-    private void FailedAdRewardRequest(string reason) {
+    private static void FailedAdRewardRequest(string reason) {
         if(failedAdRewardRequestListeners != null) {
             failedAdRewardRequestListeners(reason);
         }
     }
 
-    private void SuccessfulShareRewardRequest(int reward) {
+    private static void SuccessfulShareRewardRequest(int reward) {
         if(successfulShareRewardRequestListeners != null) {
             successfulShareRewardRequestListeners(reward);
         }
     }
 
-    private void FailedShareRewardRequest(string reason) {
+    private static void FailedShareRewardRequest(string reason) {
         if(failedShareRewardRequestListeners != null) {
             failedShareRewardRequestListeners(reason);
         }
     }
 
-    private void SuccessfulCoinBox(int reward) {
+    private static void SuccessfulCoinBox(int reward) {
         if(successfulCoinBoxListeners != null) {
             successfulCoinBoxListeners(reward);
         }
     }
 
-    private void FailedCoinBox(string reason) {
+    private static void FailedCoinBox(string reason) {
         if(failedCoinBoxListeners != null) {
             failedCoinBoxListeners(reason);
         }
     }
 
-    private void SuccessfulChest(int reward) {
+    private static void SuccessfulChest(int reward) {
         if(successfulChestListeners != null) {
             successfulChestListeners(reward);
         }
     }
 
-    private void FailedChest(string reason) {
+    private static void FailedChest(string reason) {
         if(failedChestListeners != null) {
             failedChestListeners(reason);
         }
     }
 
-    private void SuccessfulDailyMission(int reward) {
+    private static void SuccessfulDailyMission(int reward) {
         if(successfulDailyMissionListeners != null) {
             successfulDailyMissionListeners(reward);
         }
     }
 
-    private void FailedDailyMission(string reason) {
+    private static void FailedDailyMission(string reason) {
         if(failedDailyMissionListeners != null) {
             failedDailyMissionListeners(reason);
         }
     }
 
-    private void SuccessfulMysteryBox(string characterHandler) {
+    private static void SuccessfulMysteryBox(string characterHandler) {
         if(successfulMysteryBoxListeners != null) {
             successfulMysteryBoxListeners(characterHandler);
         }
     }
 
-    private void FailedMysteryBox(string reason) {
+    private static void FailedMysteryBox(string reason) {
         if(failedMysteryBoxListeners != null) {
             failedMysteryBoxListeners(reason);
         }
@@ -532,7 +535,7 @@ public class Backend : MonoBehaviour {
     /// BuyCharacter. Every outcome handler clears manualBuying so the next callback is not mistaken
     /// for a manual buy.
     /// </summary>
-    private void SuccessfulPurchase(string itemId) {
+    private static void SuccessfulPurchase(string itemId) {
         if(manualBuying) {
             Dialogs.HideGears(0.25f);
             CharacterBought();
@@ -548,7 +551,7 @@ public class Backend : MonoBehaviour {
     /// An invalid purchase and a store failure show the same retry-later dialog to the player, but
     /// only for manual buys.
     /// </summary>
-    private void InvalidPurchase(string itemId, string reason) {
+    private static void InvalidPurchase(string itemId, string reason) {
         if(manualBuying) {
             Dialogs.HideGears(0.25f);
             Dialogs.ShowError(I18N.Dialogs.Get("temporaryUnavailable", I18NBundle.CaseType.FIRST_LETTER_UPPER), I18N.Dialogs.Get("tryLater", I18NBundle.CaseType.ALL_UPPER), 
@@ -563,7 +566,7 @@ public class Backend : MonoBehaviour {
         }
     }
 
-    private void FailedPurchase(string s) {
+    private static void FailedPurchase(string s) {
         if(manualBuying) {
             Dialogs.HideGears(0.25f);
             Dialogs.ShowError(I18N.Dialogs.Get("temporaryUnavailable", I18NBundle.CaseType.FIRST_LETTER_UPPER), I18N.Dialogs.Get("tryLater", I18NBundle.CaseType.ALL_UPPER), 
@@ -583,7 +586,7 @@ public class Backend : MonoBehaviour {
     /// <summary>
     /// A cancellation hides the gears without any dialog, because the player chose to stop.
     /// </summary>
-    private void CanceledPurchase() {
+    private static void CanceledPurchase() {
         if(manualBuying) {
             Dialogs.HideGears(0.25f);
         }
@@ -603,7 +606,7 @@ public class Backend : MonoBehaviour {
     /// class did the muting, so audio that was already muted by something else is not turned back
     /// on afterwards.
     /// </summary>
-    public void ShowAdrenalineShotVideoAd() {
+    public static void ShowAdrenalineShotVideoAd() {
         if(!AudioSnapshots.Muted) {
             AudioSnapshots.TurnOff(0f, false);
             muted = true;
@@ -611,14 +614,14 @@ public class Backend : MonoBehaviour {
         adBackend.ShowAdrenalineShotVideoAd();
     }
 
-    public bool IsAdrenalineShotVideoReady() {
+    public static bool IsAdrenalineShotVideoReady() {
         return adBackend.AdrenalineShotVideoReady;
     }
 
     /// <summary>
     /// Audio fades back in over one second only if this class muted it when the ad started.
     /// </summary>
-    private void SeenAdrenalineShotVideo(string adUnitId) {
+    private static void SeenAdrenalineShotVideo(string adUnitId) {
         if(muted) {
             AudioSnapshots.TurnOn(1f, false);
         }
@@ -631,7 +634,7 @@ public class Backend : MonoBehaviour {
     /// A failed ad restores audio the same way as a finished one, so a failure does not leave the
     /// game silent.
     /// </summary>
-    private void FailedAdrenalineShotVideo(string adUnitId) {
+    private static void FailedAdrenalineShotVideo(string adUnitId) {
         if(muted) {
             AudioSnapshots.TurnOn(1f, false);
         }
@@ -643,7 +646,7 @@ public class Backend : MonoBehaviour {
     /// <summary>
     /// Uses the same mute-then-show order as the adrenaline shot ad.
     /// </summary>
-    public void ShowChestVideoAd() {
+    public static void ShowChestVideoAd() {
         if(!AudioSnapshots.Muted) {
             AudioSnapshots.TurnOff(0f, false);
             muted = true;
@@ -651,11 +654,11 @@ public class Backend : MonoBehaviour {
         adBackend.ShowChestVideoAd();
     }
 
-    public bool IsChestVideoReady() {
+    public static bool IsChestVideoReady() {
         return adBackend.ChestVideoReady;
     }
 
-    private void SeenChestVideo(string adUnitId) {
+    private static void SeenChestVideo(string adUnitId) {
         if(muted) {
             AudioSnapshots.TurnOn(1f, false);
         }
@@ -664,7 +667,7 @@ public class Backend : MonoBehaviour {
         }
     }
 
-    private void FailedChestVideo(string adUnitId) {
+    private static void FailedChestVideo(string adUnitId) {
         if(muted) {
             AudioSnapshots.TurnOn(1f, false);
         }
@@ -678,7 +681,7 @@ public class Backend : MonoBehaviour {
     /// <summary>
     /// Uses the same mute-then-show order as the adrenaline shot ad.
     /// </summary>
-    public void ShowRewardedVideoAd() {
+    public static void ShowRewardedVideoAd() {
         if(!AudioSnapshots.Muted) {
             AudioSnapshots.TurnOff(0f, false);
             muted = true;
@@ -686,11 +689,11 @@ public class Backend : MonoBehaviour {
         adBackend.ShowRewardedVideoAd();
     }
 
-    public bool IsRewardedVideoReady() {
+    public static bool IsRewardedVideoReady() {
         return adBackend.RewardedVideoReady;
     }
 
-    private void SeenRewardedVideo(string adUnitId) {
+    private static void SeenRewardedVideo(string adUnitId) {
         if(muted) {
             AudioSnapshots.TurnOn( 1f, false);
         }
@@ -699,7 +702,7 @@ public class Backend : MonoBehaviour {
         }
     }
 
-    private void FailedRewardedVideo(string adUnitId) {
+    private static void FailedRewardedVideo(string adUnitId) {
         if(muted) {
             AudioSnapshots.TurnOn(1f, false );
         }
@@ -708,18 +711,18 @@ public class Backend : MonoBehaviour {
         }
     }
 
-    public bool IsEndScreenInterstitialReady() {
+    public static bool IsEndScreenInterstitialReady() {
         return adBackend.EndScreenInterstitialReady;
     }
 
     /// <summary>
     /// Interstitials are shown without muting, and their dismissal handler does not touch audio.
     /// </summary>
-    public void ShowEndScreenInterstitial() {
+    public static void ShowEndScreenInterstitial() {
         adBackend.ShowEndscreenInterstitialAd();
     }
 
-    private void SeenEndScreenInterstitial(string adUnitId) {
+    private static void SeenEndScreenInterstitial(string adUnitId) {
         if(dismissedEndScreenInterstitialListeners != null) {
             dismissedEndScreenInterstitialListeners();
         }

@@ -1,3 +1,4 @@
+using SweetMeat;
 using UnityEngine;
 
 class CTAShareKilled : CTAAction

@@ -1,3 +1,4 @@
+using SweetMeat;
 using UnityEngine;
 class CTAMysteryBox: CTAAction
 {

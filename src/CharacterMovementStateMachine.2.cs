@@ -174,12 +174,12 @@ public class DeadState : CharacterMovementStateMachine
         controller.StopAnimations();
 
         if (controller.OnDead != null)
-            controller.OnDead();
+            controller.OnDead.Invoke();
     }
 
     public override void Update(CharacterController controller)
     {
         if (controller.OnDeadUpdate != null)
-            controller.OnDeadUpdate();
+            controller.OnDeadUpdate.Invoke();
     }
 }

@@ -1,3 +1,4 @@
+using SweetMeat;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

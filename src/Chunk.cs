@@ -1,3 +1,4 @@
+using SweetMeat;
 using System.Collections.Generic;
 using UnityEngine;
 using WeltaTro;

@@ -1,4 +1,4 @@
-using SweetMeat.Game;
+using static SweetMeat.Game;
 
 public class NoLegsState : CharacterBodyStateMachine {
 

@@ -1,5 +1,5 @@
+using SweetMeat;
 using System;
-using GameFramework;
 using PlayFab;
 using PlayFab.ClientModels;
 using PlayFab.Json;

@@ -2,7 +2,6 @@ using PlayFab;
 using PlayFab.ClientModels;
 using PlayFab.Json;
 using SweetMeat;
-using SweetMeat.I18N;   
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -393,7 +393,7 @@ public class PlaySceneController : SceneController {
         // On Android the back button arrives as Escape. An open dialog takes it first. Otherwise
         // the key asks to quit in the main menu, toggles pause during a run, and tries to return
         // to the main menu anywhere else.
-        if (Input.GetKeyDown(KeyCode.Escape)) {
+        if (UnityEngine.Input.GetKeyDown(KeyCode.Escape)) {
             if (Dialogs.DialogShow) {
                 Dialogs.CloseDialog();
             } else {

@@ -5,6 +5,8 @@ using PlayFab.ClientModels;
 using SweetMeat.IAP;
 using UnityEngine;
 
+namespace SweetMeat;
+
 /// <summary>
 /// Holds the player's saved progress in memory; setters only store values, and only the tweet coin,
 /// high score and unlock setters notify listeners.
@@ -14,143 +16,143 @@ public class Player : MonoBehaviour
     /// <summary>
     /// Both twitter tutorial counters start at 5 until the setters overwrite them.
     /// </summary>
-    private int initialRunsCountTwitterTutorial = 5;
-    private int runsCountTwitterTutorial = 5;
+    private static int initialRunsCountTwitterTutorial = 5;
+    private static int runsCountTwitterTutorial = 5;
 
-    private bool runningTutorialDone;
-    private bool coinBoxTutorialDone;
-    private bool chestTutorialDone;
-    private bool mysteryBoxTutorialDone;
-    private bool twitterTutorialDone;
+    private static bool runningTutorialDone;
+    private static bool coinBoxTutorialDone;
+    private static bool chestTutorialDone;
+    private static bool mysteryBoxTutorialDone;
+    private static bool twitterTutorialDone;
 
-    private int tweetCoins;
-    private int highScore;
-    private int runsCount;
-    private int averageScore;
-    private DateTime nextRewardTime;
-    private int dailyMissionProgress;
-    private DateTime lastVideoAdSeenTime;
+    private static int tweetCoins;
+    private static int highScore;
+    private static int runsCount;
+    private static int averageScore;
+    private static DateTime nextRewardTime;
+    private static int dailyMissionProgress;
+    private static DateTime lastVideoAdSeenTime;
 
-    private List<string> unlockedCharactersHandlers = new List<string>();
-    private DailyMission dailyMission = new DailyMission();
+    private static List<string> unlockedCharactersHandlers = new List<string>();
+    private static DailyMission dailyMission = new DailyMission();
 
-    public Action<string> unlockedCharacterListeners;
-    public Action<int, int> updatedTweetCoins;
-    public Action<int, int> updatedHighScore;
+    public static Action<string> unlockedCharacterListeners;
+    public static Action<int, int> updatedTweetCoins;
+    public static Action<int, int> updatedHighScore;
 
-    public ReadOnlyCollection<string> UnlockedCharactersHandlers
+    public static ReadOnlyCollection<string> UnlockedCharactersHandlers
     {
         get
         {
             return unlockedCharactersHandlers.AsReadOnly();
         }
     }
-    public bool RunningTutorialDone
+    public static bool RunningTutorialDone
     {
         get
         {
             return runningTutorialDone;
         }
     }
-    public bool CoinBoxTutorialDone
+    public static bool CoinBoxTutorialDone
     {
         get
         {
             return coinBoxTutorialDone;
         }
     }
-    public bool ChestTutorialDone
+    public static bool ChestTutorialDone
     {
         get
         {
             return chestTutorialDone;
         }
     }
-    public bool MysteryBoxTutorialDone
+    public static bool MysteryBoxTutorialDone
     {
         get
         {
             return mysteryBoxTutorialDone;
         }
     }
-    public bool TwitterTutorialDone
+    public static bool TwitterTutorialDone
     {
         get
         {
             return twitterTutorialDone;
         }
     }
-    public int InitialRunsCountTwitterTutorial
+    public static int InitialRunsCountTwitterTutorial
     {
         get
         {
             return initialRunsCountTwitterTutorial;
         }
     }
-    public int RunsCountTwitterTutorial
+    public static int RunsCountTwitterTutorial
     {
         get
         {
             return runsCountTwitterTutorial;
         }
     }
-    public int TweetCoins
+    public static int TweetCoins
     {
         get
         {
             return tweetCoins;
         }
     }
-    public int HighScore
+    public static int HighScore
     {
         get
         {
             return highScore;
         }
     }
-    public int RunsCount
+    public static int RunsCount
     {
         get
         {
             return runsCount;
         }
     }
-    public int AverageScore
+    public static int AverageScore
     {
         get
         {
             return averageScore;
         }
     }
-    public DateTime NextRewardTime
+    public static DateTime NextRewardTime
     {
         get
         {
             return nextRewardTime;
         }
     }
-    public bool GameRated
+    public static bool GameRated
     {
         get
         {
             return PlayerPrefs.HasKey("gameRated");
         }
     }
-    public DailyMission CurrentDailyMission
+    public static DailyMission CurrentDailyMission
     {
         get
         {
             return dailyMission;
         }
     }
-    public int DailyMissionProgress
+    public static int DailyMissionProgress
     {
         get
         {
             return dailyMissionProgress;
         }
     }
-    public DateTime LastVideoAdSeenTime
+    public static DateTime LastVideoAdSeenTime
     {
         get
         {
@@ -162,25 +164,25 @@ public class Player : MonoBehaviour
     {
         // Backend must be on the same GameObject; a purchase handler string unlocks the character
         // and notifies listeners.
-        GetComponent<Backend>().successfulPurchaseListeners += UnlockCharacterInternal;
+        Backend.successfulPurchaseListeners += UnlockCharacterInternal;
     }
     private void OnDisable()
     {
-        GetComponent<Backend>().successfulPurchaseListeners -= UnlockCharacterInternal;
+        Backend.successfulPurchaseListeners -= UnlockCharacterInternal;
     }
 
     /// <summary>
     /// Every inventory item id is treated as a character handler; the notify argument is not passed
     /// on, so unlocks from inventory never fire listeners.
     /// </summary>
-    public void SetAvailableCharactersFromInventory(List<ItemInstance> inventory, bool notify = true)
+    public static void SetAvailableCharactersFromInventory(List<ItemInstance> inventory, bool notify = true)
     {
         for (int i = 0, c = inventory.Count; i < c; i++)
         {
             UnlockCharacter(inventory[i].ItemId, false);
         }
     }
-    public void UnlockCharacterInternal(string handler)
+    public static void UnlockCharacterInternal(string handler)
     {
         UnlockCharacter(handler);
     }
@@ -188,7 +190,7 @@ public class Player : MonoBehaviour
     /// Duplicate handlers are ignored, so the list holds each handler at most once and listeners
     /// fire once per handler.
     /// </summary>
-    public void UnlockCharacter(string handler, bool notify=true)
+    public static void UnlockCharacter(string handler, bool notify=true)
     {
         if (unlockedCharactersHandlers.Contains(handler))
         {
@@ -210,10 +212,10 @@ public class Player : MonoBehaviour
     /// Listeners get the change and the new total, e.g. going from 40 to 140 sends (100, 140); the
     /// change is negative when coins are spent.
     /// </summary>
-    public void SetTweetCoins(int tweetCoins)
+    public static void SetTweetCoins(int tweetCoins)
     {
-        int difference = tweetCoins - this.tweetCoins;
-        this.tweetCoins = tweetCoins;
+        int difference = tweetCoins - Player.tweetCoins;
+        Player.tweetCoins = tweetCoins;
 
         if (updatedTweetCoins != null)
         {
@@ -224,42 +226,42 @@ public class Player : MonoBehaviour
     /// A lower score is ignored, so the high score only grows; an equal score still notifies with a
     /// difference of 0.
     /// </summary>
-    public void SetHighScore(int highScore)
+    public static void SetHighScore(int highScore)
     {
-        if (this.highScore > highScore)
+        if (Player.highScore > highScore)
         {
             return;
         }
-        int difference = highScore - this.highScore;
-        this.highScore = highScore;
+        int difference = highScore - Player.highScore;
+        Player.highScore = highScore;
 
         if (updatedHighScore != null)
         {
             updatedHighScore(difference, highScore);
         }
     }
-    public void SetRunsCount(int runsCount)
+    public static void SetRunsCount(int runsCount)
     {
-        this.runsCount = runsCount;
+        Player.runsCount = runsCount;
     }
-    public void SetAverageScore(int averageScore)
+    public static void SetAverageScore(int averageScore)
     {
-        this.averageScore = averageScore;
+        Player.averageScore = averageScore;
     }
-    public void SetNextRewardTime(DateTime nextRewardTime)
+    public static void SetNextRewardTime(DateTime nextRewardTime)
     {
-        this.nextRewardTime = nextRewardTime;
+        Player.nextRewardTime = nextRewardTime;
     }
-    public void SetLastVideoAdSeenTime(DateTime lastVideoAdSeenTime)
+    public static void SetLastVideoAdSeenTime(DateTime lastVideoAdSeenTime)
     {
-        this.lastVideoAdSeenTime = lastVideoAdSeenTime;
+        Player.lastVideoAdSeenTime = lastVideoAdSeenTime;
     }
 
     /// <summary>
     /// The PlayerPrefs key alone marks the game as rated, and calling this again grants another 100
     /// coins each time.
     /// </summary>
-    public void RateGame()
+    public static void RateGame()
     {
         PlayerPrefs.SetInt("gameRated", 1);
 
@@ -269,7 +271,7 @@ public class Player : MonoBehaviour
     /// <summary>
     /// Clearing the flag sends nothing; the achievement is dispatched on every call with true.
     /// </summary>
-    public void SetRunningTutorialDone(bool done)
+    public static void SetRunningTutorialDone(bool done)
     {
         runningTutorialDone = done;
 
@@ -278,35 +280,35 @@ public class Player : MonoBehaviour
             SweetMeat.Backend.DispatchAchievement(AchievementsManager.COMPLETE_TUTORIAL);
         }
     }
-    public void SetCoinBoxTutorialDone(bool done)
+    public static void SetCoinBoxTutorialDone(bool done)
     {
         coinBoxTutorialDone = done;
     }
-    public void SetChestTutorialDone(bool done)
+    public static void SetChestTutorialDone(bool done)
     {
         chestTutorialDone = done;
     }
-    public void SetMysteryBoxTutorialDone(bool done)
+    public static void SetMysteryBoxTutorialDone(bool done)
     {
         mysteryBoxTutorialDone = done;
     }
-    public void SetTwitterTutorialDone(bool done)
+    public static void SetTwitterTutorialDone(bool done)
     {
         twitterTutorialDone = done;
     }
-    public void SetRunsTwitterTutorial(int value)
+    public static void SetRunsTwitterTutorial(int value)
     {
         runsCountTwitterTutorial = value;
     }
-    public void SetInitialTwitterTutorial(int value)
+    public static void SetInitialTwitterTutorial(int value)
     {
         initialRunsCountTwitterTutorial = value;
     }
-    public void SetCurrentDailyMission(DailyMission newDailyMission)
+    public static void SetCurrentDailyMission(DailyMission newDailyMission)
     {
         dailyMission = newDailyMission;
     }
-    public void SetCurrentDailyMissionProgress(int value)
+    public static void SetCurrentDailyMissionProgress(int value)
     {
         dailyMissionProgress = value;
     }

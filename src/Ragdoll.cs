@@ -6,14 +6,10 @@ using Spine;
 using UnityEngine;
 
 
-[Serializable]
-public class StringFloatFloatPairPair {
-  public string first;
-  public Pair<float,float> second;
-}
 
 
 public class Ragdoll : MonoBehaviour {
+  public const int UPPER_HEAD = BodyParts.UPPER_HEAD, LOWER_HEAD = BodyParts.LOWER_HEAD, UPPER_TORSO = BodyParts.UPPER_TORSO, MID_TORSO = BodyParts.MID_TORSO, LOWER_TORSO = BodyParts.LOWER_TORSO, LEFT_ARM = BodyParts.LEFT_ARM, RIGHT_ARM = BodyParts.RIGHT_ARM, LEFT_LEG = BodyParts.LEFT_LEG, RIGHT_LEG = BodyParts.RIGHT_LEG;
   [Header("Hierarchy")]
   [SpineBone]
   public string startingBoneName = string.Empty;

@@ -72,11 +72,6 @@ namespace DG.Tweening
             }
             killed = true;
         }
-
-        public bool IsActive()
-        {
-            return !killed && !done;
-        }
     }
 
     public class Tweener : Tween

@@ -103,6 +103,9 @@ namespace PlayFab
                     error = f != null ? f.error : new PlayFabError { Error = PlayFabErrorCode.InternalServerError, ErrorMessage = e.Message, HttpCode = 500 };
                     error.CustomData = customData;
                 }
+                ExecuteCloudScriptResult script = result as ExecuteCloudScriptResult;
+                Debug.Log("[PlayFab] " + typeof(T).Name.Replace("Result", string.Empty) + (script != null ? " " + script.FunctionName : string.Empty)
+                    + (error != null ? ": " + error.Error : script != null && script.Error != null ? ": " + script.Error.Error : ": ok"));
                 if (error == null && resultCallback != null)
                 {
                     resultCallback(result);

@@ -278,10 +278,10 @@ namespace Spine
             return Bones[b.index];
         }
 
-        // An unknown name gets a slot on the root bone, made on first request.
+        // An unknown name gets a slot, made on first request, on a bone of the same name.
         public Slot FindSlot(string slotName)
         {
-            SlotData s = Data.FindSlot(slotName) ?? Data.AddSlot(slotName, "root");
+            SlotData s = Data.FindSlot(slotName) ?? Data.AddSlot(slotName, slotName);
             Sync();
             return Slots[s.index];
         }

@@ -296,24 +296,42 @@ namespace UnityEngine
     }
 
     // Not on Android here: every call answers the default value.
+    // The Java bridge answers as an Android device would for the calls the game makes: objects for
+    // the activity and its content resolver, and this machine's id for Settings.Secure "android_id".
     public class AndroidJavaObject
     {
+        private string className;
+
         public AndroidJavaObject(string className, params object[] args)
         {
+            this.className = className;
         }
 
         public T Call<T>(string methodName, params object[] args)
         {
-            return default(T);
+            return Answer<T>(methodName, args);
         }
 
         public T CallStatic<T>(string methodName, params object[] args)
         {
-            return default(T);
+            return Answer<T>(methodName, args);
         }
 
         public T GetStatic<T>(string fieldName)
         {
+            return Answer<T>(fieldName, new object[0]);
+        }
+
+        private T Answer<T>(string member, object[] args)
+        {
+            if (typeof(T) == typeof(AndroidJavaObject))
+            {
+                return (T)(object)new AndroidJavaObject(className + "." + member);
+            }
+            if (className == "android.provider.Settings$Secure" && member == "getString" && args.Length == 2 && "android_id".Equals(args[1]))
+            {
+                return (T)(object)SystemInfo.deviceUniqueIdentifier;
+            }
             return default(T);
         }
     }

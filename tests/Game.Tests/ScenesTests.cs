@@ -11,14 +11,14 @@ public class ScenesTests
     public void BootGoesThroughThePreloaderToThePlayScene_AndASecondLoadAgain()
     {
         Host.Start();
-        List<string> seen = RunRecordingActiveScenes(3f);
+        List<string> seen = RunRecordingActiveScenes(6f);
         Assert.Equal("Play Scene", SceneManager.GetActiveScene().name);
         Assert.Contains("Preloader Scene", seen);
         Assert.False(SceneManager.GetSceneByName("Preloader Scene").isLoaded);
 
         Assert.True(Scenes.Load("Play Scene"));
         Assert.False(Scenes.Load("Play Scene"));
-        seen = RunRecordingActiveScenes(3f);
+        seen = RunRecordingActiveScenes(6f);
         Assert.Contains("Preloader Scene", seen);
         Assert.Equal("Play Scene", SceneManager.GetActiveScene().name);
         Assert.False(SceneManager.GetSceneByName("Preloader Scene").isLoaded);

@@ -1,0 +1,5 @@
+public enum BurnTypes
+{
+    FIRE,
+    ACID
+}

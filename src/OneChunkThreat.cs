@@ -1,0 +1,15 @@
+/// <summary>
+/// A threat that is a single set piece: TerrainBuilder lays exactly one of its chunks, and it is
+/// over as soon as it is active.
+/// </summary>
+public class OneChunkThreat : Threat
+{
+    public OneChunkThreat(string hashtag, string chunksName) : base(hashtag, chunksName, 0f, 1f)
+    {
+    }
+
+    public override bool Update()
+    {
+        return true;
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using PlayFab;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Starts the game as the host does, with its saved files (PlayerPrefs, the game server's accounts)
+/// in a folder of the test's own, so that a test can also start it again over the same files.
+/// </summary>
+public static class TestGame
+{
+    public static void Start()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        PlayerPrefs.FilePath = Path.Combine(folder, "PlayerPrefs.json");
+        PlayFabServer.FilePath = Path.Combine(folder, "PlayFabServer.json");
+        Restart();
+    }
+
+    /// <summary>
+    /// A new start of the program over the same saved files.
+    /// </summary>
+    public static void Restart()
+    {
+        Host.Start();
+        PlayFabServer.Offline = false;
+    }
+
+    public static void Wait(float seconds)
+    {
+        Host.Wait(seconds);
+        Assert.Empty(Engine.errors);
+    }
+
+    public static string Show()
+    {
+        return Host.Show();
+    }
+}
