@@ -121,7 +121,7 @@ public static class Host
         foreach (GameObject gameObject in AllObjects())
         {
             Button button = gameObject.GetComponent<Button>();
-            if (gameObject.name == name && button != null && button.enabled && button.interactable && OnScreen(gameObject, true))
+            if ((gameObject.name == name || (gameObject.transform.parent != null && gameObject.transform.parent.name == name)) && button != null && button.enabled && button.interactable && OnScreen(gameObject, true))
             {
                 button.onClick.Invoke();
                 Step();
@@ -219,10 +219,20 @@ public static class Host
         {
             return false;
         }
+        PlaySceneController play = UnityEngine.Object.FindObjectOfType<PlaySceneController>();
+        Dictionary<RectTransform, Vector2> inPositions = play != null ? (Dictionary<RectTransform, Vector2>)Wiring.Get(play, "inPositions") : null;
+        Dictionary<RectTransform, Vector2> outPositions = play != null ? (Dictionary<RectTransform, Vector2>)Wiring.Get(play, "outPositions") : null;
         for (Transform transform = gameObject.transform; transform != null; transform = transform.parent)
         {
             CanvasGroup group = transform.GetComponent<CanvasGroup>();
             if (group != null && (group.alpha < 0.01f || (pressable && !group.interactable)))
+            {
+                return false;
+            }
+            // A panel the play screen slid out is off screen: nearer its out-position than its in-position.
+            RectTransform rect = transform as RectTransform;
+            if (rect != null && inPositions != null && inPositions.ContainsKey(rect) && outPositions.ContainsKey(rect)
+                && Vector2.Distance(rect.anchoredPosition, outPositions[rect]) < Vector2.Distance(rect.anchoredPosition, inPositions[rect]))
             {
                 return false;
             }

@@ -1,0 +1,78 @@
+using PlayFab;
+using SweetMeat;
+using UnityEngine;
+using Xunit;
+
+public class PlaySceneTests
+{
+    /// <summary>
+    /// Starts a player whose day's mission is no longer new, so the play scene opens on the main menu.
+    /// </summary>
+    public static void StartOnTheMainMenu(int coins)
+    {
+        TestGame.Start();
+        TestGame.Wait(6);
+        PlayFabServer.Current.Coins = coins;
+        PlayFabServer.Save();
+        TestGame.Restart();
+        TestGame.Wait(8);
+    }
+
+    [Fact]
+    public void AfterTheStartThePlaySceneOpensOnTheMainMenu()
+    {
+        StartOnTheMainMenu(120);
+        string screen = TestGame.Show();
+        Assert.Contains("menu_main_playButton [button]", screen);
+        Assert.Contains("Coins Container/counter: \"0120\"", screen);
+        Assert.Contains("menu_bestScoreContainer/counter: \"000\"", screen);
+        Assert.Contains("menu_main_callToAction1/textRenderer", screen);
+        Assert.Contains("menu_main_callToAction2/textRenderer", screen);
+        Assert.False(Dialogs.DialogShow);
+    }
+
+    [Fact]
+    public void EscapeAsksToQuitInTheMainMenuAndGoesBackEverywhereElse()
+    {
+        StartOnTheMainMenu(0);
+        Host.Key(KeyCode.Escape);
+        TestGame.Wait(1);
+        Assert.Contains("\"" + I18N.Dialogs.Get("exit") + "\"", TestGame.Show());
+        Host.Key(KeyCode.Escape);
+        TestGame.Wait(1);
+        Assert.False(Dialogs.DialogShow);
+
+        Assert.True(Host.Click("menu_settingsButton"));
+        TestGame.Wait(3);
+        Assert.DoesNotContain("menu_main_playButton", TestGame.Show());
+        Host.Key(KeyCode.Escape);
+        TestGame.Wait(3);
+        Assert.False(Dialogs.DialogShow);
+        Assert.Contains("menu_main_playButton [button]", TestGame.Show());
+
+        Host.Key(KeyCode.Escape);
+        TestGame.Wait(1);
+        Assert.True(Host.Click("secondButton"));
+        Assert.True(Application.quitRequested);
+    }
+
+    [Fact]
+    public void OfflineTheConnectionErrorDialogRetriesUntilTheServerAnswers()
+    {
+        TestGame.Start();
+        PlayFabServer.Offline = true;
+        TestGame.Wait(8);
+        string error = "\"" + I18N.Dialogs.Get("connectionError", I18NBundle.CaseType.FIRST_LETTER_UPPER) + "\"";
+        Assert.Contains(error, TestGame.Show());
+        Assert.True(Host.Click("firstButton"));
+        TestGame.Wait(3);
+        Assert.Contains(error, TestGame.Show());
+
+        PlayFabServer.Offline = false;
+        Assert.True(Host.Click("firstButton"));
+        TestGame.Wait(3);
+        Assert.True(Backend.IsConnected);
+        Assert.False(Dialogs.DialogShow);
+        Assert.Contains("menu_main_playButton [button]", TestGame.Show());
+    }
+}
