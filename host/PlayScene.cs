@@ -77,6 +77,7 @@ public static class PlayScene
         controller.outroTime = 1f;
         Wiring.Set(controller, "character", character);
         Wiring.Set(controller, "coinsContainer", Wiring.Make("Coins Container", scene.transform, typeof(CoinCounter)).transform);
+        controller.GetComponentInChildren<CoinCounter>().tweenTimeInSeconds = 1.5f;
         GameObject carouselObject = Wiring.Make("menu_characters_carousel", scene.transform);
         Transform content = Wiring.Make("menu_characters_carousel_content", carouselObject.transform).transform;
         Wiring.Set(controller, "menu_characters_carousel_content", content);
@@ -145,11 +146,13 @@ public static class PlayScene
 
         CoinBoxController coinBox = On(controller, "menu_coin_box", typeof(CoinBoxController)).GetComponent<CoinBoxController>();
         Click(coinBox.gameObject, coinBox.Tap);
-        On(coinBox, "box", typeof(SkeletonGraphic));
+        BoxArt(coinBox, On(coinBox, "box", typeof(SkeletonGraphic)), "open");
+        On(coinBox, "text").transform.SetParent(On(coinBox, "textGroup").transform, false);
 
         MysteryBoxController mysteryBox = Add<MysteryBoxController>(On(controller, "menu_mystery_box"), "characterController", characterController);
         Click(On(mysteryBox, "boxFront", typeof(SkeletonGraphic)), mysteryBox.Tap);
         On(mysteryBox, "boxBack", typeof(SkeletonGraphic));
+        BoxArt(mysteryBox, On(mysteryBox, "boxFront"), "open-common", "open-rare", "open-legendary");
         On(mysteryBox, "nameLabel", typeof(Text));
         On(mysteryBox, "kindLabel", typeof(Text));
         On(mysteryBox, "unlockedButton", typeof(Image), typeof(CanvasGroup));
@@ -202,6 +205,24 @@ public static class PlayScene
     private static void Click(GameObject gameObject, UnityAction action)
     {
         (gameObject.GetComponent<Button>() ?? gameObject.AddComponent<Button>()).onClick.AddListener(action);
+    }
+
+    /// <summary>
+    /// A box's animation names, and its Spine art: the open animations raise the box sound and
+    /// then the particles event, when the box bursts open.
+    /// </summary>
+    private static void BoxArt(Component box, GameObject skeleton, params string[] openAnimations)
+    {
+        Wiring.Set(box, "idleAnimation", "idle");
+        Wiring.Set(box, "openAnimation", "open");
+        Wiring.Set(box, "loopOpenedAnimation", "opened");
+        Wiring.Set(box, "particlesEvent", "particles");
+        SkeletonDataAsset art = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+        foreach (string name in openAnimations)
+        {
+            art.GetSkeletonData(false).AddAnimation(name, 1f).AddEvent(0.2f, "sndBox").AddEvent(0.5f, "particles");
+        }
+        skeleton.GetComponent<SkeletonGraphic>().skeletonDataAsset = art;
     }
 
     private static UnityEvent Event(UnityAction action)

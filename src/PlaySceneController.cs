@@ -1625,7 +1625,7 @@ public class PlaySceneController : SceneController {
                               I18N.Dialogs.Get("tryLater", I18NBundle.CaseType.ALL_UPPER),
                               () => {
                                 Dialogs.CloseDialog();
-                                controller.GoToMainMenu();
+                                controller.stateMachine.State = MAIN_MENU;
                               });
             Dialogs.HideGears();
         }
@@ -1677,7 +1677,7 @@ public class PlaySceneController : SceneController {
                               I18N.Dialogs.Get("tryLater", I18NBundle.CaseType.ALL_UPPER),
                               () => {
                                 Dialogs.CloseDialog();
-                                controller.GoToMainMenu();
+                                controller.stateMachine.State = MAIN_MENU;
                               });
             Dialogs.HideGears();
         }
@@ -1711,7 +1711,7 @@ public class PlaySceneController : SceneController {
                               I18N.Dialogs.Get("tryLater", I18NBundle.CaseType.ALL_UPPER),
                               () => {
                                 Dialogs.CloseDialog();
-                                controller.GoToMainMenu();
+                                controller.stateMachine.State = MAIN_MENU;
                               });
             Dialogs.HideGears();
         }

@@ -67,9 +67,9 @@ public class DailyMissionTests
         TestGame.Wait(8);
         Assert.True(Host.Click("menu_dailyMissionPopUp"));
         TestGame.Wait(2);
-        Assert.Contains("menu_coin_box/text: \"100\"", TestGame.Show());
         Assert.True(Host.Click("menu_coin_box"));
         TestGame.Wait(3);
+        Assert.Contains("menu_coin_box/textGroup/text: \"100\"", TestGame.Show());
         Assert.True(Host.Click("menu_coin_box"));
         TestGame.Wait(3);
         Assert.Contains("Coins Container/counter: \"0105\"", TestGame.Show());

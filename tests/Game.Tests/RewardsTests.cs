@@ -1,0 +1,192 @@
+using System;
+using PlayFab;
+using SweetMeat;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class RewardsTests
+{
+    static string Banner(int i)
+    {
+        return Host.Find("menu_main_callToAction" + i).GetComponent<CallToActionController>().textRenderer.text;
+    }
+
+    static string Error()
+    {
+        return "\"" + I18N.Dialogs.Get("temporaryUnavailable", I18NBundle.CaseType.FIRST_LETTER_UPPER) + "\"";
+    }
+
+    static void BackToTheMenu()
+    {
+        Assert.True(Host.Click("menu_settingsButton"));
+        TestGame.Wait(3);
+        Assert.True(Host.Click("menu_backButton"));
+        TestGame.Wait(3);
+    }
+
+    [Fact]
+    public void TheMenuShowsTheFirstTwoBannersWhoseConditionsHoldWithTheSessionsValues()
+    {
+        MoPub.FailAds = true;
+        try
+        {
+            TestGame.Start();
+            TestGame.Wait(6);
+            PlayFabServer.Current.Coins = 120;
+            PlayFabServer.Save();
+            PlayerPrefs.SetInt("gameRated", 1);
+            PlayerPrefs.Save();
+            TestGame.Restart();
+            TestGame.Wait(8);
+
+            Assert.Equal(I18N.CallToActions.Get("ClaimCoinBoxTime"), Banner(1));
+            Assert.Equal(I18N.CallToActions.Format("NextMisteryInXCoins", 380), Banner(2));
+            Assert.False(Host.Click("menu_main_callToAction2"));
+            Assert.True(Host.Click("menu_main_callToAction1"));
+            TestGame.Wait(1);
+            Assert.Contains("menu_coin_box [button]", TestGame.Show());
+        }
+        finally
+        {
+            MoPub.FailAds = false;
+        }
+    }
+
+    [Fact]
+    public void TheFreeCoinBoxOpensOnTapCountsTheCoinsUpAndTheBannerCountsDown()
+    {
+        PlaySceneTests.StartOnTheMainMenu(0);
+        Assert.True(Host.Click("menu_main_callToAction1"));
+        TestGame.Wait(3);
+        Assert.Equal(100, PlayFabServer.Current.Coins);
+        Assert.Contains("menu_coin_box [button]", TestGame.Show());
+        Assert.DoesNotContain("textGroup/text", TestGame.Show());
+
+        Assert.True(Host.Click("menu_coin_box"));
+        TestGame.Wait(0.5f);
+        int counted = int.Parse(Host.Find("Coins Container").GetComponent<CoinCounter>().counter.text);
+        Assert.InRange(counted, 1, 99);
+        TestGame.Wait(3);
+        Assert.Contains("menu_coin_box/textGroup/text: \"100\"", TestGame.Show());
+        Assert.Equal("true", PlayFabServer.Current.ReadOnlyData["RewardTutorialCompleted"]);
+
+        Assert.True(Host.Click("menu_coin_box"));
+        TestGame.Wait(3);
+        Assert.Contains("Coins Container/counter: \"0100\"", TestGame.Show());
+        Assert.StartsWith(I18N.CallToActions.Format("FreeGiftInTime", "03:59:5"), Banner(2));
+        Assert.InRange(Player.NextRewardTime, DateTime.UtcNow.AddMinutes(239), DateTime.UtcNow.AddMinutes(240));
+    }
+
+    [Fact]
+    public void ACoinBoxClaimedTooEarlyIsRefusedWithTheErrorDialog()
+    {
+        PlaySceneTests.StartOnTheMainMenu(0);
+        // Claimed meanwhile on another device: the server's wait has not passed.
+        PlayFabServer.Current.ReadOnlyData["RewardPreviousClaimTimestamp"] = ((long)(PlayFabServer.Now - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds).ToString();
+        Assert.True(Host.Click("menu_main_callToAction1"));
+        TestGame.Wait(3);
+        Assert.Contains(Error(), TestGame.Show());
+        Assert.Equal(0, PlayFabServer.Current.Coins);
+
+        Assert.True(Host.Click("firstButton"));
+        TestGame.Wait(3);
+        Assert.False(Dialogs.DialogShow);
+        Assert.Contains("menu_main_playButton [button]", TestGame.Show());
+        Assert.Contains("Coins Container/counter: \"0000\"", TestGame.Show());
+    }
+
+    [Fact]
+    public void ARewardedVideoPlaysAndThenGivesItsCoinsInABox()
+    {
+        PlaySceneTests.StartOnTheMainMenu(0);
+        Assert.Equal(I18N.CallToActions.Get("EarnCoinWatchVideo"), Banner(2));
+        Assert.True(Host.Click("menu_main_callToAction2"));
+        TestGame.Wait(0.5f);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal(1, PlayFabServer.Current.UnrewardedAds);
+
+        TestGame.Wait(3);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0, PlayFabServer.Current.UnrewardedAds);
+        Assert.Equal(50, PlayFabServer.Current.Coins);
+        Assert.True(Host.Click("menu_coin_box"));
+        TestGame.Wait(3);
+        Assert.Contains("menu_coin_box/textGroup/text: \"50\"", TestGame.Show());
+        Assert.True(Host.Click("menu_coin_box"));
+        TestGame.Wait(3);
+        Assert.Contains("Coins Container/counter: \"0050\"", TestGame.Show());
+    }
+
+    [Fact]
+    public void AnAdThatFailsShowsTheErrorDialogAndGoesBackToTheMenu()
+    {
+        PlaySceneTests.StartOnTheMainMenu(0);
+        MoPub.FailAds = true;
+        try
+        {
+            Assert.True(Host.Click("menu_main_callToAction2"));
+            TestGame.Wait(1);
+            Assert.Contains(Error(), TestGame.Show());
+            Assert.Equal(1f, Time.timeScale);
+
+            Assert.True(Host.Click("firstButton"));
+            TestGame.Wait(3);
+            Assert.False(Dialogs.DialogShow);
+            Assert.Contains("menu_main_playButton [button]", TestGame.Show());
+            Assert.Equal(0, PlayFabServer.Current.Coins);
+        }
+        finally
+        {
+            MoPub.FailAds = false;
+        }
+    }
+
+    [Fact]
+    public void AMysteryBoxSpendsTheCoinsAndRevealsALockedCharacter()
+    {
+        PlaySceneTests.StartOnTheMainMenu(600);
+        Assert.Equal(I18N.CallToActions.Get("UnlockMisteryBox"), Banner(2));
+        Assert.True(Host.Click("menu_main_callToAction2"));
+        TestGame.Wait(3);
+        PlayFabServer.Account account = PlayFabServer.Current;
+        Assert.Equal(100, account.Coins);
+        Assert.Equal(2, account.Items.Count);
+        string unlocked = account.Items[1];
+        Assert.Contains(unlocked, Player.UnlockedCharactersHandlers);
+
+        Text name = Host.Find("nameLabel").GetComponent<Text>();
+        Assert.Equal(Game.Characters[unlocked].Name, name.text);
+        Assert.Equal(0f, name.color.a);
+        Assert.True(Host.Click("boxFront"));
+        TestGame.Wait(3);
+        Assert.Equal(1f, name.color.a);
+        Assert.True(Host.Find("character").activeSelf);
+
+        Assert.True(Host.Click("boxFront"));
+        TestGame.Wait(3);
+        Assert.Contains("Coins Container/counter: \"0100\"", TestGame.Show());
+        Assert.Equal(unlocked, Session.Character.Handler);
+    }
+
+    [Fact]
+    public void RatingTheGameMarksItRatedAndAddsTheCoins()
+    {
+        MoPub.FailAds = true;
+        try
+        {
+            PlaySceneTests.StartOnTheMainMenu(120);
+            Assert.Equal(I18N.CallToActions.Get("RateUs"), Banner(2));
+            Assert.True(Host.Click("menu_main_callToAction2"));
+            Assert.True(Player.GameRated);
+            Assert.Equal(220, Player.TweetCoins);
+
+            BackToTheMenu();
+            Assert.Equal(I18N.CallToActions.Format("NextMisteryInXCoins", 280), Banner(2));
+        }
+        finally
+        {
+            MoPub.FailAds = false;
+        }
+    }
+}
