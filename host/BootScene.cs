@@ -11,6 +11,8 @@ public static class BootScene
 {
     public static void Build()
     {
+        // The project's DOTween settings: UI tweens run while the game is paused (Time.timeScale 0).
+        DG.Tweening.DOTween.defaultTimeScaleIndependent = true;
         Engine.BuildBootScene(() =>
         {
             GameObject scenes = new GameObject("Scenes");
@@ -30,7 +32,13 @@ public static class BootScene
 
             TutorialManager tutorial = Wiring.Make("Tutorial", canvas.transform, typeof(TutorialManager)).GetComponent<TutorialManager>();
             GameObject hand = (GameObject)Wiring.Get(tutorial, "handGO");
-            Wiring.Add<SkeletonGraphic>(hand);
+            // The hand's animations show the hint label on their "textIn" event.
+            SkeletonDataAsset handData = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+            foreach (string animation in new string[] { "jump", "long-jump" })
+            {
+                handData.GetSkeletonData(false).FindAnimation(animation).AddEvent(0.3f, "textIn");
+            }
+            Wiring.Add<SkeletonGraphic>(hand).skeletonDataAsset = handData;
             Wiring.Add<CanvasGroup>(hand);
             GameObject label = (GameObject)Wiring.Get(tutorial, "tapLabelGO");
             Wiring.Add<Text>(label);

@@ -178,6 +178,10 @@ public static class Host
             {
                 builder.AppendLine("  " + PathOf(gameObject) + " [button]");
             }
+            else if (gameObject.name == "handGO")
+            {
+                builder.AppendLine("  " + PathOf(gameObject) + " [tutorial hand]");
+            }
         }
         return builder.ToString();
     }

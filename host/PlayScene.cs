@@ -107,6 +107,7 @@ public static class PlayScene
         Click(On(controller, "menu_creditsCanvasGroup"), controller.HideCredits);
         Click(On(controller, "menu_twitterTutorialCanvasGroup"), controller.HideTwitterTutorial);
         Carousel carousel = Add<Carousel>(carouselObject, "nameText", On(controller, "menu_characters_name", typeof(Text)).GetComponent<Text>(), "kindText", On(controller, "menu_characters_kind", typeof(Text)).GetComponent<Text>(),
+            "priceText", Wiring.Make("menu_characters_price", On(controller, "menu_characters_priceContainer").transform, typeof(Text)).GetComponent<Text>(), "statsText", On(controller, "menu_characters_statsContainer", typeof(Text)).GetComponent<Text>(),
             "buyButton", Wiring.Make("menu_characters_buyButton", On(controller, "menu_characters_priceContainer").transform), "lockedMark", Wiring.Make("lockedMark", content),
             "preview", Wiring.Make("preview", content, typeof(SkeletonGraphic), typeof(CharacterRagdollUI)).GetComponent<CharacterRagdollUI>());
         Click(On(controller, "menu_characters_carousel_backwardArrow"), carousel.Previous);
@@ -170,7 +171,10 @@ public static class PlayScene
         Click(Wiring.Make("gameplay_adrenalineShotAdOffer_acceptButton", adrenaline.transform), controller.GoToAdrenalineShotAd);
         Click(Wiring.Make("gameplay_adrenalineShotAdOffer_dismissButton", adrenaline.transform), controller.GoToDead);
 
-        Wiring.Set(characterController, "onDead", Event(controller.GoToDead));
+        UnityEvent onDead = Event(controller.GoToDead);
+        // The host's own line: nothing on screen but the stopped counter tells of the death.
+        onDead.AddListener(() => System.Console.WriteLine("[host] the runner is dead at " + (int)status.ScaledDistance + " m"));
+        Wiring.Set(characterController, "onDead", onDead);
         Wiring.Set(characterController, "onDeadUpdate", new UnityEvent());
     }
 

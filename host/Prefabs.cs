@@ -16,19 +16,23 @@ public static class Prefabs
     public static void Register()
     {
         GameObject uiCoin = Part("ui-coin", null, typeof(RectTransform), typeof(CoinUIController));
+        uiCoin.GetComponent<CoinUIController>().speed = 1500f;
         GameObject coin = Part("coin", null);
         Trigger(coin, 0);
         coin.AddComponent<CoinController>().uiCoinPrefab = uiCoin;
-        GameObject obstacle = Part("spikes", null);
-        Trigger(obstacle, 10);
-        obstacle.AddComponent<ObstacleController>().kills = true;
+        // Slots stand 0.5 above the floor; the runner's legs are at 0.8-1.1, its head at 1.9-2.35.
+        GameObject spikes = Obstacle("spikes", 0f, 0.5f, true);
+        GameObject trap = Obstacle("trap", 0f, 0.4f, false);
+        GameObject saw = Obstacle("saw", 1.62f, 0.1f, false);
         GameObject chest = Part("flying-chest", null);
         Wiring.Set(chest.AddComponent<FlyingChestController>(), "collider", Trigger(chest, 0));
-        pooled = new List<ObjectIntPair> { new ObjectIntPair(coin, 4), new ObjectIntPair(obstacle, 2), new ObjectIntPair(chest, 1) };
+        pooled = new List<ObjectIntPair> { new ObjectIntPair(coin, 4), new ObjectIntPair(spikes, 2), new ObjectIntPair(trap, 1), new ObjectIntPair(saw, 1), new ObjectIntPair(chest, 1) };
 
-        foreach (string name in new string[] { "start-1", "easy-1", "easy-2", "medium-1", "medium-2", "hard-1", "hard-2", "rest-1", "billboard-1", "threat-1", "jump-tutorial", "long-jump-tutorial" })
+        string[] names = { "start-1", "easy-1", "easy-2", "medium-1", "medium-2", "hard-1", "hard-2", "rest-1", "billboard-1", "jump-tutorial", "long-jump-tutorial" };
+        GameObject[] contents = { null, coin, coin, trap, spikes, saw, spikes, coin, spikes, spikes, spikes };
+        for (int i = 0; i < names.Length; i++)
         {
-            Resources.Register("Chunks/" + name, Chunk(name, name.StartsWith("easy") || name.StartsWith("rest") ? coin : name.StartsWith("start") ? null : obstacle));
+            Resources.Register("Chunks/" + names[i], Chunk(names[i], contents[i]));
         }
         // The lists the build ships with, as a Unity scene holds prefab references: the play scene
         // loads (and TerrainBuilder starts) before the title data that names them arrives.
@@ -38,9 +42,18 @@ public static class Prefabs
         Game.hardChunks = Chunks("hard-1", "hard-2");
         Game.restChunks = Chunks("rest-1");
         Game.billboardChunks = Chunks("billboard-1");
+        // Each threat's chunk carries its own hazard: acid burns, the heavy ones kill, the rest hurt the part they hit.
         foreach (string hashtag in new string[] { "chickenstorm", "anvil", "acidrain", "minefield", "chainsaw", "beartrap", "knight" })
         {
-            Game.threatChunks[hashtag] = Chunks("threat-1");
+            GameObject hazard = Part(hashtag, null);
+            Trigger(hazard, 10);
+            ObstacleController controller = hazard.AddComponent<ObstacleController>();
+            controller.burns = hashtag == "acidrain";
+            controller.burnType = BurnTypes.ACID;
+            controller.kills = hashtag == "anvil" || hashtag == "minefield" || hashtag == "knight";
+            pooled.Add(new ObjectIntPair(hazard, 2));
+            Resources.Register("Chunks/" + hashtag + "-1", Chunk(hashtag + "-1", hazard));
+            Game.threatChunks[hashtag] = Chunks(hashtag + "-1");
         }
 
         foreach (string id in new string[] { "meatboy", "granny", "punk", "robot", "ninja" })
@@ -55,8 +68,8 @@ public static class Prefabs
     }
 
     /// <summary>
-    /// A flat floor from x 0 to 20 at y 0 (and its FloorMockup twin); with an object to place (a coin,
-    /// or a deadly obstacle in the harder and the tutorial chunks), a ChunkObject slot on it.
+    /// A flat floor from x 0 to 20 at y 0 (and its FloorMockup twin); with an object to place (a coin
+    /// or an obstacle), a ChunkObject slot on it.
     /// </summary>
     private static GameObject Chunk(string name, GameObject objectToPlace)
     {
@@ -125,6 +138,19 @@ public static class Prefabs
         floor.size = new Vector2(20f, 1f);
         floor.offset = new Vector2(10f, -0.5f);
         return floor;
+    }
+
+    /// <summary>
+    /// A hazard on the Obstacle layer: it takes the body parts it touches, or kills on touch.
+    /// </summary>
+    private static GameObject Obstacle(string name, float height, float radius, bool kills)
+    {
+        GameObject obstacle = Part(name, null);
+        CircleCollider2D trigger = Trigger(obstacle, LayerMask.NameToLayer("Obstacle"));
+        trigger.offset = new Vector2(0f, height);
+        trigger.radius = radius;
+        obstacle.AddComponent<ObstacleController>().kills = kills;
+        return obstacle;
     }
 
     private static CircleCollider2D Trigger(GameObject gameObject, int layer)

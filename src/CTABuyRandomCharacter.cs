@@ -10,6 +10,6 @@ class CTABuyRandomCharacter : CTAAction
 	/// Buys the character that session info keys under the random locked character entry.
 	/// </summary>
 	public void Activate (string data) {
-		SweetMeat.Backend.BuyCharacter(Session.RANDOM_LOCKED_CHARACTER_HANDLER);
+		SweetMeat.Backend.BuyCharacter((string)Session.info[Session.RANDOM_LOCKED_CHARACTER_HANDLER]);
 	}
 }

@@ -4,14 +4,16 @@ using UnityEngine.UI;
 using SweetMeat;
 
 /// <summary>
-/// The character selector: steps through Game.Characters with the arrows (Next, Previous). An
-/// unlocked character becomes the session's character at once; a locked one shows the lock and
-/// the buy button (Buy).
+/// The character selector: steps through Game.Characters with the arrows (Next, Previous), showing
+/// name, kind, price and stats. An unlocked character becomes the session's character at once; a
+/// locked one shows the lock, its price and the buy button (Buy).
 /// </summary>
 public class Carousel : MonoBehaviour
 {
     public Text nameText;
     public Text kindText;
+    public Text priceText;
+    public Text statsText;
     public GameObject lockedMark;
     public GameObject buyButton;
     public CharacterRagdollUI preview;
@@ -99,6 +101,14 @@ public class Carousel : MonoBehaviour
         if (kindText != null)
         {
             kindText.text = Game.GetKindName(character.Kind);
+        }
+        if (priceText != null)
+        {
+            priceText.text = unlocked ? string.Empty : character.Price.ToString();
+        }
+        if (statsText != null)
+        {
+            statsText.text = I18N.UI.Get("speed") + " x" + character.SpeedMultiplier + "\n" + I18N.UI.Get("strength") + " x" + character.StrengthMultiplier;
         }
         if (lockedMark != null)
         {

@@ -19,7 +19,10 @@ public class CoinController : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D other)
     {
-        if (collected || (other.GetComponent<CollisionsDetector>() == null && other.GetComponent<CharacterController>() == null))
+        // Taken by the living runner or one of its parts still on it, not by a lost limb.
+        CollisionsDetector detector = other.GetComponent<CollisionsDetector>();
+        CharacterController runner = detector != null ? detector.controller : other.GetComponent<CharacterController>();
+        if (collected || runner == null || runner.IsDead || (detector != null && !runner.BodyPartsActive[detector.bodyPartIndex]))
         {
             return;
         }

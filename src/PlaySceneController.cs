@@ -1837,6 +1837,8 @@ public class PlaySceneController : SceneController {
 
                 controller.GetComponent<TerrainBuilder>().HideTweetDisplay();
                 controller.GetComponent<TerrainBuilder>().HideThreatIcon();
+                // A death during the first-run tutorial leaves its hint up otherwise.
+                Tutorial.Stop();
             } else if (!controller.chestOffered && Session.isChestCollected) {
                 controller.GoToChestAdOffer();
             } else if (!controller.interstitialAdSeen && Backend.IsEndScreenInterstitialReady() && (System.DateTime.UtcNow - Player.LastVideoAdSeenTime).TotalHours >= 48) {

@@ -16,7 +16,7 @@ public class MovementInfo
     public float MaxSpeedInSeconds = 60f;
     public float JumpForce = 10f;
     public float FallGravityScale = 2f;
-    public float LongJumpForceRatio = 0.5f;
+    public float LongJumpForceRatio = 0.03f;
     public float LongJumpTimeout = 0.3f;
     public Dictionary<string, BodyStateMovementInfo> statesInfos = new Dictionary<string, BodyStateMovementInfo>();
 }

@@ -9,6 +9,9 @@ namespace DG.Tweening
     {
         internal static readonly List<Tween> tweens = new List<Tween>();
 
+        // The project's DOTween setting: true runs tweens in unscaled time, so they move while paused.
+        public static bool defaultTimeScaleIndependent;
+
         internal static T Add<T>(T t) where T : Tween
         {
             // Subscribed anew each time, so the runner is hooked exactly once whatever the host did.
@@ -53,7 +56,7 @@ namespace DG.Tweening
                 {
                     continue;
                 }
-                t.elapsed += Time.deltaTime;
+                t.elapsed += defaultTimeScaleIndependent ? Time.unscaledDeltaTime : Time.deltaTime;
                 try
                 {
                     t.Run(t.elapsed - t.delay);

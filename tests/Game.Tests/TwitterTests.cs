@@ -1,0 +1,205 @@
+using Fabric.Twitter;
+using PlayFab;
+using SweetMeat;
+using UnityEngine;
+using Xunit;
+
+public class TwitterTests
+{
+    static string LogInText
+    {
+        get { return "\"" + I18N.UI.Get("logIn", I18NBundle.CaseType.FIRST_LETTER_UPPER) + "\""; }
+    }
+
+    static string LogOutText
+    {
+        get { return "\"" + I18N.UI.Get("logOut", I18NBundle.CaseType.FIRST_LETTER_UPPER) + "\""; }
+    }
+
+    static void ClickTwitterSessionButton()
+    {
+        Assert.True(Host.Click("menu_settingsButton"));
+        TestGame.Wait(3);
+        Assert.True(Host.Click("menu_settings_button01"));
+        TestGame.Wait(2);
+    }
+
+    [Fact]
+    public void LoginLinksTheHandleAndTheNextStartSignsInWithIt()
+    {
+        PlaySceneTests.StartOnTheMainMenu(0);
+        string playFabId = PlayFabServer.Current.PlayFabId;
+        ClickTwitterSessionButton();
+        Assert.Contains("menu_settings_button01/buttonText: " + LogOutText, TestGame.Show());
+        Assert.Equal(Twitter.SampleUserName, PlayFabServer.Current.CustomId);
+        Assert.Equal(Twitter.SampleUserName, PlayerPrefs.GetString("customID"));
+
+        // Without the custom id this device would now get a new account.
+        PlayFabServer.Current.DeviceId = null;
+        PlayFabServer.Save();
+        TestGame.Restart();
+        TestGame.Wait(8);
+        Assert.True(Backend.IsConnected);
+        Assert.Equal(playFabId, PlayFabServer.Current.PlayFabId);
+        Assert.True(Host.Click("menu_settingsButton"));
+        TestGame.Wait(3);
+        Assert.Contains("menu_settings_button01/buttonText: " + LogOutText, TestGame.Show());
+    }
+
+    [Fact]
+    public void LoginMergesThisDevicesAccountIntoTheOneThatHasTheHandle()
+    {
+        PlaySceneTests.StartOnTheMainMenu(0);
+        string twitterAccount = PlayFabServer.Current.PlayFabId;
+        ClickTwitterSessionButton();
+        Assert.Equal(Twitter.SampleUserName, PlayFabServer.Current.CustomId);
+
+        // Another device with coins of its own.
+        PlayFabServer.Current.DeviceId = "another device";
+        PlayFabServer.Save();
+        PlayerPrefs.DeleteAll();
+        PlayerPrefs.Save();
+        TestGame.Restart();
+        TestGame.Wait(8);
+        Assert.NotEqual(twitterAccount, PlayFabServer.Current.PlayFabId);
+        PlayFabServer.Current.Coins = 70;
+        Host.Key(KeyCode.Escape);
+        TestGame.Wait(2);
+        ClickTwitterSessionButton();
+        Assert.Equal(70, PlayFabServer.FindAccount(twitterAccount).Coins);
+        Assert.Equal(twitterAccount, PlayFabServer.Accounts.Find(a => a.DeviceId == SystemInfo.deviceUniqueIdentifier).PlayFabId);
+    }
+
+    [Fact]
+    public void LogOutForgetsTheHandle()
+    {
+        PlaySceneTests.StartOnTheMainMenu(0);
+        ClickTwitterSessionButton();
+        Assert.True(PlayerPrefs.HasKey("customID"));
+        Assert.True(Host.Click("menu_settings_button01"));
+        TestGame.Wait(1);
+        Assert.Contains("menu_settings_button01/buttonText: " + LogInText, TestGame.Show());
+        Assert.False(PlayerPrefs.HasKey("customID"));
+        Assert.Null(Twitter.Session);
+    }
+
+    [Fact]
+    public void AFailedLoginShowsTheErrorDialog()
+    {
+        PlaySceneTests.StartOnTheMainMenu(0);
+        Twitter.FailLogin = true;
+        try
+        {
+            ClickTwitterSessionButton();
+        }
+        finally
+        {
+            Twitter.FailLogin = false;
+        }
+        string screen = TestGame.Show();
+        Assert.Contains("\"" + I18N.Dialogs.Get("twitterLoginError", I18NBundle.CaseType.FIRST_LETTER_UPPER) + "\"", screen);
+        Assert.Contains("menu_settings_button01/buttonText: " + LogInText, screen);
+        Assert.False(PlayerPrefs.HasKey("customID"));
+    }
+
+    [Fact]
+    public void TheFeedListsTheTweetsNewestOnTopAndTheTutorialShowsOnce()
+    {
+        PlaySceneTests.StartOnTheMainMenu(0);
+        Assert.True(Host.Click("menu_main_twitterButton"));
+        TestGame.Wait(2);
+        string screen = TestGame.Show();
+        Assert.Contains("menu_twitterTutorialCanvasGroup [button]", screen);
+        int newest = screen.IndexOf("@ritaruns</color>\"");
+        Assert.True(newest > 0 && newest < screen.IndexOf("@farmerjoe</color>\""));
+        Assert.Contains("one more run <color=#0001DBFF>#knight</color> <color=#0001DBFF>#halfgravity</color>\"", screen);
+        Assert.DoesNotContain("New personal best", screen);
+
+        // A new tweet goes on top and the oldest row leaves (the feed holds 10).
+        string path = Twitter.TweetsPath;
+        string file = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllText(file, "[{ \"id\": \"2000\", \"name\": \"New One\", \"screenName\": \"newone\", \"text\": \"Here it comes #anvil\" }," + System.IO.File.ReadAllText(path).TrimStart().Substring(1));
+        Twitter.TweetsPath = file;
+        try
+        {
+            Backend.ForceTweetsFetch();
+        }
+        finally
+        {
+            Twitter.TweetsPath = path;
+        }
+        TestGame.Wait(1);
+        screen = TestGame.Show();
+        Assert.True(screen.IndexOf("@newone</color>\"") < screen.IndexOf("@ritaruns</color>\""));
+        Assert.DoesNotContain("@nightowl", screen);
+
+        Assert.True(Host.Click("menu_twitterTutorialCanvasGroup"));
+        TestGame.Wait(2);
+        Assert.DoesNotContain("menu_twitterTutorialCanvasGroup", TestGame.Show());
+        Assert.True(Host.Click("menu_backButton"));
+        TestGame.Wait(3);
+        Assert.True(Host.Click("menu_main_twitterButton"));
+        TestGame.Wait(2);
+        Assert.DoesNotContain("menu_twitterTutorialCanvasGroup", TestGame.Show());
+    }
+
+    [Fact]
+    public void ATweetsHashtagBecomesAThreatThatActsAndEndsAtTheBillboard()
+    {
+        TestGame.Start();
+        TestGame.Wait(6);
+        PlayFabServer.Current.ReadOnlyData["RunningTutorialCompleted"] = "true";
+        PlayFabServer.Save();
+        TestGame.Restart();
+        // Easy terrain all along, and the first threat after 20 m.
+        PlayFabServer.TitleData["TerrainInfo"] = "{\"FrequencyInMeters\":100000,\"MaxDifficultyInMeters\":100000,\"RestTimeInSeconds\":3,\"ThreatsFrequencyInMeters\":300,\"FirstThreatPositionInMeters\":20}";
+        TestGame.Wait(8);
+        Tweet tweet = Backend.PeekTweet();
+        Assert.Equal("nightowl", tweet.screenName);
+        Vector2 gravity = Physics2D.gravity;
+        Assert.True(Host.Click("menu_main_playButton"));
+
+        TestGame.Wait(8);
+        Assert.Contains("tweetDisplayObj/textObj: \"Still can't sleep", TestGame.Show());
+        Threat threat = Threats.HALF_GRAVITY_THREAT;
+        Assert.Same(tweet, threat.Tweet);
+        TestGame.Wait(3);
+        Assert.Equal(Threat.State.ACTIVE, threat.CurrentState);
+        Assert.Equal(gravity * 0.5f, Physics2D.gravity);
+
+        // It lasts 20 s, then ends when the billboard passes, with the runner still running.
+        TestGame.Wait(18);
+        Assert.Equal(Threat.State.ACTIVE, threat.CurrentState);
+        for (int i = 0; i < 20 && threat.CurrentState == Threat.State.ACTIVE; i++)
+        {
+            TestGame.Wait(0.5f);
+        }
+        Assert.Equal(Threat.State.INACTIVE, threat.CurrentState);
+        Assert.True(Session.isRunning);
+        Assert.Equal(gravity, Physics2D.gravity);
+        Assert.NotSame(tweet, Backend.PeekTweet());
+    }
+
+    [Fact]
+    public void SharingTheDeathCardPaysTheShareRewardOnce()
+    {
+        PlaySceneTests.StartOnTheMainMenu(0);
+        // The banner's action as the banner config names it.
+        GameObject banner = Host.Find("menu_main_callToAction1");
+        banner.GetComponent<CallToActionController>().SetAction("CTAShareDeath", string.Empty);
+        Assert.True(Host.Click("menu_main_callToAction1"));
+        TestGame.Wait(3);
+        Assert.Equal(Twitter.SampleUserName, PlayerPrefs.GetString("customID"));
+        Assert.Equal(100, PlayFabServer.Current.Coins);
+        Assert.True(Host.Click("menu_coin_box"));
+        TestGame.Wait(3);
+        Assert.True(Host.Click("menu_coin_box"));
+        TestGame.Wait(3);
+        Assert.Contains("Coins Container/counter: \"0100\"", TestGame.Show());
+
+        Assert.True(Host.Click("menu_main_shareButton"));
+        TestGame.Wait(3);
+        Assert.Equal(100, PlayFabServer.Current.Coins);
+        Assert.Contains("menu_main_playButton [button]", TestGame.Show());
+    }
+}
