@@ -162,6 +162,7 @@ public static class PlayScene
         ChestController chest = On(controller, "gameplay_chest", typeof(ChestController)).GetComponent<ChestController>();
         Click(chest.gameObject, chest.Tap);
         On(chest, "chestGO", typeof(SkeletonGraphic));
+        ((Text)Wiring.Get(chest, "text")).transform.SetParent(((CanvasGroup)Wiring.Get(chest, "textGroup")).transform, false);
 
         ChestAdOfferController chestOffer = Add<ChestAdOfferController>(On(controller, "gameplay_chestAdOffer"), "onAccepted", Event(controller.GoToChestAd), "onDismissed", Event(controller.GoToDead));
         Click(Wiring.Make("gameplay_chestAdOffer_acceptButton", chestOffer.transform), chestOffer.Accepted);

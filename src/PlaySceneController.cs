@@ -1763,6 +1763,7 @@ public class PlaySceneController : SceneController {
 
                 // The countdown is snapped on screen at 0.6 scale and fully transparent, then the
                 // sequence animates it. Its last step jumps it back out with zero duration.
+                controller.gameplay_countdown.gameObject.SetActive(true);
                 controller.gameplay_countdown.anchoredPosition = controller.inPositions[controller.gameplay_countdown];
                 controller.gameplay_countdown.localScale = new Vector3(0.6f, 0.6f, 1f);
                 controller.countdownText.text = I18N.UI.Get("3");

@@ -4,8 +4,10 @@ using System.Collections.Generic;
 
 public class MoPub
 {
-    // Settings: FailAds makes every load and every play fail (also env MOPUB_FAIL=1); delays are in unscaled seconds.
+    // Settings: FailAds makes every load and every play fail (also env MOPUB_FAIL=1); FailVideos lets videos
+    // load but makes them fail to play (also env MOPUB_FAIL=play); delays are in unscaled seconds.
     public static bool FailAds = Environment.GetEnvironmentVariable("MOPUB_FAIL") == "1";
+    public static bool FailVideos = Environment.GetEnvironmentVariable("MOPUB_FAIL") == "play";
     public static float LoadDelay = 1f;
     public static float AdLength = 1f;
 

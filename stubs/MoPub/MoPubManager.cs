@@ -53,7 +53,7 @@ public class MoPubManager : MonoBehaviour
 
     internal static void Play(string adUnitId, bool video)
     {
-        bool ready = loaded.Remove(adUnitId) && !MoPub.FailAds;
+        bool ready = loaded.Remove(adUnitId) && !MoPub.FailAds && !(video && MoPub.FailVideos);
         After(0f, delegate
         {
             if (!ready)
