@@ -226,6 +226,22 @@ public static class Host
         PlaySceneController play = UnityEngine.Object.FindObjectOfType<PlaySceneController>();
         Dictionary<RectTransform, Vector2> inPositions = play != null ? (Dictionary<RectTransform, Vector2>)Wiring.Get(play, "inPositions") : null;
         Dictionary<RectTransform, Vector2> outPositions = play != null ? (Dictionary<RectTransform, Vector2>)Wiring.Get(play, "outPositions") : null;
+        TerrainBuilder terrain = UnityEngine.Object.FindObjectOfType<TerrainBuilder>();
+        if (terrain != null && inPositions != null)
+        {
+            // The terrain slides its tweet display and threat icon in and out the same way.
+            inPositions = new Dictionary<RectTransform, Vector2>(inPositions);
+            outPositions = new Dictionary<RectTransform, Vector2>(outPositions);
+            foreach (string panel in new string[] { "tweetDisplay", "threatIcon" })
+            {
+                RectTransform rect = (RectTransform)Wiring.Get(terrain, panel + "Transform");
+                if (rect != null)
+                {
+                    inPositions[rect] = (Vector2)Wiring.Get(terrain, panel + "InPosition");
+                    outPositions[rect] = (Vector2)Wiring.Get(terrain, panel + "OutPosition");
+                }
+            }
+        }
         for (Transform transform = gameObject.transform; transform != null; transform = transform.parent)
         {
             CanvasGroup group = transform.GetComponent<CanvasGroup>();
