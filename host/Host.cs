@@ -27,8 +27,8 @@ public static class Host
     /// </summary>
     public static void Start()
     {
-        Engine.Reset();
         ResetStatics(typeof(SceneController).Assembly);
+        Engine.Reset();
         loadedScenes = null;
 
         Backend.successfulConnectionListeners += () => Console.WriteLine("[host] connected to the game server: " + Player.TweetCoins + " coins, high score " + Player.HighScore);
