@@ -15,7 +15,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class Host
 {
-    public const float FRAME = 1f / 60f;
+    public const float FRAME = Engine.FRAME;
 
     private static string loadedScenes;
     private static Dictionary<FieldInfo, object> initialStatics;

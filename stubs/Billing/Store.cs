@@ -10,15 +10,12 @@ namespace Billing
         // Test API: the next purchase is paid (cleared when used); otherwise purchases fail.
         public static bool NextPurchaseSucceeds;
 
-        static int generation;
-
-        // Engine.Reset makes purchases unpaid again and drops answers still on their way.
+        // Engine.Reset makes purchases unpaid again (and drops answers still on their way).
         static Store()
         {
             Engine.resetListeners += delegate
             {
                 NextPurchaseSucceeds = false;
-                generation++;
             };
         }
 
@@ -27,20 +24,12 @@ namespace Billing
         {
             bool ok = NextPurchaseSucceeds;
             NextPurchaseSucceeds = false;
-            int gen = generation;
-            Action tick = null;
-            tick = delegate
+            Engine.After(0f, delegate
             {
-                Engine.updateListeners -= tick;
-                if (gen != generation)
-                {
-                    return;
-                }
                 Debug.Log("Store: purchase of " + productId + (ok ? " paid" : " failed"));
                 if (ok && paid != null) paid("{\"productId\":\"" + productId + "\",\"orderId\":\"" + Guid.NewGuid() + "\"}");
                 if (!ok && failed != null) failed("PaymentDeclined");
-            };
-            Engine.updateListeners += tick;
+            });
         }
 
         // Products bought earlier on this account: none.

@@ -111,18 +111,11 @@ namespace GooglePlayGames
         // Answers on the next frame.
         public void Authenticate(Action<bool> callback)
         {
-            Action tick = null;
-            tick = delegate
+            Engine.After(0f, delegate
             {
-                Engine.updateListeners -= tick;
-                if (PlayGamesPlatform.Instance.localUser != this)
-                {
-                    return;
-                }
                 authenticated = !PlayGamesPlatform.FailSignIn;
                 if (callback != null) callback(authenticated);
-            };
-            Engine.updateListeners += tick;
+            });
         }
     }
 }

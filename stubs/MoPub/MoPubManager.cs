@@ -30,7 +30,6 @@ public class MoPubManager : MonoBehaviour
     public static event Action<string> onInterstitialDismissedEvent;
 
     static HashSet<string> loaded = new HashSet<string>();
-    static int generation;
 
     static MoPubManager()
     {
@@ -39,7 +38,7 @@ public class MoPubManager : MonoBehaviour
 
     internal static void Load(string adUnitId, bool video)
     {
-        After(MoPub.LoadDelay, delegate
+        Engine.After(MoPub.LoadDelay, delegate
         {
             if (MoPub.FailAds)
             {
@@ -54,7 +53,7 @@ public class MoPubManager : MonoBehaviour
     internal static void Play(string adUnitId, bool video)
     {
         bool ready = loaded.Remove(adUnitId) && !MoPub.FailAds && !(video && MoPub.FailVideos);
-        After(0f, delegate
+        Engine.After(0f, delegate
         {
             if (!ready)
             {
@@ -66,7 +65,7 @@ public class MoPubManager : MonoBehaviour
             }
             Debug.Log("MoPub: playing ad " + adUnitId);
             Fire(video ? onRewardedVideoShownEvent : onInterstitialShownEvent, adUnitId);
-            After(MoPub.AdLength, delegate
+            Engine.After(MoPub.AdLength, delegate
             {
                 if (video)
                 {
@@ -84,7 +83,6 @@ public class MoPubManager : MonoBehaviour
 
     internal static void Clear()
     {
-        generation++;
         loaded.Clear();
         onRewardedVideoLoadedEvent = onRewardedVideoFailedEvent = onRewardedVideoExpiredEvent = null;
         onRewardedVideoShownEvent = onRewardedVideoFailedToPlayEvent = onRewardedVideoClosedEvent = null;
@@ -95,20 +93,5 @@ public class MoPubManager : MonoBehaviour
     static void Fire(Action<string> e, string arg)
     {
         if (e != null) e(arg);
-    }
-
-    // Runs action once the given unscaled time has passed, counted by the engine's frame loop.
-    static void After(float seconds, Action action)
-    {
-        int gen = generation;
-        Action tick = null;
-        tick = delegate
-        {
-            seconds -= Time.unscaledDeltaTime;
-            if (gen == generation && seconds > 0f) return;
-            Engine.updateListeners -= tick;
-            if (gen == generation) action();
-        };
-        Engine.updateListeners += tick;
     }
 }

@@ -52,14 +52,6 @@ namespace PlayFab
 
     public static class PlayFabClientAPI
     {
-        class Pending
-        {
-            public float wait;
-            public bool seen;
-            public Action answer;
-        }
-
-        static List<Pending> pending = new List<Pending>();
         internal static string playFabId;
 
         public static bool IsClientLoggedIn()
@@ -69,18 +61,13 @@ namespace PlayFab
 
         internal static void Clear()
         {
-            pending.Clear();
             playFabId = null;
         }
 
         // The server works out the answer when it arrives, after PlayFabServer.Delay of unscaled time and at least one frame.
         static void Send<T>(bool needsLogin, Func<T> answer, Action<T> resultCallback, Action<PlayFabError> errorCallback, object customData) where T : PlayFabResultCommon
         {
-            Engine.updateListeners -= Update;
-            Engine.updateListeners += Update;
-            Pending p = new Pending();
-            p.wait = PlayFabServer.Delay;
-            p.answer = delegate
+            Engine.After(PlayFabServer.Delay, delegate
             {
                 T result = null;
                 PlayFabError error = null;
@@ -114,35 +101,7 @@ namespace PlayFab
                 {
                     errorCallback(error);
                 }
-            };
-            pending.Add(p);
-        }
-
-        static void Update()
-        {
-            List<Pending> due = new List<Pending>();
-            foreach (Pending p in pending)
-            {
-                if (p.seen && (p.wait -= Time.unscaledDeltaTime) <= 0f)
-                {
-                    due.Add(p);
-                }
-                p.seen = true;
-            }
-            foreach (Pending p in due)
-            {
-                pending.Remove(p);
-                try
-                {
-                    p.answer();
-                }
-                catch (Exception e)
-                {
-                    // As in Unity, an exception in a callback is logged and the frame goes on.
-                    Engine.errors.Add(e);
-                    Debug.LogException(e);
-                }
-            }
+            });
         }
 
         public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)

@@ -128,8 +128,8 @@ namespace PlayFab
             return Accounts.Find(a => a.PlayFabId == playFabId);
         }
 
-        // Reloads the seeds and FilePath, drops unanswered calls and the session, and puts clock and Offline back.
-        // Engine.Reset calls it too.
+        // Reloads the seeds and FilePath, forgets the session, and puts clock and Offline back (Engine.Reset,
+        // which calls it, also drops the calls not yet answered).
         public static void Reset()
         {
             ClockOffset = TimeSpan.Zero;

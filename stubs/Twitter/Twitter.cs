@@ -16,15 +16,13 @@ namespace Fabric.Twitter
         public static string TweetsPath = Path.Combine(AppContext.BaseDirectory, "Twitter", "Tweets.json");
 
         static TwitterSession session;
-        static int generation;
 
-        // Engine.Reset signs out and drops a sign-in still on its way.
+        // Engine.Reset signs out (and drops a sign-in still on its way).
         static Twitter()
         {
             Engine.resetListeners += delegate
             {
                 session = null;
-                generation++;
             };
         }
 
@@ -36,15 +34,8 @@ namespace Fabric.Twitter
         // Answers on the next frame.
         public static void LogIn(Action<TwitterSession> success, Action<ApiError> failure)
         {
-            int gen = generation;
-            Action tick = null;
-            tick = delegate
+            Engine.After(0f, delegate
             {
-                Engine.updateListeners -= tick;
-                if (gen != generation)
-                {
-                    return;
-                }
                 if (FailLogin)
                 {
                     ApiError error = new ApiError();
@@ -57,8 +48,7 @@ namespace Fabric.Twitter
                 session.id = 1001;
                 session.userName = SampleUserName;
                 if (success != null) success(session);
-            };
-            Engine.updateListeners += tick;
+            });
         }
 
         public static void LogOut()

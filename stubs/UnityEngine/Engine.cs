@@ -39,6 +39,39 @@ namespace UnityEngine
 
         public static int frameCount { get; private set; }
 
+        private static int resets;
+
+        // For stand-ins that answer later: runs the action once, on a frame's update pass after the
+        // given unscaled time has passed (0: the next pass); Reset drops what has not run yet.
+        public static void After(float seconds, Action action)
+        {
+            int generation = resets;
+            Action tick = null;
+            tick = delegate
+            {
+                seconds -= Time.unscaledDeltaTime;
+                if (generation == resets && seconds > 0f)
+                {
+                    return;
+                }
+                updateListeners -= tick;
+                if (generation == resets)
+                {
+                    try
+                    {
+                        action();
+                    }
+                    catch (Exception e)
+                    {
+                        // As in Unity, an exception in a callback is logged and the frame goes on.
+                        errors.Add(e);
+                        Debug.LogException(e);
+                    }
+                }
+            };
+            updateListeners += tick;
+        }
+
         public static void Step()
         {
             Step(FRAME);
@@ -80,15 +113,6 @@ namespace UnityEngine
             behaviours.RemoveAll(c => c.destroyed);
         }
 
-        public static void Run(float seconds)
-        {
-            int frames = (int)Math.Ceiling(seconds / FRAME - 0.001f);
-            for (int i = 0; i < frames; i++)
-            {
-                Step();
-            }
-        }
-
         public static void Reset()
         {
             foreach (GameObject go in objects)
@@ -114,6 +138,7 @@ namespace UnityEngine
             Resources.Reset();
             Random.InitState(12345);
             Application.quitRequested = false;
+            resets++;
             if (resetListeners != null) resetListeners();
         }
 

@@ -89,7 +89,7 @@ public class CharactersAndSettingsTests
     [Fact]
     public void SettingsChangeTheLanguageShowTheCreditsAndRestartTheTutorials()
     {
-        PlaySceneTests.StartOnTheMainMenu(0);
+        TestGame.StartOnTheMainMenu(0);
         Assert.True(Host.Click("menu_settingsButton"));
         TestGame.Wait(2);
         Assert.Contains("menu_settings_button01/buttonText: \"Log in\"", TestGame.Show());
@@ -120,7 +120,7 @@ public class CharactersAndSettingsTests
         PlayGamesPlatform.FailSignIn = true;
         try
         {
-            PlaySceneTests.StartOnTheMainMenu(0);
+            TestGame.StartOnTheMainMenu(0);
         }
         finally
         {
@@ -142,7 +142,7 @@ public class CharactersAndSettingsTests
     [Fact]
     public void TheBoxTutorialHandsShowUntilEachBoxIsOpened()
     {
-        PlaySceneTests.StartOnTheMainMenu(600);
+        TestGame.StartOnTheMainMenu(600);
         Assert.Contains("handGO [tutorial hand]", TestGame.Show());
         Assert.True(Host.Click("menu_main_callToAction1"));
         TestGame.Wait(2);

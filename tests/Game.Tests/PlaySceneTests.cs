@@ -5,23 +5,10 @@ using Xunit;
 
 public class PlaySceneTests
 {
-    /// <summary>
-    /// Starts a player whose day's mission is no longer new, so the play scene opens on the main menu.
-    /// </summary>
-    public static void StartOnTheMainMenu(int coins)
-    {
-        TestGame.Start();
-        TestGame.Wait(6);
-        PlayFabServer.Current.Coins = coins;
-        PlayFabServer.Save();
-        TestGame.Restart();
-        TestGame.Wait(8);
-    }
-
     [Fact]
     public void AfterTheStartThePlaySceneOpensOnTheMainMenu()
     {
-        StartOnTheMainMenu(120);
+        TestGame.StartOnTheMainMenu(120);
         string screen = TestGame.Show();
         Assert.Contains("menu_main_playButton [button]", screen);
         Assert.Contains("Coins Container/counter: \"0120\"", screen);
@@ -34,7 +21,7 @@ public class PlaySceneTests
     [Fact]
     public void EscapeAsksToQuitInTheMainMenuAndGoesBackEverywhereElse()
     {
-        StartOnTheMainMenu(0);
+        TestGame.StartOnTheMainMenu(0);
         Host.Key(KeyCode.Escape);
         TestGame.Wait(1);
         Assert.Contains("\"" + I18N.Dialogs.Get("exit") + "\"", TestGame.Show());

@@ -56,7 +56,7 @@ public class RewardsTests
     [Fact]
     public void TheFreeCoinBoxOpensOnTapCountsTheCoinsUpAndTheBannerCountsDown()
     {
-        PlaySceneTests.StartOnTheMainMenu(0);
+        TestGame.StartOnTheMainMenu(0);
         Assert.True(Host.Click("menu_main_callToAction1"));
         TestGame.Wait(3);
         Assert.Equal(100, PlayFabServer.Current.Coins);
@@ -81,7 +81,7 @@ public class RewardsTests
     [Fact]
     public void ACoinBoxClaimedTooEarlyIsRefusedWithTheErrorDialog()
     {
-        PlaySceneTests.StartOnTheMainMenu(0);
+        TestGame.StartOnTheMainMenu(0);
         // Claimed meanwhile on another device: the server's wait has not passed.
         PlayFabServer.Current.ReadOnlyData["RewardPreviousClaimTimestamp"] = ((long)(PlayFabServer.Now - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds).ToString();
         Assert.True(Host.Click("menu_main_callToAction1"));
@@ -99,7 +99,7 @@ public class RewardsTests
     [Fact]
     public void ARewardedVideoPlaysAndThenGivesItsCoinsInABox()
     {
-        PlaySceneTests.StartOnTheMainMenu(0);
+        TestGame.StartOnTheMainMenu(0);
         Assert.Equal(I18N.CallToActions.Get("EarnCoinWatchVideo"), Banner(2));
         Assert.True(Host.Click("menu_main_callToAction2"));
         TestGame.Wait(0.5f);
@@ -121,7 +121,7 @@ public class RewardsTests
     [Fact]
     public void AnAdThatFailsShowsTheErrorDialogAndGoesBackToTheMenu()
     {
-        PlaySceneTests.StartOnTheMainMenu(0);
+        TestGame.StartOnTheMainMenu(0);
         MoPub.FailAds = true;
         try
         {
@@ -145,7 +145,7 @@ public class RewardsTests
     [Fact]
     public void AMysteryBoxSpendsTheCoinsAndRevealsALockedCharacter()
     {
-        PlaySceneTests.StartOnTheMainMenu(600);
+        TestGame.StartOnTheMainMenu(600);
         Assert.Equal(I18N.CallToActions.Get("UnlockMisteryBox"), Banner(2));
         Assert.True(Host.Click("menu_main_callToAction2"));
         TestGame.Wait(3);
@@ -175,7 +175,7 @@ public class RewardsTests
         MoPub.FailAds = true;
         try
         {
-            PlaySceneTests.StartOnTheMainMenu(120);
+            TestGame.StartOnTheMainMenu(120);
             Assert.Equal(I18N.CallToActions.Get("RateUs"), Banner(2));
             Assert.True(Host.Click("menu_main_callToAction2"));
             Assert.True(Player.GameRated);

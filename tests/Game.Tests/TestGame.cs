@@ -28,6 +28,19 @@ public static class TestGame
         PlayFabServer.Offline = false;
     }
 
+    /// <summary>
+    /// Starts a player whose day's mission is no longer new, so the play scene opens on the main menu.
+    /// </summary>
+    public static void StartOnTheMainMenu(int coins)
+    {
+        TestGame.Start();
+        TestGame.Wait(6);
+        PlayFabServer.Current.Coins = coins;
+        PlayFabServer.Save();
+        TestGame.Restart();
+        TestGame.Wait(8);
+    }
+
     public static void Wait(float seconds)
     {
         Host.Wait(seconds);

@@ -27,7 +27,7 @@ public class TwitterTests
     [Fact]
     public void LoginLinksTheHandleAndTheNextStartSignsInWithIt()
     {
-        PlaySceneTests.StartOnTheMainMenu(0);
+        TestGame.StartOnTheMainMenu(0);
         string playFabId = PlayFabServer.Current.PlayFabId;
         ClickTwitterSessionButton();
         Assert.Contains("menu_settings_button01/buttonText: " + LogOutText, TestGame.Show());
@@ -49,7 +49,7 @@ public class TwitterTests
     [Fact]
     public void LoginMergesThisDevicesAccountIntoTheOneThatHasTheHandle()
     {
-        PlaySceneTests.StartOnTheMainMenu(0);
+        TestGame.StartOnTheMainMenu(0);
         string twitterAccount = PlayFabServer.Current.PlayFabId;
         ClickTwitterSessionButton();
         Assert.Equal(Twitter.SampleUserName, PlayFabServer.Current.CustomId);
@@ -73,7 +73,7 @@ public class TwitterTests
     [Fact]
     public void LogOutForgetsTheHandle()
     {
-        PlaySceneTests.StartOnTheMainMenu(0);
+        TestGame.StartOnTheMainMenu(0);
         ClickTwitterSessionButton();
         Assert.True(PlayerPrefs.HasKey("customID"));
         Assert.True(Host.Click("menu_settings_button01"));
@@ -86,7 +86,7 @@ public class TwitterTests
     [Fact]
     public void AFailedLoginShowsTheErrorDialog()
     {
-        PlaySceneTests.StartOnTheMainMenu(0);
+        TestGame.StartOnTheMainMenu(0);
         Twitter.FailLogin = true;
         try
         {
@@ -105,7 +105,7 @@ public class TwitterTests
     [Fact]
     public void TheFeedListsTheTweetsNewestOnTopAndTheTutorialShowsOnce()
     {
-        PlaySceneTests.StartOnTheMainMenu(0);
+        TestGame.StartOnTheMainMenu(0);
         Assert.True(Host.Click("menu_main_twitterButton"));
         TestGame.Wait(2);
         string screen = TestGame.Show();
@@ -183,7 +183,7 @@ public class TwitterTests
     [Fact]
     public void SharingTheDeathCardPaysTheShareRewardOnce()
     {
-        PlaySceneTests.StartOnTheMainMenu(0);
+        TestGame.StartOnTheMainMenu(0);
         // The banner's action as the banner config names it.
         GameObject banner = Host.Find("menu_main_callToAction1");
         banner.GetComponent<CallToActionController>().SetAction("CTAShareDeath", string.Empty);
