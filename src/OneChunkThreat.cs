@@ -1,6 +1,8 @@
+using SweetMeat;
+
 /// <summary>
 /// A threat that is a single set piece: TerrainBuilder lays exactly one of its chunks, and it is
-/// over as soon as it is active.
+/// over once that chunk is laid, which takes its tweet out of the queue.
 /// </summary>
 public class OneChunkThreat : Threat
 {
@@ -10,6 +12,6 @@ public class OneChunkThreat : Threat
 
     public override bool Update()
     {
-        return true;
+        return Backend.PeekTweet() != Tweet;
     }
 }

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using GooglePlayGames;
 using PlayFab;
 using SweetMeat;
@@ -18,25 +16,6 @@ public class CharactersAndSettingsTests
         TestGame.Wait(8);
         Assert.True(Host.Click("menu_main_character_button"));
         TestGame.Wait(2);
-    }
-
-    /// <summary>
-    /// What the game prints (the social service's screens are printed lists) while the action runs.
-    /// </summary>
-    private static string Printed(Action action)
-    {
-        TextWriter console = Console.Out;
-        StringWriter printed = new StringWriter();
-        Console.SetOut(printed);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return printed.ToString();
     }
 
     [Fact]
@@ -127,7 +106,7 @@ public class CharactersAndSettingsTests
             PlayGamesPlatform.FailSignIn = false;
         }
         Assert.False(Backend.IsSocialLoggedIn);
-        Assert.Contains("Achievements:", Printed(delegate { Host.Click("menu_main_achievementsButton"); TestGame.Wait(1); }));
+        Assert.Contains("Achievements:", TestGame.Printed(delegate { Host.Click("menu_main_achievementsButton"); TestGame.Wait(1); }));
         Assert.True(Backend.IsSocialLoggedIn);
 
         Assert.True(Host.Click("menu_main_playButton"));
@@ -135,7 +114,7 @@ public class CharactersAndSettingsTests
         Assert.Contains("menu_main_playButton [button]", TestGame.Show());
         Assert.True(Player.HighScore > 0);
         Assert.Equal(1, PlayGamesPlatform.Instance.steps[AchievementsManager.DIE_10_TIMES]);
-        string printed = Printed(delegate { Host.Click("menu_main_leaderboardButton"); });
+        string printed = TestGame.Printed(delegate { Host.Click("menu_main_leaderboardButton"); });
         Assert.Contains(AchievementsManager.GLOBAL_LEADERBOARD + " " + Player.HighScore, printed);
     }
 

@@ -51,4 +51,23 @@ public static class TestGame
     {
         return Host.Show();
     }
+
+    /// <summary>
+    /// What the game prints while the action runs.
+    /// </summary>
+    public static string Printed(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter printed = new StringWriter();
+        Console.SetOut(printed);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return printed.ToString();
+    }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Fabric.Twitter;
 using PlayFab;
 using SweetMeat;
@@ -181,25 +182,113 @@ public class TwitterTests
     }
 
     [Fact]
-    public void SharingTheDeathCardPaysTheShareRewardOnce()
+    public void TheKnightLaysOneChunkAndItsTweetMakesWayForTheNextThreat()
+    {
+        TestGame.Start();
+        TestGame.Wait(6);
+        PlayFabServer.Current.ReadOnlyData["RunningTutorialCompleted"] = "true";
+        PlayFabServer.Save();
+        // The source lists the newest first: the knight's tweet is queued before the anvil's.
+        string path = Twitter.TweetsPath;
+        Twitter.TweetsPath = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllText(Twitter.TweetsPath, "[{ \"id\": \"2\", \"name\": \"A\", \"screenName\": \"a\", \"text\": \"#anvil\" }, { \"id\": \"1\", \"name\": \"K\", \"screenName\": \"k\", \"text\": \"#knight\" }]");
+        try
+        {
+            TestGame.Restart();
+            PlayFabServer.TitleData["TerrainInfo"] = "{\"FrequencyInMeters\":100000,\"MaxDifficultyInMeters\":100000,\"RestTimeInSeconds\":3,\"ThreatsFrequencyInMeters\":40,\"FirstThreatPositionInMeters\":20}";
+            TestGame.Wait(8);
+        }
+        finally
+        {
+            Twitter.TweetsPath = path;
+        }
+        Tweet knight = Backend.PeekTweet();
+        Assert.Equal("k", knight.screenName);
+        Assert.True(Host.Click("menu_main_playButton"));
+
+        // The runner jumps the hazards of the knight's chunk and of the billboard, 12 m into each.
+        Transform runner = Host.Find("Character").transform;
+        HashSet<float> chunks = new HashSet<float>();
+        List<float> jumps = new List<float>();
+        int knightChunks = 0;
+        for (int i = 0; i < 60 * 60 && (Threats.ANVIL_THREAT.Tweet == null || Threats.ANVIL_THREAT.Tweet.screenName != "a"); i++)
+        {
+            foreach (GameObject chunk in Host.AllObjects())
+            {
+                if ((chunk.name == "knight-1" || chunk.name == "billboard-1") && chunk.activeInHierarchy && chunks.Add(chunk.transform.position.x))
+                {
+                    jumps.Add(chunk.transform.position.x + 10f);
+                    if (chunk.name == "knight-1")
+                    {
+                        knightChunks++;
+                        Assert.NotSame(knight, Backend.PeekTweet());
+                    }
+                }
+            }
+            if (jumps.Count > 0 && runner.position.x >= jumps[0])
+            {
+                jumps.RemoveAt(0);
+                Host.Tap();
+            }
+            Host.Step();
+        }
+        Assert.Equal(1, knightChunks);
+        Assert.Same(Threats.ANVIL_THREAT.Tweet, Backend.PeekTweet());
+        Assert.Equal(Threat.State.INACTIVE, Threats.KNIGHT_THREAT.CurrentState);
+        Assert.Empty(Engine.errors);
+    }
+
+    /// <summary>
+    /// The menu banner that shows the text of that key, or null.
+    /// </summary>
+    static string Banner(string textKey)
+    {
+        for (int i = 1; i <= 2; i++)
+        {
+            if (Host.Find("menu_main_callToAction" + i).GetComponent<CallToActionController>().textRenderer.text == I18N.CallToActions.Get(textKey))
+            {
+                return "menu_main_callToAction" + i;
+            }
+        }
+        return null;
+    }
+
+    static void PlayAndDie()
+    {
+        Assert.True(Host.Click("menu_main_playButton"));
+        TestGame.Wait(3);
+        Assert.True(Object.FindObjectOfType<CharacterController>().Kill());
+        TestGame.Wait(12);
+    }
+
+    [Fact]
+    public void TheDeathCardPaysOncePerDeathAndANewHighScoreCanBeShared()
     {
         TestGame.StartOnTheMainMenu(0);
-        // The banner's action as the banner config names it.
-        GameObject banner = Host.Find("menu_main_callToAction1");
-        banner.GetComponent<CallToActionController>().SetAction("CTAShareDeath", string.Empty);
-        Assert.True(Host.Click("menu_main_callToAction1"));
+        Assert.Null(Banner("ShareDeath"));
+        PlayAndDie();
+        int coins = PlayFabServer.Current.Coins;
+        Assert.True(Host.Click(Banner("ShareDeath")));
         TestGame.Wait(3);
         Assert.Equal(Twitter.SampleUserName, PlayerPrefs.GetString("customID"));
-        Assert.Equal(100, PlayFabServer.Current.Coins);
+        Assert.Equal(coins + 100, PlayFabServer.Current.Coins);
         Assert.True(Host.Click("menu_coin_box"));
         TestGame.Wait(3);
         Assert.True(Host.Click("menu_coin_box"));
         TestGame.Wait(3);
-        Assert.Contains("Coins Container/counter: \"0100\"", TestGame.Show());
+        Assert.Contains("Coins Container/counter: \"" + (coins + 100).ToString("0000") + "\"", TestGame.Show());
+
+        // The banner gives way until the next death; the high score's banner shows.
+        Assert.Null(Banner("ShareDeath"));
+        string printed = TestGame.Printed(delegate { Assert.True(Host.Click(Banner("NewHiScore"))); TestGame.Wait(1); });
+        Assert.Contains("Twitter composer: " + I18N.Tweets.Format("newHighscore", Player.HighScore.ToString()), printed);
+        Assert.True(Player.HighScore > 0);
 
         Assert.True(Host.Click("menu_main_shareButton"));
         TestGame.Wait(3);
-        Assert.Equal(100, PlayFabServer.Current.Coins);
+        Assert.Equal(coins + 100, PlayFabServer.Current.Coins);
         Assert.Contains("menu_main_playButton [button]", TestGame.Show());
+        PlayAndDie();
+        Assert.NotNull(Banner("ShareDeath"));
     }
 }
