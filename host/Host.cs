@@ -114,14 +114,19 @@ public static class Host
     }
 
     /// <summary>
-    /// Presses the active button of that name, as a touch on it would; false if there is none.
+    /// Presses the active button of that name, as a touch on it would; false if there is none. While
+    /// the dialogs' shadow is up (a dialog or the loading gears), it takes every touch but the
+    /// dialog's own.
     /// </summary>
     public static bool Click(string name)
     {
+        DialogsManager dialogs = UnityEngine.Object.FindObjectOfType<DialogsManager>();
+        bool shadowUp = dialogs != null && ((GameObject)Wiring.Get(dialogs, "shadowObj")).GetComponent<CanvasGroup>().blocksRaycasts;
         foreach (GameObject gameObject in AllObjects())
         {
             Button button = gameObject.GetComponent<Button>();
-            if ((gameObject.name == name || (gameObject.transform.parent != null && gameObject.transform.parent.name == name)) && button != null && button.enabled && button.interactable && OnScreen(gameObject, true))
+            if ((gameObject.name == name || (gameObject.transform.parent != null && gameObject.transform.parent.name == name)) && button != null && button.enabled && button.interactable && OnScreen(gameObject, true)
+                && (!shadowUp || gameObject.transform.IsChildOf(((GameObject)Wiring.Get(dialogs, "dialogObj")).transform)))
             {
                 button.onClick.Invoke();
                 Step();

@@ -136,7 +136,9 @@ namespace UnityEngine
             PlayerPrefs.Load();
             SceneManager.Reset();
             Resources.Reset();
-            Random.InitState(12345);
+            // A new seed each start, as in Unity; the setting RANDOM_SEED=n fixes it.
+            string seed = Environment.GetEnvironmentVariable("RANDOM_SEED");
+            Random.InitState(seed != null ? int.Parse(seed) : Environment.TickCount);
             Application.quitRequested = false;
             resets++;
             if (resetListeners != null) resetListeners();

@@ -50,7 +50,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random random = new System.Random(12345);
+        private static System.Random random = new System.Random();
 
         public static void InitState(int seed)
         {

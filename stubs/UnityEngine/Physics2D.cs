@@ -1,4 +1,4 @@
-// Stand-in for Unity's 2D physics: bodies fall and rest on colliders beneath them, triggers and ray/circle casts; no rotation, friction or joint solving.
+// Stand-in for Unity's 2D physics: bodies fall and rest on colliders beneath them with Coulomb friction, triggers and ray/circle casts; no rotation or joint solving.
 using System;
 using System.Collections.Generic;
 
@@ -201,6 +201,9 @@ namespace UnityEngine
             {
                 body.position = body.position + new Vector2(0, lift);
                 if (v.y < 0) v.y = 0;
+                // Coulomb friction with Unity's default 0.4: the body's weight on the surface slows its slide.
+                float slow = 0.4f * Mathf.Abs(gravity.y * body.gravityScale) * dt;
+                v.x = Mathf.Abs(v.x) <= slow ? 0 : v.x - Math.Sign(v.x) * slow;
             }
             body.velocity = v;
         }

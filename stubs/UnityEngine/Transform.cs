@@ -175,6 +175,15 @@ namespace UnityEngine
             SetSiblingIndex(int.MaxValue);
         }
 
+        public bool IsChildOf(Transform parent)
+        {
+            for (Transform t = this; t != null; t = t.parentTransform)
+            {
+                if (t == parent) return true;
+            }
+            return false;
+        }
+
         public Transform Find(string path)
         {
             Transform t = this;

@@ -40,7 +40,7 @@ public class CharactersAndSettingsTests
     }
 
     [Fact]
-    public void AnUnpaidPurchaseShowsTheDialogAndUnlocksNothing_APaidOneUnlocks()
+    public void AnUnpaidPurchaseShowsTheDialogAndUnlocksNothing_APaidOneUnlocksAndIsRestored()
     {
         StartOnTheCharacterSelector();
         Assert.True(Host.Click("menu_characters_carousel_forwardArrow"));
@@ -63,6 +63,12 @@ public class CharactersAndSettingsTests
         Assert.Equal("granny", Session.Character.Handler);
         Assert.Equal(1, PlayFabServer.Current.Purchases);
         Assert.DoesNotContain("menu_characters_buyButton", TestGame.Show());
+
+        // The store restores it at the next start.
+        TestGame.Restart();
+        TestGame.Wait(8);
+        Assert.Contains("granny", Player.UnlockedCharactersHandlers);
+        Assert.Contains("granny", PlayFabServer.Current.Items);
     }
 
     [Fact]

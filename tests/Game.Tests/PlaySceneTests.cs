@@ -51,6 +51,8 @@ public class PlaySceneTests
         TestGame.Wait(8);
         string error = "\"" + I18N.Dialogs.Get("connectionError", I18NBundle.CaseType.FIRST_LETTER_UPPER) + "\"";
         Assert.Contains(error, TestGame.Show());
+        // The dialog's shadow takes the touch meant for the menu behind it.
+        Assert.False(Host.Click("menu_main_playButton"));
         Assert.True(Host.Click("firstButton"));
         TestGame.Wait(3);
         Assert.Contains(error, TestGame.Show());

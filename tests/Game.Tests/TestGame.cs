@@ -14,8 +14,10 @@ public static class TestGame
     {
         string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
+        Environment.SetEnvironmentVariable("RANDOM_SEED", "12345");
         PlayerPrefs.FilePath = Path.Combine(folder, "PlayerPrefs.json");
         PlayFabServer.FilePath = Path.Combine(folder, "PlayFabServer.json");
+        Billing.Store.FilePath = Path.Combine(folder, "Store.json");
         Restart();
     }
 

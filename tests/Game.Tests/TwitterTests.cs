@@ -208,14 +208,15 @@ public class TwitterTests
 
         // The runner jumps the hazards of the knight's chunk and of the billboard, 12 m into each.
         Transform runner = Host.Find("Character").transform;
+        List<Chunk> laid = (List<Chunk>)Wiring.Get(Object.FindObjectOfType<TerrainBuilder>(), "chunks");
         HashSet<float> chunks = new HashSet<float>();
         List<float> jumps = new List<float>();
         int knightChunks = 0;
         for (int i = 0; i < 60 * 60 && (Threats.ANVIL_THREAT.Tweet == null || Threats.ANVIL_THREAT.Tweet.screenName != "a"); i++)
         {
-            foreach (GameObject chunk in Host.AllObjects())
+            foreach (Chunk chunk in laid)
             {
-                if ((chunk.name == "knight-1" || chunk.name == "billboard-1") && chunk.activeInHierarchy && chunks.Add(chunk.transform.position.x))
+                if ((chunk.name == "knight-1" || chunk.name == "billboard-1") && chunks.Add(chunk.transform.position.x))
                 {
                     jumps.Add(chunk.transform.position.x + 10f);
                     if (chunk.name == "knight-1")
