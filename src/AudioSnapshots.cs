@@ -2,15 +2,13 @@ using UnityEngine;
 
 /// <summary>
 /// The game's mix: which snapshot plays (REGULAR in menus, 1 during a run) and whether audio is
-/// off. A persisted off or on is kept in PlayerPrefs. There is no mixer here; only the state is
-/// kept.
+/// off. A persisted off or on is kept in PlayerPrefs.
 /// </summary>
 public static class AudioSnapshots
 {
     public const int REGULAR = 0;
     const string MUTED_KEY = "audioMuted";
 
-    private static int snapshot;
     private static bool muted = PlayerPrefs.GetInt(MUTED_KEY, 0) == 1;
 
     public static bool Muted
@@ -18,14 +16,8 @@ public static class AudioSnapshots
         get { return muted; }
     }
 
-    public static int Snapshot
-    {
-        get { return snapshot; }
-    }
-
     public static void SetSnapshot(int snapshot, float transitionTime)
     {
-        AudioSnapshots.snapshot = snapshot;
     }
 
     public static void TurnOn(float transitionTime, bool persist)

@@ -6,8 +6,8 @@ using SweetMeat;
 using UnityEngine.Events;
 using SweetMeat.IAP;
 
-namespace SweetMeat;
-
+namespace SweetMeat
+{
 [RequireComponent(typeof(PlayFabBackend))]
 [RequireComponent(typeof(TwitterBackend))]
 public class Backend : MonoBehaviour {
@@ -730,4 +730,5 @@ public class Backend : MonoBehaviour {
 
     #endregion
 
+}
 }

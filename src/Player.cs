@@ -5,8 +5,8 @@ using PlayFab.ClientModels;
 using SweetMeat.IAP;
 using UnityEngine;
 
-namespace SweetMeat;
-
+namespace SweetMeat
+{
 /// <summary>
 /// Holds the player's saved progress in memory; setters only store values, and only the tweet coin,
 /// high score and unlock setters notify listeners.
@@ -312,4 +312,5 @@ public class Player : MonoBehaviour
     {
         dailyMissionProgress = value;
     }
+}
 }

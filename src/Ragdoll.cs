@@ -9,7 +9,15 @@ using UnityEngine;
 
 
 public class Ragdoll : MonoBehaviour {
-  public const int UPPER_HEAD = BodyParts.UPPER_HEAD, LOWER_HEAD = BodyParts.LOWER_HEAD, UPPER_TORSO = BodyParts.UPPER_TORSO, MID_TORSO = BodyParts.MID_TORSO, LOWER_TORSO = BodyParts.LOWER_TORSO, LEFT_ARM = BodyParts.LEFT_ARM, RIGHT_ARM = BodyParts.RIGHT_ARM, LEFT_LEG = BodyParts.LEFT_LEG, RIGHT_LEG = BodyParts.RIGHT_LEG;
+  public const int UPPER_HEAD = BodyParts.UPPER_HEAD;
+  public const int LOWER_HEAD = BodyParts.LOWER_HEAD;
+  public const int UPPER_TORSO = BodyParts.UPPER_TORSO;
+  public const int MID_TORSO = BodyParts.MID_TORSO;
+  public const int LOWER_TORSO = BodyParts.LOWER_TORSO;
+  public const int LEFT_ARM = BodyParts.LEFT_ARM;
+  public const int RIGHT_ARM = BodyParts.RIGHT_ARM;
+  public const int LEFT_LEG = BodyParts.LEFT_LEG;
+  public const int RIGHT_LEG = BodyParts.RIGHT_LEG;
   [Header("Hierarchy")]
   [SpineBone]
   public string startingBoneName = string.Empty;

@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-namespace SweetMeat;
-
+namespace SweetMeat
+{
 /// <summary>
 /// Drives scene changes one at a time: the old scene plays its outro, the preloader shows while the
 /// new scene loads, then the new scene plays its intro.
@@ -441,4 +441,5 @@ public class Scenes : MonoBehaviour
             }
         }
     }
+}
 }

@@ -2,8 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Sorting for a renderer made at run time, which has no inspector of its own (such as the mesh
-/// mask of a chunk). The sorting order is applied to the renderer beside it; the sorting layer id
-/// and the per-material render queues are kept here, as the engine stand-in draws nothing.
+/// mask of a chunk): the sorting layer and order, and the render queue of each of its materials.
 /// </summary>
 public class SetRenderer : MonoBehaviour
 {
@@ -16,7 +15,13 @@ public class SetRenderer : MonoBehaviour
         Renderer renderer = GetComponent<Renderer>();
         if (renderer != null)
         {
+            renderer.sortingLayerID = sortingLayerID;
             renderer.sortingOrder = sortingOrder;
+            Material[] materials = renderer.materials;
+            for (int i = 0; i < materials.Length && i < renderQueues.Length; i++)
+            {
+                materials[i].renderQueue = renderQueues[i];
+            }
         }
     }
 }

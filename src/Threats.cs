@@ -13,4 +13,9 @@ public static class Threats
     public static readonly Threat CHAINSAW_THREAT = new Threat("chainsaw", "chainsaw", Duration, 1f);
     public static readonly Threat BEAR_TRAP_THREAT = new Threat("beartrap", "beartrap", Duration, 1f);
     public static readonly Threat KNIGHT_THREAT = new OneChunkThreat("knight", "knight");
+
+    /// <summary>
+    /// The hashtags that call a threat: the ones the game listens for and asks players to tweet.
+    /// </summary>
+    public static readonly string[] HASHTAGS = System.Array.ConvertAll(new Threat[] { HALF_GRAVITY_THREAT, CHICKEN_STORM_THREAT, ANVIL_THREAT, ACID_RAIN_THREAT, MINEFIELD_THREAT, CHAINSAW_THREAT, BEAR_TRAP_THREAT, KNIGHT_THREAT }, threat => threat.Hashtag);
 }

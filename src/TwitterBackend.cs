@@ -13,7 +13,7 @@ using UnityEngine;
 /// </summary>
 public class TwitterBackend : MonoBehaviour
 {
-    public string[] hashtags = { "halfgravity", "chickenstorm", "anvil", "acidrain", "minefield", "chainsaw", "beartrap", "knight" };
+    public string[] hashtags = Threats.HASHTAGS;
     public float fetchInterval = 60;
     public int feedCapacity = 20;
 

@@ -2,8 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Puts text with emoji on a UI Text. The font has no emoji glyphs and there is no emoji art, so
-/// the text is set as it is.
+/// Puts text with emoji on a UI Text.
 /// </summary>
 public class UITextToEmoji : MonoBehaviour
 {

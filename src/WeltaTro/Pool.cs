@@ -1,33 +1,34 @@
 using UnityEngine;
 
-namespace WeltaTro;
-
-/// <summary>
-/// Static access to the PoolManager of the boot scene, looked up on first use.
-/// </summary>
-public static class Pool
+namespace WeltaTro
 {
-    private static PoolManager manager;
-
-    private static PoolManager Manager
+    /// <summary>
+    /// Static access to the PoolManager of the boot scene, looked up on first use.
+    /// </summary>
+    public static class Pool
     {
-        get
+        private static PoolManager manager;
+
+        private static PoolManager Manager
         {
-            if (manager == null)
+            get
             {
-                manager = Object.FindObjectOfType<PoolManager>();
+                if (manager == null)
+                {
+                    manager = Object.FindObjectOfType<PoolManager>();
+                }
+                return manager;
             }
-            return manager;
         }
-    }
 
-    public static GameObject GetInstance(int prefabNameHash)
-    {
-        return Manager.GetInstance(prefabNameHash);
-    }
+        public static GameObject GetInstance(int prefabNameHash)
+        {
+            return Manager.GetInstance(prefabNameHash);
+        }
 
-    public static bool FreeInstance(GameObject instance)
-    {
-        return Manager.FreeInstance(instance);
+        public static bool FreeInstance(GameObject instance)
+        {
+            return Manager.FreeInstance(instance);
+        }
     }
 }

@@ -1,14 +1,15 @@
 using System.Collections.Generic;
 
-namespace WeltaTro;
-
-/// <summary>
-/// Builds a WeightedRandomizer with the element type taken from the dictionary.
-/// </summary>
-public static class WeightedRandomizer
+namespace WeltaTro
 {
-    public static WeightedRandomizer<R> From<R>(Dictionary<R, int> spawnRate)
+    /// <summary>
+    /// Builds a WeightedRandomizer with the element type taken from the dictionary.
+    /// </summary>
+    public static class WeightedRandomizer
     {
-        return new WeightedRandomizer<R>(spawnRate);
+        public static WeightedRandomizer<R> From<R>(Dictionary<R, int> spawnRate)
+        {
+            return new WeightedRandomizer<R>(spawnRate);
+        }
     }
 }

@@ -91,6 +91,7 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color = Color.white;
+        public int renderQueue;
         Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
 
@@ -126,6 +127,7 @@ namespace UnityEngine
         public bool enabled = true;
         public Material[] materials = new Material[0];
         public string sortingLayerName = "Default";
+        public int sortingLayerID;
         public int sortingOrder;
 
         public Material material

@@ -2,72 +2,73 @@ using System;
 using Billing;
 using UnityEngine;
 
-namespace SweetMeat.IAP;
-
-/// <summary>
-/// The store side of Backend, on the same object. A paid purchase is reported as validated with its
-/// product id. Purchases bought earlier are restored once, when purchasing is initialized, unless
-/// DisablePurchaseRestoration ran before: each is checked with the game server and reported as
-/// validated or invalid like a purchase.
-/// </summary>
-public class IAPurchaser : MonoBehaviour
+namespace SweetMeat.IAP
 {
-    public Action<string> OnValidatedPurchase;
-    public Action<string, string> OnInvalidPurchase;
-    public Action<string> OnPurchaseFailure;
-    public Action OnPurchaseCancelation;
-
-    private bool initialized;
-    private bool restorationDisabled;
-
-    public void InitializePurchasing()
+    /// <summary>
+    /// The store side of Backend, on the same object. A paid purchase is reported as validated with its
+    /// product id. Purchases bought earlier are restored once, when purchasing is initialized, unless
+    /// DisablePurchaseRestoration ran before: each is checked with the game server and reported as
+    /// validated or invalid like a purchase.
+    /// </summary>
+    public class IAPurchaser : MonoBehaviour
     {
-        if (initialized)
+        public Action<string> OnValidatedPurchase;
+        public Action<string, string> OnInvalidPurchase;
+        public Action<string> OnPurchaseFailure;
+        public Action OnPurchaseCancelation;
+
+        private bool initialized;
+        private bool restorationDisabled;
+
+        public void InitializePurchasing()
         {
-            return;
-        }
-        initialized = true;
-        if (!restorationDisabled)
-        {
-            foreach (string productId in Store.Restore())
+            if (initialized)
             {
-                Backend.GrantItemOnRestorePurchase(productId, Validated, Invalid);
+                return;
+            }
+            initialized = true;
+            if (!restorationDisabled)
+            {
+                foreach (string productId in Store.Restore())
+                {
+                    Backend.GrantItemOnRestorePurchase(productId, Validated, Invalid);
+                }
             }
         }
-    }
 
-    public void BuyNonConsumable(string productId)
-    {
-        Store.Purchase(productId, delegate(string receipt)
+        public void BuyNonConsumable(string productId)
         {
-            Validated(productId);
-        }, delegate(string reason)
-        {
-            if (OnPurchaseFailure != null)
+            Store.Purchase(productId, delegate(string receipt)
             {
-                OnPurchaseFailure(reason);
-            }
-        });
-    }
-
-    public void DisablePurchaseRestoration()
-    {
-        restorationDisabled = true;
-    }
-
-    private void Validated(string productId)
-    {
-        if (OnValidatedPurchase != null)
-        {
-            OnValidatedPurchase(productId);
+                Validated(productId);
+            }, delegate(string reason)
+            {
+                if (OnPurchaseFailure != null)
+                {
+                    OnPurchaseFailure(reason);
+                }
+            });
         }
-    }
 
-    private void Invalid(string productId, string reason)
-    {
-        if (OnInvalidPurchase != null)
+        public void DisablePurchaseRestoration()
         {
-            OnInvalidPurchase(productId, reason);
+            restorationDisabled = true;
+        }
+
+        private void Validated(string productId)
+        {
+            if (OnValidatedPurchase != null)
+            {
+                OnValidatedPurchase(productId);
+            }
+        }
+
+        private void Invalid(string productId, string reason)
+        {
+            if (OnInvalidPurchase != null)
+            {
+                OnInvalidPurchase(productId, reason);
+            }
         }
     }
 }
