@@ -17,16 +17,14 @@ public class AfterDeathTests
     /// </summary>
     private static void StartARun(bool veteran)
     {
-        TestGame.Start();
-        TestGame.Wait(6);
-        if (veteran)
+        TestGame.StartAgainWith(delegate (PlayFabServer.Account account)
         {
-            PlayFabServer.Current.ReadOnlyData["RunningTutorialCompleted"] = "true";
-            PlayFabServer.Current.Statistics["historicRuns"] = 3;
-        }
-        PlayFabServer.Save();
-        TestGame.Restart();
-        TestGame.Wait(8);
+            if (veteran)
+            {
+                account.ReadOnlyData["RunningTutorialCompleted"] = "true";
+                account.Statistics["historicRuns"] = 3;
+            }
+        });
         Assert.True(Host.Click("menu_main_playButton"));
         TestGame.Wait(3);
     }

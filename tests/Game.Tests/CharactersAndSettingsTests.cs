@@ -8,12 +8,7 @@ public class CharactersAndSettingsTests
 {
     private static void StartOnTheCharacterSelector(params string[] owned)
     {
-        TestGame.Start();
-        TestGame.Wait(6);
-        PlayFabServer.Current.Items.AddRange(owned);
-        PlayFabServer.Save();
-        TestGame.Restart();
-        TestGame.Wait(8);
+        TestGame.StartAgainWith(delegate (PlayFabServer.Account account) { account.Items.AddRange(owned); });
         Assert.True(Host.Click("menu_main_character_button"));
         TestGame.Wait(2);
     }

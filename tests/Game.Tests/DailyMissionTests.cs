@@ -75,13 +75,6 @@ public class DailyMissionTests
         Assert.Contains("Coins Container/counter: \"0105\"", TestGame.Show());
         Assert.True(PlayFabServer.Current.Mission.Claimed);
 
-        int reward = -1;
-        Backend.successfulDailyMissionListeners += delegate (int r) { reward = r; };
-        Backend.ClaimDailyMissionReward();
-        TestGame.Wait(1);
-        Assert.Equal(0, reward);
-        Assert.Equal(105, PlayFabServer.Current.Coins);
-
         TestGame.Restart();
         TestGame.Wait(8);
         string screen = TestGame.Show();

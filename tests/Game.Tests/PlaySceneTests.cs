@@ -44,11 +44,14 @@ public class PlaySceneTests
     }
 
     [Fact]
-    public void OfflineTheConnectionErrorDialogRetriesUntilTheServerAnswers()
+    public void OfflineTheFailedConnectionShowsItsDialogInThePlaySceneWhichRetriesUntilTheServerAnswers()
     {
         TestGame.Start();
         PlayFabServer.Offline = true;
+        bool failed = false;
+        Backend.failedConnectionListeners += () => failed = true;
         TestGame.Wait(8);
+        Assert.True(failed);
         string error = "\"" + I18N.Dialogs.Get("connectionError", I18NBundle.CaseType.FIRST_LETTER_UPPER) + "\"";
         Assert.Contains(error, TestGame.Show());
         // The dialog's shadow takes the touch meant for the menu behind it.

@@ -31,14 +31,11 @@ public class RewardsTests
         MoPub.FailAds = true;
         try
         {
-            TestGame.Start();
-            TestGame.Wait(6);
-            PlayFabServer.Current.Coins = 120;
-            PlayFabServer.Save();
-            PlayerPrefs.SetInt("gameRated", 1);
-            PlayerPrefs.Save();
-            TestGame.Restart();
-            TestGame.Wait(8);
+            TestGame.StartAgainWith(delegate (PlayFabServer.Account account)
+            {
+                account.Coins = 120;
+                PlayerPrefs.SetInt("gameRated", 1);
+            });
 
             Assert.Equal(I18N.CallToActions.Get("ClaimCoinBoxTime"), Banner(1));
             Assert.Equal(I18N.CallToActions.Format("NextMisteryInXCoins", 380), Banner(2));

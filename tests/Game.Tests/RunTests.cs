@@ -15,18 +15,18 @@ public class RunTests
     /// </summary>
     private void Play(bool tutorialDone, string chunk)
     {
-        TestGame.Start();
-        TestGame.Wait(6);
-        PlayFabServer.Current.ReadOnlyData["RunningTutorialCompleted"] = tutorialDone ? "true" : "false";
-        PlayFabServer.Save();
-        TestGame.Restart();
-        if (chunk != null)
+        TestGame.StartAgainWith(delegate (PlayFabServer.Account account)
         {
-            Game.easyChunks = new List<GameObject> { Resources.Load<GameObject>("Chunks/" + chunk) };
-            Game.mediumChunks = new List<GameObject>();
-            Game.hardChunks = new List<GameObject>();
-        }
-        TestGame.Wait(8);
+            account.ReadOnlyData["RunningTutorialCompleted"] = tutorialDone ? "true" : "false";
+        }, delegate
+        {
+            if (chunk != null)
+            {
+                Game.easyChunks = new List<GameObject> { Resources.Load<GameObject>("Chunks/" + chunk) };
+                Game.mediumChunks = new List<GameObject>();
+                Game.hardChunks = new List<GameObject>();
+            }
+        });
         runner = Host.Find("Character").GetComponent<CharacterController>();
         Assert.True(Host.Click("menu_main_playButton"));
     }

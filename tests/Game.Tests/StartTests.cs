@@ -26,18 +26,17 @@ public class StartTests
         Assert.Equal(PlayFabServer.Catalog.Count, Game.Characters.Count);
         Assert.False(SceneManager.GetSceneByName("Preloader Scene").isLoaded);
         Assert.True(SceneManager.GetSceneByName("Play Scene").isLoaded);
-    }
 
-    [Fact]
-    public void AFailedLoadReportsTheConnectionAsFailedAndTheGameStillMovesOn()
-    {
-        TestGame.Start();
-        PlayFabServer.Offline = true;
-        bool failed = false;
-        Backend.failedConnectionListeners += () => failed = true;
-        TestGame.Wait(6);
-        Assert.True(failed);
-        Assert.False(Backend.IsConnected);
+        // A new load goes through the preloader again, one load at a time.
+        Assert.True(Scenes.Load("Play Scene"));
+        Assert.False(Scenes.Load("Play Scene"));
+        bool preloader = false;
+        for (int i = 0; i < 6 * 60; i++)
+        {
+            Host.Step();
+            preloader = preloader || SceneManager.GetSceneByName("Preloader Scene").isLoaded;
+        }
+        Assert.True(preloader);
         Assert.False(SceneManager.GetSceneByName("Preloader Scene").isLoaded);
         Assert.True(SceneManager.GetSceneByName("Play Scene").isLoaded);
     }

@@ -8,6 +8,8 @@ using Xunit;
 /// Starts the game as the host does, with its saved files (PlayerPrefs, the game server's accounts)
 /// in a folder of the test's own, so that a test can also start it again over the same files.
 /// </summary>
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public static class TestGame
 {
     public static void Start()
@@ -31,16 +33,27 @@ public static class TestGame
     }
 
     /// <summary>
-    /// Starts a player whose day's mission is no longer new, so the play scene opens on the main menu.
+    /// Starts a new player, lets edit change what is saved (the game server's account, PlayerPrefs),
+    /// then starts the program again over it: the day's mission is no longer new, so the play scene
+    /// opens on the main menu. beforeLoad runs at the new start before the game loads its data.
     /// </summary>
+    public static void StartAgainWith(Action<PlayFabServer.Account> edit, Action beforeLoad = null)
+    {
+        Start();
+        Wait(6);
+        edit(PlayFabServer.Current);
+        PlayFabServer.Save();
+        Restart();
+        if (beforeLoad != null)
+        {
+            beforeLoad();
+        }
+        Wait(8);
+    }
+
     public static void StartOnTheMainMenu(int coins)
     {
-        TestGame.Start();
-        TestGame.Wait(6);
-        PlayFabServer.Current.Coins = coins;
-        PlayFabServer.Save();
-        TestGame.Restart();
-        TestGame.Wait(8);
+        StartAgainWith(delegate (PlayFabServer.Account account) { account.Coins = coins; });
     }
 
     public static void Wait(float seconds)

@@ -144,17 +144,24 @@ public class TwitterTests
         Assert.DoesNotContain("menu_twitterTutorialCanvasGroup", TestGame.Show());
     }
 
+    /// <summary>
+    /// A player past the running tutorial, on easy terrain all along, the first threat after 20 m.
+    /// </summary>
+    static void StartARunnerWithThreatsEvery(int meters)
+    {
+        TestGame.StartAgainWith(delegate (PlayFabServer.Account account)
+        {
+            account.ReadOnlyData["RunningTutorialCompleted"] = "true";
+        }, delegate
+        {
+            PlayFabServer.TitleData["TerrainInfo"] = "{\"FrequencyInMeters\":100000,\"MaxDifficultyInMeters\":100000,\"RestTimeInSeconds\":3,\"ThreatsFrequencyInMeters\":" + meters + ",\"FirstThreatPositionInMeters\":20}";
+        });
+    }
+
     [Fact]
     public void ATweetsHashtagBecomesAThreatThatActsAndEndsAtTheBillboard()
     {
-        TestGame.Start();
-        TestGame.Wait(6);
-        PlayFabServer.Current.ReadOnlyData["RunningTutorialCompleted"] = "true";
-        PlayFabServer.Save();
-        TestGame.Restart();
-        // Easy terrain all along, and the first threat after 20 m.
-        PlayFabServer.TitleData["TerrainInfo"] = "{\"FrequencyInMeters\":100000,\"MaxDifficultyInMeters\":100000,\"RestTimeInSeconds\":3,\"ThreatsFrequencyInMeters\":300,\"FirstThreatPositionInMeters\":20}";
-        TestGame.Wait(8);
+        StartARunnerWithThreatsEvery(300);
         Tweet tweet = Backend.PeekTweet();
         Assert.Equal("nightowl", tweet.screenName);
         Vector2 gravity = Physics2D.gravity;
@@ -184,19 +191,13 @@ public class TwitterTests
     [Fact]
     public void TheKnightLaysOneChunkAndItsTweetMakesWayForTheNextThreat()
     {
-        TestGame.Start();
-        TestGame.Wait(6);
-        PlayFabServer.Current.ReadOnlyData["RunningTutorialCompleted"] = "true";
-        PlayFabServer.Save();
         // The source lists the newest first: the knight's tweet is queued before the anvil's.
         string path = Twitter.TweetsPath;
         Twitter.TweetsPath = System.IO.Path.GetTempFileName();
         System.IO.File.WriteAllText(Twitter.TweetsPath, "[{ \"id\": \"2\", \"name\": \"A\", \"screenName\": \"a\", \"text\": \"#anvil\" }, { \"id\": \"1\", \"name\": \"K\", \"screenName\": \"k\", \"text\": \"#knight\" }]");
         try
         {
-            TestGame.Restart();
-            PlayFabServer.TitleData["TerrainInfo"] = "{\"FrequencyInMeters\":100000,\"MaxDifficultyInMeters\":100000,\"RestTimeInSeconds\":3,\"ThreatsFrequencyInMeters\":40,\"FirstThreatPositionInMeters\":20}";
-            TestGame.Wait(8);
+            StartARunnerWithThreatsEvery(40);
         }
         finally
         {
