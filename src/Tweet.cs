@@ -11,7 +11,6 @@ public class Tweet
     public string name;
     public string screenName;
     public string tweetText;
-    public string profileImageUrl;
     public Sprite profileImageSprite;
     public List<string> hashtags = new List<string>();
 }

@@ -13,16 +13,12 @@ namespace SweetMeat
     {
         public const string SCORE_LAST_RUN = "SCORE_LAST_RUN";
         public const string RANDOM_LOCKED_CHARACTER_HANDLER = "RANDOM_LOCKED_CHARACTER_HANDLER";
-        public const string RANDOM_LOCKED_CHARACTER_NAME = "RANDOM_LOCKED_CHARACTER_NAME";
         public const string REMAINING_TIME_FOR_REWARD = "REMAINING_TIME_FOR_REWARD";
         public const string COINS_NEEDED_TO_MYSTERY_BOX = "COINS_NEEDED_TO_MYSTERY_BOX";
         public const string RANDOM_CHARACTER_HANDLER = "RANDOM_CHARACTER_HANDLER";
         public const string RANDOM_CHARACTER_NAME = "RANDOM_CHARACTER_NAME";
         public const string RANDOM_CHARACTER_QUOTE = "RANDOM_CHARACTER_QUOTE";
         public const string SHARE_HASHTAG = "SHARE_HASHTAG";
-        public const string LOCKED_ENVIRONMENT_NAME = "LOCKED_ENVIRONMENT_NAME";
-        public const string DISTANCE_TO_UNLOCK_ENVIRONMENT = "DISTANCE_TO_UNLOCK_ENVIRONMENT";
-        public const string UNLOCKED_ENVIRONMENT_NAME = "UNLOCKED_ENVIRONMENT_NAME";
         public const string DEFEATED_HANDLER = "DEFEATED_HANDLER";
         public const string KILLED_BY_HANDLER = "KILLED_BY_HANDLER";
         public const string ACHIEVEMENT_UNLOCKED_NAME = "ACHIEVEMENT_UNLOCKED_NAME";
@@ -95,7 +91,7 @@ namespace SweetMeat
         }
 
         /// <summary>
-        /// An empty handler and name when every character is unlocked.
+        /// An empty handler when every character is unlocked.
         /// </summary>
         public static void RefreshRandomLockedCharacter()
         {
@@ -109,7 +105,6 @@ namespace SweetMeat
             }
             Character pick = locked.Count > 0 ? locked[UnityEngine.Random.Range(0, locked.Count)] : null;
             info[RANDOM_LOCKED_CHARACTER_HANDLER] = pick != null ? pick.Handler : string.Empty;
-            info[RANDOM_LOCKED_CHARACTER_NAME] = pick != null ? pick.Name : string.Empty;
         }
 
         /// <summary>
@@ -147,20 +142,8 @@ namespace SweetMeat
             info[SHARE_HASHTAG] = Threats.HASHTAGS[UnityEngine.Random.Range(0, Threats.HASHTAGS.Length)];
         }
 
-        /// <summary>
-        /// The next environment still locked and the meters of high score it needs (empty and 0 when
-        /// all are unlocked), and the last one unlocked.
-        /// </summary>
         public static void RefreshEnvironmentLocked()
         {
-            int i = 0;
-            while (i < ENVIRONMENTS.Length && ENVIRONMENT_UNLOCK_DISTANCES[i] <= Player.HighScore)
-            {
-                i++;
-            }
-            info[UNLOCKED_ENVIRONMENT_NAME] = ENVIRONMENTS[Math.Max(0, i - 1)];
-            info[LOCKED_ENVIRONMENT_NAME] = i < ENVIRONMENTS.Length ? ENVIRONMENTS[i] : string.Empty;
-            info[DISTANCE_TO_UNLOCK_ENVIRONMENT] = i < ENVIRONMENTS.Length ? ENVIRONMENT_UNLOCK_DISTANCES[i] - Player.HighScore : 0;
         }
 
         /// <summary>
