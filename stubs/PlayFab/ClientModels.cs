@@ -153,11 +153,9 @@ namespace PlayFab.ClientModels
     {
         public string ItemId;
         public string ItemClass;
-        public string CatalogVersion;
         public string DisplayName;
         public string Description;
         public string CustomData;
-        public List<string> Tags;
         public Dictionary<string, uint> VirtualCurrencyPrices;
     }
 
@@ -187,7 +185,6 @@ namespace PlayFab.ClientModels
 
     public class GetUserDataRequest : PlayFabRequestCommon
     {
-        public List<string> Keys;
     }
 
     public class GetUserDataResult : PlayFabResultCommon
@@ -197,7 +194,6 @@ namespace PlayFab.ClientModels
 
     public class GetTitleDataRequest : PlayFabRequestCommon
     {
-        public List<string> Keys;
     }
 
     public class GetTitleDataResult : PlayFabResultCommon

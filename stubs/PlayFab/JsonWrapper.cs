@@ -11,19 +11,9 @@ namespace PlayFab.Json
 
     public static class JsonWrapper
     {
-        public static string SerializeObject(object obj)
-        {
-            return JsonConvert.SerializeObject(obj);
-        }
-
         public static T DeserializeObject<T>(string json)
         {
             return string.IsNullOrEmpty(json) ? default(T) : JsonConvert.DeserializeObject<T>(json);
-        }
-
-        public static object DeserializeObject(string json)
-        {
-            return DeserializeObject<JsonObject>(json);
         }
     }
 }

@@ -31,11 +31,6 @@ namespace PlayFab
         public PlayFabErrorCode Error;
         public string ErrorMessage;
         public object CustomData;
-
-        public string GenerateErrorReport()
-        {
-            return ErrorMessage + " (" + Error + ", HTTP " + HttpCode + ")";
-        }
     }
 
     public static class PlayFabSettings
@@ -53,11 +48,6 @@ namespace PlayFab
     public static class PlayFabClientAPI
     {
         internal static string playFabId;
-
-        public static bool IsClientLoggedIn()
-        {
-            return playFabId != null;
-        }
 
         internal static void Clear()
         {

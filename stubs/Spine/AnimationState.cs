@@ -59,11 +59,6 @@ namespace Spine
         // Seconds played; below zero while an entry on an empty track waits out its delay.
         public float TrackTime { get; set; }
         public TrackEntry Next { get; internal set; }
-
-        public bool IsComplete
-        {
-            get { return TrackTime >= Animation.Duration; }
-        }
     }
 
     public class AnimationState

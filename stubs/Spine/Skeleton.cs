@@ -13,11 +13,6 @@ namespace Spine
 
         public string Name { get; private set; }
 
-        public BoneData Parent
-        {
-            get { return parent; }
-        }
-
         public BoneData(int index, string name, BoneData parent)
         {
             this.index = index;

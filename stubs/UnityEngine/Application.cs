@@ -4,52 +4,19 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13
-    }
-
     public static class Application
     {
         // Host-facing: set by Quit.
         public static bool quitRequested;
-
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-
-        public static bool isEditor
-        {
-            get { return false; }
-        }
-
-        public static bool isMobilePlatform
-        {
-            get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; }
-        }
 
         public static bool isShowingSplashScreen
         {
             get { return false; }
         }
 
-        public static string version
-        {
-            get { return "1.0"; }
-        }
-
         public static string temporaryCachePath
         {
             get { return Folder("cache"); }
-        }
-
-        public static string persistentDataPath
-        {
-            get { return Folder("data"); }
         }
 
         private static string Folder(string name)

@@ -49,9 +49,5 @@ namespace UnityEngine
         public static void DrawRay(Vector3 start, Vector3 dir)
         {
         }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color)
-        {
-        }
     }
 }

@@ -72,11 +72,6 @@ namespace UnityEngine
             updateListeners += tick;
         }
 
-        public static void Step()
-        {
-            Step(FRAME);
-        }
-
         public static void Step(float dt)
         {
             frameCount++;
@@ -451,11 +446,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
             invokes.RemoveAll(t => t.owner == (object)owner && (method == null || t.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Exists(t => t.owner == (object)owner && t.method == method);
         }
 
         private static void RunInvokes()

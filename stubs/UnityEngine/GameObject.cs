@@ -13,10 +13,6 @@ namespace UnityEngine
         internal int sceneHandle;
         internal bool active = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, false)
         {
         }
@@ -47,11 +43,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return transformComponent; }
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
         }
 
         public int layer { get; set; }
@@ -90,16 +81,6 @@ namespace UnityEngine
                 GameObject root = transformComponent.root.go;
                 return root.isAsset ? new Scene() : new Scene(root.sceneHandle);
             }
-        }
-
-        internal bool IsAsset
-        {
-            get { return transformComponent.root.go.isAsset; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
         }
 
         public void SetActive(bool value)
@@ -193,11 +174,6 @@ namespace UnityEngine
         {
             T[] all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default(T);
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return GetComponentsInChildren<T>(false);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)

@@ -20,24 +20,6 @@ namespace UnityEngine
         Mouse0 = 323
     }
 
-    public enum TouchPhase
-    {
-        Began = 0,
-        Moved = 1,
-        Stationary = 2,
-        Ended = 3,
-        Canceled = 4
-    }
-
-    public struct Touch
-    {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
-    }
-
     public static class Input
     {
         // Per key: down now, and the frame of the last change.
@@ -89,11 +71,6 @@ namespace UnityEngine
             return Changed(key, true);
         }
 
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return Changed(key, false);
-        }
-
         public static bool GetMouseButton(int button)
         {
             return GetKey(KeyCode.Mouse0 + button);
@@ -102,25 +79,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button)
         {
             return GetKeyDown(KeyCode.Mouse0 + button);
-        }
-
-        public static bool GetMouseButtonUp(int button)
-        {
-            return GetKeyUp(KeyCode.Mouse0 + button);
-        }
-
-        public static int touchCount
-        {
-            get { return GetKey(KeyCode.Mouse0) || GetKeyUp(KeyCode.Mouse0) ? 1 : 0; }
-        }
-
-        public static Touch GetTouch(int index)
-        {
-            Touch touch = new Touch();
-            touch.position = mousePosition;
-            touch.tapCount = 1;
-            touch.phase = GetKeyDown(KeyCode.Mouse0) ? TouchPhase.Began : GetKeyUp(KeyCode.Mouse0) ? TouchPhase.Ended : TouchPhase.Stationary;
-            return touch;
         }
     }
 }

@@ -12,28 +12,9 @@ namespace UnityEngine
             "Floor", "FloorMockup", "Obstacle", "FreeRagdoll", "Character", "CollisionDetector"
         };
 
-        public int value;
-
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask.value;
-        }
-
-        public static implicit operator LayerMask(int value)
-        {
-            LayerMask mask;
-            mask.value = value;
-            return mask;
-        }
-
         public static int NameToLayer(string layerName)
         {
             return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < names.Length ? names[layer] : "";
         }
 
         public static int GetMask(params string[] layerNames)

@@ -69,11 +69,6 @@ namespace UnityEngine
             Set(key, value);
         }
 
-        public static void SetFloat(string key, float value)
-        {
-            Set(key, (double)value);
-        }
-
         public static void SetString(string key, string value)
         {
             Set(key, value);
@@ -83,12 +78,6 @@ namespace UnityEngine
         {
             object value;
             return Values.TryGetValue(key, out value) && (value is long || value is int) ? Convert.ToInt32(value) : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            object value;
-            return Values.TryGetValue(key, out value) && value is double ? Convert.ToSingle(value) : defaultValue;
         }
 
         public static string GetString(string key, string defaultValue = "")

@@ -104,13 +104,6 @@ namespace UnityEngine
         {
             offsets[name] = value;
         }
-
-        public Vector2 GetTextureOffset(string name)
-        {
-            Vector2 v;
-            offsets.TryGetValue(name, out v);
-            return v;
-        }
     }
 
     public sealed class Mesh : Object
@@ -124,7 +117,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material[] materials = new Material[0];
         public string sortingLayerName = "Default";
         public int sortingLayerID;

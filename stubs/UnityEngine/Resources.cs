@@ -10,15 +10,6 @@ namespace UnityEngine
     {
         private readonly byte[] data;
 
-        public TextAsset() : this("")
-        {
-        }
-
-        public TextAsset(string text)
-        {
-            data = Encoding.UTF8.GetBytes(text);
-        }
-
         internal TextAsset(byte[] data)
         {
             this.data = data;
@@ -27,11 +18,6 @@ namespace UnityEngine
         public string text
         {
             get { return Encoding.UTF8.GetString(data); }
-        }
-
-        public byte[] bytes
-        {
-            get { return data; }
         }
     }
 
@@ -65,11 +51,6 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object
         {
             return Load(path, typeof(T)) as T;
-        }
-
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
         }
 
         public static Object Load(string path, Type systemTypeInstance)
@@ -120,11 +101,6 @@ namespace UnityEngine
         public static T FromJson<T>(string json)
         {
             return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(json);
-        }
-
-        public static string ToJson(object obj)
-        {
-            return Newtonsoft.Json.JsonConvert.SerializeObject(obj);
         }
     }
 }

@@ -12,16 +12,6 @@ namespace UnityEngine
         public static float fixedTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
-        public static float realtimeSinceStartup
-        {
-            get { return unscaledTime; }
-        }
-
-        public static int frameCount
-        {
-            get { return Engine.frameCount; }
-        }
-
         public static float timeScale
         {
             get { return scale; }

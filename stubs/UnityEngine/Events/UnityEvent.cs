@@ -5,8 +5,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
-    public delegate void UnityAction<T0>(T0 arg0);
-
     [Serializable]
     public abstract class UnityEventBase
     {
@@ -37,32 +35,6 @@ namespace UnityEngine.Events
         public void Invoke()
         {
             if (calls != null) calls();
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        private UnityAction<T0> calls;
-
-        public void AddListener(UnityAction<T0> call)
-        {
-            calls += call;
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            calls -= call;
-        }
-
-        public override void RemoveAllListeners()
-        {
-            calls = null;
-        }
-
-        public void Invoke(T0 arg0)
-        {
-            if (calls != null) calls(arg0);
         }
     }
 }

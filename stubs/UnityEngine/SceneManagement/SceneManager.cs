@@ -34,11 +34,6 @@ namespace UnityEngine.SceneManagement
             get { return data != null && Engine.frameCount >= data.loadedFrame; }
         }
 
-        public int rootCount
-        {
-            get { return GetRootGameObjects().Length; }
-        }
-
         public bool IsValid()
         {
             return data != null;
@@ -189,11 +184,6 @@ namespace UnityEngine.SceneManagement
             return operation;
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        }
-
         public static void MergeScenes(Scene sourceScene, Scene destinationScene)
         {
             foreach (GameObject go in sourceScene.GetRootGameObjects())
@@ -208,12 +198,6 @@ namespace UnityEngine.SceneManagement
             Data data = scenes.Find(s => s.name == sceneName);
             Unload(data);
             return data != null;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            UnloadScene(sceneName);
-            return new AsyncOperation();
         }
 
         private static void Unload(Data data)
