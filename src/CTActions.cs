@@ -140,3 +140,58 @@ class CTACheckRewardedAdVideo : CTACondition
 		return SweetMeat.Backend.IsRewardedVideoReady ();
 	}
 }
+class CTACheckDailyMissionProgress : CTACondition
+{
+	public CTACheckDailyMissionProgress ()
+	{
+	}
+
+	public bool CheckCondition ()
+	{
+		return SweetMeat.Player.DailyMissionProgress > 0 && ! SweetMeat.Player.CurrentDailyMission.Completed;
+	}
+}
+class CTACheckLockedCharacter : CTACondition
+{
+	public CTACheckLockedCharacter ()
+	{
+	}
+
+	public bool CheckCondition ()
+	{
+		return ( string ) SweetMeat.Session.info [ Session.RANDOM_LOCKED_CHARACTER_HANDLER ] != string.Empty;
+	}
+}
+class CTACheckEnvironmentLocked : CTACondition
+{
+	public CTACheckEnvironmentLocked ()
+	{
+	}
+
+	public bool CheckCondition ()
+	{
+		return ( string ) SweetMeat.Session.info [ Session.LOCKED_ENVIRONMENT_NAME ] != string.Empty;
+	}
+}
+class CTACheckKilledBy : CTACondition
+{
+	public CTACheckKilledBy ()
+	{
+	}
+
+	public bool CheckCondition ()
+	{
+		return ( string ) SweetMeat.Session.info [ Session.KILLED_BY_HANDLER ] != string.Empty;
+	}
+}
+class CTACheckDefeated : CTACondition
+{
+	public CTACheckDefeated ()
+	{
+	}
+
+	public bool CheckCondition ()
+	{
+		return ( string ) SweetMeat.Session.info [ Session.DEFEATED_HANDLER ] != string.Empty;
+	}
+}

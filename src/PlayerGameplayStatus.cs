@@ -42,10 +42,12 @@ public class PlayerGameplayStatus : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts a run from zero.
+    /// Starts a run from zero, forgetting which tweets' threats killed or failed to kill the last one.
     /// </summary>
     public void Set()
     {
+        Session.info[Session.KILLED_BY_HANDLER] = string.Empty;
+        Session.info[Session.DEFEATED_HANDLER] = string.Empty;
         distance = 0;
         intDistance = 0;
         coins = 0;
@@ -80,13 +82,18 @@ public class PlayerGameplayStatus : MonoBehaviour
     }
 
     /// <summary>
-    /// Sends the coins and the score to the game server, keeps the score as the last run's and
-    /// raises the high score if it was beaten.
+    /// Sends the coins and the score to the game server, keeps the score as the last run's (and the
+    /// author of the threat whose chunk killed the runner) and raises the high score if it was beaten.
     /// </summary>
     public void PushGameResult()
     {
         int score = (int)ScaledDistance;
         Session.info[Session.SCORE_LAST_RUN] = score;
+        Threat killer = Threats.OfChunk(Session.killerChunkName);
+        if (killer != null)
+        {
+            Session.info[Session.KILLED_BY_HANDLER] = killer.Tweet.screenName;
+        }
         Player.SetHighScore(score);
         Backend.PushGameResult(coins, ScaledDistance);
     }

@@ -464,6 +464,7 @@ public class TerrainBuilder : MonoBehaviour
 
                 if (this.billboardChunk != null && this.billboardChunk.VXCalculated && billboardChunk.StartPointVX <= 0f) {
                     this.billboardChunk = null;
+                    Session.info[Session.DEFEATED_HANDLER] = currentThreat.Tweet.screenName;
                     DeactivateTweet();
                 }
             }

@@ -14,8 +14,25 @@ public static class Threats
     public static readonly Threat BEAR_TRAP_THREAT = new Threat("beartrap", "beartrap", Duration, 1f);
     public static readonly Threat KNIGHT_THREAT = new OneChunkThreat("knight", "knight");
 
+    static readonly Threat[] ALL = { HALF_GRAVITY_THREAT, CHICKEN_STORM_THREAT, ANVIL_THREAT, ACID_RAIN_THREAT, MINEFIELD_THREAT, CHAINSAW_THREAT, BEAR_TRAP_THREAT, KNIGHT_THREAT };
+
     /// <summary>
     /// The hashtags that call a threat: the ones the game listens for and asks players to tweet.
     /// </summary>
-    public static readonly string[] HASHTAGS = System.Array.ConvertAll(new Threat[] { HALF_GRAVITY_THREAT, CHICKEN_STORM_THREAT, ANVIL_THREAT, ACID_RAIN_THREAT, MINEFIELD_THREAT, CHAINSAW_THREAT, BEAR_TRAP_THREAT, KNIGHT_THREAT }, threat => threat.Hashtag);
+    public static readonly string[] HASHTAGS = System.Array.ConvertAll(ALL, threat => threat.Hashtag);
+
+    /// <summary>
+    /// The threat whose chunk set holds a chunk of that name, or null.
+    /// </summary>
+    public static Threat OfChunk(string chunkName)
+    {
+        foreach (Threat threat in ALL)
+        {
+            if (threat.ChunksName != null && SweetMeat.Game.threatChunks[threat.ChunksName].Exists(chunk => chunk.name == chunkName))
+            {
+                return threat;
+            }
+        }
+        return null;
+    }
 }

@@ -13,12 +13,15 @@ namespace SweetMeat
     {
         public const string SCORE_LAST_RUN = "SCORE_LAST_RUN";
         public const string RANDOM_LOCKED_CHARACTER_HANDLER = "RANDOM_LOCKED_CHARACTER_HANDLER";
+        public const string RANDOM_LOCKED_CHARACTER_NAME = "RANDOM_LOCKED_CHARACTER_NAME";
         public const string REMAINING_TIME_FOR_REWARD = "REMAINING_TIME_FOR_REWARD";
         public const string COINS_NEEDED_TO_MYSTERY_BOX = "COINS_NEEDED_TO_MYSTERY_BOX";
         public const string RANDOM_CHARACTER_HANDLER = "RANDOM_CHARACTER_HANDLER";
         public const string RANDOM_CHARACTER_NAME = "RANDOM_CHARACTER_NAME";
         public const string RANDOM_CHARACTER_QUOTE = "RANDOM_CHARACTER_QUOTE";
         public const string SHARE_HASHTAG = "SHARE_HASHTAG";
+        public const string LOCKED_ENVIRONMENT_NAME = "LOCKED_ENVIRONMENT_NAME";
+        public const string DISTANCE_TO_UNLOCK_ENVIRONMENT = "DISTANCE_TO_UNLOCK_ENVIRONMENT";
         public const string DEFEATED_HANDLER = "DEFEATED_HANDLER";
         public const string KILLED_BY_HANDLER = "KILLED_BY_HANDLER";
         public const string ACHIEVEMENT_UNLOCKED_NAME = "ACHIEVEMENT_UNLOCKED_NAME";
@@ -56,6 +59,7 @@ namespace SweetMeat
             RefreshRandomCharacterQuote();
             RefreshShareHashtag();
             RefreshCurrentDailyMission();
+            RefreshEnvironmentLocked();
         }
 
         public static TerrainEnvironment Environment
@@ -68,12 +72,7 @@ namespace SweetMeat
         /// </summary>
         public static TerrainEnvironment NewEnvironment()
         {
-            int unlocked = 1;
-            while (unlocked < ENVIRONMENTS.Length && ENVIRONMENT_UNLOCK_DISTANCES[unlocked] <= Player.HighScore)
-            {
-                unlocked++;
-            }
-            string name = ENVIRONMENTS[UnityEngine.Random.Range(0, unlocked)];
+            string name = ENVIRONMENTS[UnityEngine.Random.Range(0, UnlockedEnvironments())];
             string path = "Environments/" + name + "/";
             environment = new TerrainEnvironment();
             environment.Name = name;
@@ -91,7 +90,20 @@ namespace SweetMeat
         }
 
         /// <summary>
-        /// An empty handler when every character is unlocked.
+        /// How many environments, from the first, the high score has unlocked.
+        /// </summary>
+        static int UnlockedEnvironments()
+        {
+            int unlocked = 1;
+            while (unlocked < ENVIRONMENTS.Length && ENVIRONMENT_UNLOCK_DISTANCES[unlocked] <= Player.HighScore)
+            {
+                unlocked++;
+            }
+            return unlocked;
+        }
+
+        /// <summary>
+        /// An empty handler and name when every character is unlocked.
         /// </summary>
         public static void RefreshRandomLockedCharacter()
         {
@@ -105,6 +117,7 @@ namespace SweetMeat
             }
             Character pick = locked.Count > 0 ? locked[UnityEngine.Random.Range(0, locked.Count)] : null;
             info[RANDOM_LOCKED_CHARACTER_HANDLER] = pick != null ? pick.Handler : string.Empty;
+            info[RANDOM_LOCKED_CHARACTER_NAME] = pick != null ? pick.Name : string.Empty;
         }
 
         /// <summary>
@@ -142,8 +155,15 @@ namespace SweetMeat
             info[SHARE_HASHTAG] = Threats.HASHTAGS[UnityEngine.Random.Range(0, Threats.HASHTAGS.Length)];
         }
 
+        /// <summary>
+        /// The next environment still locked and the meters of high score it needs; an empty name
+        /// once all are unlocked.
+        /// </summary>
         public static void RefreshEnvironmentLocked()
         {
+            int next = UnlockedEnvironments();
+            info[LOCKED_ENVIRONMENT_NAME] = next < ENVIRONMENTS.Length ? ENVIRONMENTS[next] : string.Empty;
+            info[DISTANCE_TO_UNLOCK_ENVIRONMENT] = next < ENVIRONMENTS.Length ? ENVIRONMENT_UNLOCK_DISTANCES[next] - Player.HighScore : 0;
         }
 
         /// <summary>

@@ -37,9 +37,15 @@ public class RewardsTests
                 PlayerPrefs.SetInt("gameRated", 1);
             });
 
+            // A locked character is offered by name, and the tap asks the store for it.
+            string locked = (string)Session.info[Session.RANDOM_LOCKED_CHARACTER_HANDLER];
             Assert.Equal(I18N.CallToActions.Get("ClaimCoinBoxTime"), Banner(1));
-            Assert.Equal(I18N.CallToActions.Format("NextMisteryInXCoins", 380), Banner(2));
-            Assert.False(Host.Click("menu_main_callToAction2"));
+            Assert.Equal(I18N.CallToActions.Format("BuyCharacter", Game.Characters[locked].Name), Banner(2));
+            string printed = TestGame.Printed(delegate { Assert.True(Host.Click("menu_main_callToAction2")); TestGame.Wait(3); });
+            Assert.Contains("Store: purchase of " + locked + " failed", printed);
+            Assert.Contains(Error(), TestGame.Show());
+            Assert.True(Host.Click("firstButton"));
+            TestGame.Wait(3);
             Assert.True(Host.Click("menu_main_callToAction1"));
             TestGame.Wait(1);
             Assert.Contains("menu_coin_box [button]", TestGame.Show());
@@ -179,7 +185,7 @@ public class RewardsTests
             Assert.Equal(220, Player.TweetCoins);
 
             BackToTheMenu();
-            Assert.Equal(I18N.CallToActions.Format("NextMisteryInXCoins", 280), Banner(2));
+            Assert.Equal(I18N.CallToActions.Format("BuyCharacter", Session.info[Session.RANDOM_LOCKED_CHARACTER_NAME]), Banner(2));
         }
         finally
         {

@@ -146,16 +146,34 @@ public class TwitterTests
 
     /// <summary>
     /// A player past the running tutorial, on easy terrain all along, the first threat after 20 m.
+    /// The tweets, when given, replace the sample feed (newest first); edit changes the account too.
     /// </summary>
-    static void StartARunnerWithThreatsEvery(int meters)
+    static void StartARunnerWithThreatsEvery(int meters, string tweets = null, System.Action<PlayFabServer.Account> edit = null)
     {
-        TestGame.StartAgainWith(delegate (PlayFabServer.Account account)
+        string path = Twitter.TweetsPath;
+        if (tweets != null)
         {
-            account.ReadOnlyData["RunningTutorialCompleted"] = "true";
-        }, delegate
+            Twitter.TweetsPath = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(Twitter.TweetsPath, tweets);
+        }
+        try
         {
-            PlayFabServer.TitleData["TerrainInfo"] = "{\"FrequencyInMeters\":100000,\"MaxDifficultyInMeters\":100000,\"RestTimeInSeconds\":3,\"ThreatsFrequencyInMeters\":" + meters + ",\"FirstThreatPositionInMeters\":20}";
-        });
+            TestGame.StartAgainWith(delegate (PlayFabServer.Account account)
+            {
+                account.ReadOnlyData["RunningTutorialCompleted"] = "true";
+                if (edit != null)
+                {
+                    edit(account);
+                }
+            }, delegate
+            {
+                PlayFabServer.TitleData["TerrainInfo"] = "{\"FrequencyInMeters\":100000,\"MaxDifficultyInMeters\":100000,\"RestTimeInSeconds\":3,\"ThreatsFrequencyInMeters\":" + meters + ",\"FirstThreatPositionInMeters\":20}";
+            });
+        }
+        finally
+        {
+            Twitter.TweetsPath = path;
+        }
     }
 
     [Fact]
@@ -192,17 +210,7 @@ public class TwitterTests
     public void TheKnightLaysOneChunkAndItsTweetMakesWayForTheNextThreat()
     {
         // The source lists the newest first: the knight's tweet is queued before the anvil's.
-        string path = Twitter.TweetsPath;
-        Twitter.TweetsPath = System.IO.Path.GetTempFileName();
-        System.IO.File.WriteAllText(Twitter.TweetsPath, "[{ \"id\": \"2\", \"name\": \"A\", \"screenName\": \"a\", \"text\": \"#anvil\" }, { \"id\": \"1\", \"name\": \"K\", \"screenName\": \"k\", \"text\": \"#knight\" }]");
-        try
-        {
-            StartARunnerWithThreatsEvery(40);
-        }
-        finally
-        {
-            Twitter.TweetsPath = path;
-        }
+        StartARunnerWithThreatsEvery(40, "[{ \"id\": \"2\", \"name\": \"A\", \"screenName\": \"a\", \"text\": \"#anvil\" }, { \"id\": \"1\", \"name\": \"K\", \"screenName\": \"k\", \"text\": \"#knight\" }]");
         Tweet knight = Backend.PeekTweet();
         Assert.Equal("k", knight.screenName);
         Assert.True(Host.Click("menu_main_playButton"));
@@ -241,13 +249,14 @@ public class TwitterTests
     }
 
     /// <summary>
-    /// The menu banner that shows the text of that key, or null.
+    /// The menu banner that shows the text of that key with those values, or null.
     /// </summary>
-    static string Banner(string textKey)
+    static string Banner(string textKey, params object[] values)
     {
+        string text = values.Length > 0 ? I18N.CallToActions.Format(textKey, values) : I18N.CallToActions.Get(textKey);
         for (int i = 1; i <= 2; i++)
         {
-            if (Host.Find("menu_main_callToAction" + i).GetComponent<CallToActionController>().textRenderer.text == I18N.CallToActions.Get(textKey))
+            if (Host.Find("menu_main_callToAction" + i).GetComponent<CallToActionController>().textRenderer.text == text)
             {
                 return "menu_main_callToAction" + i;
             }
@@ -292,5 +301,26 @@ public class TwitterTests
         Assert.Contains("menu_main_playButton [button]", TestGame.Show());
         PlayAndDie();
         Assert.NotNull(Banner("ShareDeath"));
+    }
+
+    [Fact]
+    public void TheMissionsProgressOpensThePopUpAndATweetsThreatThatKillsCanBeShared()
+    {
+        // The coin box was claimed just now, so the banners below it show.
+        StartARunnerWithThreatsEvery(40, "[{ \"id\": \"1\", \"name\": \"A\", \"screenName\": \"a\", \"text\": \"#anvil\" }]", delegate (PlayFabServer.Account account)
+        {
+            account.ReadOnlyData["RewardPreviousClaimTimestamp"] = ((long)(PlayFabServer.Now - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc)).TotalMilliseconds).ToString();
+            account.Statistics[account.Mission.Statistic] = 1;
+        });
+        Assert.True(Host.Click(Banner("MissionProgress", 1, PlayFabServer.Current.Mission.Objective)));
+        TestGame.Wait(2);
+        Assert.Contains("menu_dailyMissionPopUp/popupProgress", TestGame.Show());
+        Assert.True(Host.Click("menu_backButton"));
+        TestGame.Wait(3);
+
+        Assert.True(Host.Click("menu_main_playButton"));
+        TestGame.Wait(40);
+        string printed = TestGame.Printed(delegate { Assert.True(Host.Click(Banner("TwitterKilledYou", "a"))); TestGame.Wait(1); });
+        Assert.Contains("Twitter composer: " + I18N.Tweets.Format("killedBy", "a"), printed);
     }
 }
