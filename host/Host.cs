@@ -41,7 +41,7 @@ public static class Host
     }
 
     /// <summary>
-    /// Runs one command; returns false on quit.
+    /// Runs one command; returns false on quit, or once the game has quit, as the player then ends.
     /// </summary>
     public static bool Execute(string line)
     {
@@ -85,7 +85,7 @@ public static class Host
                 Console.WriteLine("[host] unknown command: " + words[0]);
                 break;
         }
-        return true;
+        return !Application.quitRequested;
     }
 
     public static void Step()
@@ -107,7 +107,7 @@ public static class Host
     public static void Wait(float seconds)
     {
         int frames = Mathf.RoundToInt(seconds / FRAME);
-        for (int i = 0; i < frames; i++)
+        for (int i = 0; i < frames && !Application.quitRequested; i++)
         {
             Step();
         }

@@ -851,6 +851,17 @@ public class PlaySceneController : SceneController {
         // and hideTime 0, the play button starts after 1.5 + 0.6 + 0.5 = 2.6 s and lands at 3.2 s.
         float menuIntroDelayed = (stateMachine.GetPreviousState() == null) ? 1.5f : 0f;
 
+        // Exit tweens may still be running if the player comes back quickly. Killing them first
+        // stops them switching the buttons off once they complete.
+        menu_main_callToAction1.DOKill();
+        menu_main_callToAction2.DOKill();
+        menu_main_playButton.DOKill();
+        menu_main_twitterButton.DOKill();
+        menu_main_achievementsButton.DOKill();
+        menu_main_leaderboardButton.DOKill();
+        menu_main_shareButton.DOKill();
+        menu_main_character_button.DOKill();
+
         menu_main_callToAction1.gameObject.SetActive(true);
         menu_main_callToAction2.gameObject.SetActive(true);
         menu_main_playButton.gameObject.SetActive(true);
@@ -1366,7 +1377,10 @@ public class PlaySceneController : SceneController {
     /// </summary>
     IEnumerator DeactivateGameObject(GameObject go) {
         yield return new WaitForSeconds(0.05f);
-        go.SetActive(false);
+        // An object tweened in again meanwhile stays on.
+        if (!DOTween.IsTweening(go.transform)) {
+            go.SetActive(false);
+        }
     }
 
     /// <summary>

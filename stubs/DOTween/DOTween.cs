@@ -43,6 +43,11 @@ namespace DG.Tweening
             return count;
         }
 
+        public static bool IsTweening(object targetOrId)
+        {
+            return tweens.Exists(t => !IsOver(t) && Equals(t.target, targetOrId));
+        }
+
         private static bool IsOver(Tween t)
         {
             return t.killed || t.done;

@@ -39,8 +39,20 @@ public class PlaySceneTests
 
         Host.Key(KeyCode.Escape);
         TestGame.Wait(1);
-        Assert.True(Host.Click("secondButton"));
+        Assert.False(Host.Execute("click secondButton"));
         Assert.True(Application.quitRequested);
+    }
+
+    [Fact]
+    public void ComingBackToTheMenuWhileItsButtonsLeaveKeepsThem()
+    {
+        TestGame.StartOnTheMainMenu(0);
+        Assert.True(Host.Click("menu_settingsButton"));
+        TestGame.Wait(0.5f);
+        Host.Key(KeyCode.Escape);
+        TestGame.Wait(3);
+        Assert.Contains("menu_main_achievementsButton [button]", TestGame.Show());
+        Assert.True(Host.Click("menu_main_playButton"));
     }
 
     [Fact]

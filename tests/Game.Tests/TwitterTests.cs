@@ -264,6 +264,14 @@ public class TwitterTests
         return null;
     }
 
+    /// <summary>
+    /// The free coin box claimed just now, so that the banners below it show.
+    /// </summary>
+    static void ClaimedTheCoinBoxJustNow(PlayFabServer.Account account)
+    {
+        account.ReadOnlyData["RewardPreviousClaimTimestamp"] = ((long)(PlayFabServer.Now - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc)).TotalMilliseconds).ToString();
+    }
+
     static void PlayAndDie()
     {
         Assert.True(Host.Click("menu_main_playButton"));
@@ -275,7 +283,7 @@ public class TwitterTests
     [Fact]
     public void TheDeathCardPaysOncePerDeathAndANewHighScoreCanBeShared()
     {
-        TestGame.StartOnTheMainMenu(0);
+        TestGame.StartAgainWith(ClaimedTheCoinBoxJustNow);
         Assert.Null(Banner("ShareDeath"));
         PlayAndDie();
         int coins = PlayFabServer.Current.Coins;
@@ -301,15 +309,21 @@ public class TwitterTests
         Assert.Contains("menu_main_playButton [button]", TestGame.Show());
         PlayAndDie();
         Assert.NotNull(Banner("ShareDeath"));
+
+        // Started again, the first run comes out the same: it only ties the best score.
+        TestGame.Restart();
+        TestGame.Wait(8);
+        PlayAndDie();
+        Assert.Equal(Player.HighScore, (int)Session.info[Session.SCORE_LAST_RUN]);
+        Assert.Null(Banner("NewHiScore"));
     }
 
     [Fact]
     public void TheMissionsProgressOpensThePopUpAndATweetsThreatThatKillsCanBeShared()
     {
-        // The coin box was claimed just now, so the banners below it show.
         StartARunnerWithThreatsEvery(40, "[{ \"id\": \"1\", \"name\": \"A\", \"screenName\": \"a\", \"text\": \"#anvil\" }]", delegate (PlayFabServer.Account account)
         {
-            account.ReadOnlyData["RewardPreviousClaimTimestamp"] = ((long)(PlayFabServer.Now - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc)).TotalMilliseconds).ToString();
+            ClaimedTheCoinBoxJustNow(account);
             account.Statistics[account.Mission.Statistic] = 1;
         });
         Assert.True(Host.Click(Banner("MissionProgress", 1, PlayFabServer.Current.Mission.Objective)));
