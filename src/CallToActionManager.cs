@@ -4,9 +4,10 @@ using UnityEngine;
 
 /// <summary>
 /// Fills the menu's banners from the banner list in Resources/Call To Actions/Config. The list is in
-/// priority order: each banner whose condition holds now goes to the next free controller, until
-/// every controller has one. A controller left without a banner keeps its previous one, so the list
-/// should end with banners whose condition is CTATrue.
+/// priority order: the first controller takes the first banner whose condition holds now, and each
+/// further controller takes one at random of the other banners whose condition holds. A controller
+/// left without a banner keeps its previous one, so the list should end with banners whose
+/// condition is CTATrue.
 /// </summary>
 public class CallToActionManager : MonoBehaviour
 {
@@ -21,16 +22,20 @@ public class CallToActionManager : MonoBehaviour
         {
             config = JsonUtility.FromJson<Config>(Resources.Load<TextAsset>(configPath).text);
         }
-        int next = 0;
-        for (int i = 0; i < config.callToActions.Count && next < controllers.Count; i++)
+        List<CallToAction> holding = new List<CallToAction>();
+        foreach (CallToAction callToAction in config.callToActions)
         {
-            CallToAction callToAction = config.callToActions[i];
             CTACondition condition = (CTACondition)Activator.CreateInstance(Type.GetType(callToAction.ctaCondition));
             if (condition.CheckCondition())
             {
-                controllers[next].SetCallToAction(callToAction);
-                next++;
+                holding.Add(callToAction);
             }
+        }
+        for (int next = 0; next < controllers.Count && holding.Count > 0; next++)
+        {
+            int pick = next == 0 ? 0 : UnityEngine.Random.Range(0, holding.Count);
+            controllers[next].SetCallToAction(holding[pick]);
+            holding.RemoveAt(pick);
         }
     }
 

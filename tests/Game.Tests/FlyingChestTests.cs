@@ -15,12 +15,14 @@ public class FlyingChestTests
         });
         Assert.True(Host.Click("menu_main_playButton"));
         // The run is fixed by the seed: a jump on the flat start, one over the saw at 110 m; the
-        // first threat (about 186 m) makes five, the chest comes and meets the runner at 235 m.
+        // first threat makes five, the chest comes, and a jump at 225 m meets it.
+        TestGame.Wait(4.1f);
+        Host.Tap();
+        TestGame.Wait(14.8f);
+        Host.Tap();
+        TestGame.Wait(21.2f);
+        Host.Tap();
         TestGame.Wait(4);
-        Host.Tap();
-        TestGame.Wait(14.9f);
-        Host.Tap();
-        TestGame.Wait(24);
         Assert.True(Session.isChestCollected);
         Assert.Equal(0, PlayerPrefs.GetInt("threatsCount", -1));
     }

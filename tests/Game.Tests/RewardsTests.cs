@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using PlayFab;
 using SweetMeat;
 using UnityEngine;
@@ -7,9 +8,9 @@ using Xunit;
 
 public class RewardsTests
 {
-    static string Banner(int i)
+    static string Text(string banner)
     {
-        return Host.Find("menu_main_callToAction" + i).GetComponent<CallToActionController>().textRenderer.text;
+        return Host.Find(banner).GetComponent<CallToActionController>().textRenderer.text;
     }
 
     static string Error()
@@ -17,16 +18,8 @@ public class RewardsTests
         return "\"" + I18N.Dialogs.Get("temporaryUnavailable", I18NBundle.CaseType.FIRST_LETTER_UPPER) + "\"";
     }
 
-    static void BackToTheMenu()
-    {
-        Assert.True(Host.Click("menu_settingsButton"));
-        TestGame.Wait(3);
-        Assert.True(Host.Click("menu_backButton"));
-        TestGame.Wait(3);
-    }
-
     [Fact]
-    public void TheMenuShowsTheFirstTwoBannersWhoseConditionsHoldWithTheSessionsValues()
+    public void TheFirstBannerThatHoldsLeadsAndTheSecondIsDrawnAmongTheOthersWithTheSessionsValues()
     {
         MoPub.FailAds = true;
         try
@@ -37,10 +30,28 @@ public class RewardsTests
                 PlayerPrefs.SetInt("gameRated", 1);
             });
 
+            // Each menu entry keeps the coin box first and draws the second among the others that hold.
+            HashSet<string> drawn = new HashSet<string>();
+            for (int i = 0; i < 30 && drawn.Count < 3; i++)
+            {
+                Assert.Equal(I18N.CallToActions.Get("ClaimCoinBoxTime"), Text("menu_main_callToAction1"));
+                string second = Host.Find("menu_main_callToAction2").GetComponent<CallToActionController>().debugCallToAction.name;
+                if (second == "NextMysteryInXCoins")
+                {
+                    Assert.Equal(I18N.CallToActions.Format("NextMisteryInXCoins", Game.MysteryBoxCost - 120), Text("menu_main_callToAction2"));
+                }
+                if (second == "BuyCharacter" || second == "NextMysteryInXCoins" || second == "SendHashtag")
+                {
+                    drawn.Add(second);
+                }
+                TestGame.BackToTheMenu();
+            }
+            Assert.Equal(3, drawn.Count);
+
             // A locked character is offered by name, and the tap asks the store for it.
+            Assert.Equal("menu_main_callToAction2", TestGame.MenuWithBanner("BuyCharacter"));
             string locked = (string)Session.info[Session.RANDOM_LOCKED_CHARACTER_HANDLER];
-            Assert.Equal(I18N.CallToActions.Get("ClaimCoinBoxTime"), Banner(1));
-            Assert.Equal(I18N.CallToActions.Format("BuyCharacter", Game.Characters[locked].Name), Banner(2));
+            Assert.Equal(I18N.CallToActions.Format("BuyCharacter", Game.Characters[locked].Name), Text("menu_main_callToAction2"));
             string printed = TestGame.Printed(delegate { Assert.True(Host.Click("menu_main_callToAction2")); TestGame.Wait(3); });
             Assert.Contains("Store: purchase of " + locked + " failed", printed);
             Assert.Contains(Error(), TestGame.Show());
@@ -77,7 +88,7 @@ public class RewardsTests
         Assert.True(Host.Click("menu_coin_box"));
         TestGame.Wait(3);
         Assert.Contains("Coins Container/counter: \"0100\"", TestGame.Show());
-        Assert.StartsWith(I18N.CallToActions.Format("FreeGiftInTime", "03:59:5"), Banner(2));
+        Assert.StartsWith(I18N.CallToActions.Format("FreeGiftInTime", "03:5"), Text(TestGame.MenuWithBanner("FreeGiftInTime")));
         Assert.InRange(Player.NextRewardTime, DateTime.UtcNow.AddMinutes(239), DateTime.UtcNow.AddMinutes(240));
     }
 
@@ -103,8 +114,7 @@ public class RewardsTests
     public void ARewardedVideoPlaysAndThenGivesItsCoinsInABox()
     {
         TestGame.StartOnTheMainMenu(0);
-        Assert.Equal(I18N.CallToActions.Get("EarnCoinWatchVideo"), Banner(2));
-        Assert.True(Host.Click("menu_main_callToAction2"));
+        Assert.True(Host.Click(TestGame.MenuWithBanner("EarnCoinWatchVideo")));
         TestGame.Wait(0.5f);
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal(1, PlayFabServer.Current.UnrewardedAds);
@@ -125,10 +135,11 @@ public class RewardsTests
     public void AnAdThatFailsShowsTheErrorDialogAndGoesBackToTheMenu()
     {
         TestGame.StartOnTheMainMenu(0);
+        string video = TestGame.MenuWithBanner("EarnCoinWatchVideo");
         MoPub.FailAds = true;
         try
         {
-            Assert.True(Host.Click("menu_main_callToAction2"));
+            Assert.True(Host.Click(video));
             TestGame.Wait(1);
             Assert.Contains(Error(), TestGame.Show());
             Assert.Equal(1f, Time.timeScale);
@@ -149,8 +160,7 @@ public class RewardsTests
     public void AMysteryBoxSpendsTheCoinsAndRevealsALockedCharacter()
     {
         TestGame.StartOnTheMainMenu(600);
-        Assert.Equal(I18N.CallToActions.Get("UnlockMisteryBox"), Banner(2));
-        Assert.True(Host.Click("menu_main_callToAction2"));
+        Assert.True(Host.Click(TestGame.MenuWithBanner("UnlockMysteryBox")));
         TestGame.Wait(3);
         PlayFabServer.Account account = PlayFabServer.Current;
         Assert.Equal(100, account.Coins);
@@ -179,13 +189,9 @@ public class RewardsTests
         try
         {
             TestGame.StartOnTheMainMenu(120);
-            Assert.Equal(I18N.CallToActions.Get("RateUs"), Banner(2));
-            Assert.True(Host.Click("menu_main_callToAction2"));
+            Assert.True(Host.Click(TestGame.MenuWithBanner("RateUs")));
             Assert.True(Player.GameRated);
             Assert.Equal(220, Player.TweetCoins);
-
-            BackToTheMenu();
-            Assert.Equal(I18N.CallToActions.Format("BuyCharacter", Session.info[Session.RANDOM_LOCKED_CHARACTER_NAME]), Banner(2));
         }
         finally
         {

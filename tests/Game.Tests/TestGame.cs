@@ -68,6 +68,43 @@ public static class TestGame
     }
 
     /// <summary>
+    /// The menu's banner that shows the call to action of that name (Call To Actions/Config), or null.
+    /// </summary>
+    public static string Banner(string name)
+    {
+        for (int i = 1; i <= 2; i++)
+        {
+            CallToAction shown = Host.Find("menu_main_callToAction" + i).GetComponent<CallToActionController>().debugCallToAction;
+            if (shown != null && shown.name == name)
+            {
+                return "menu_main_callToAction" + i;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Enters the main menu again (the settings, then back) until that call to action shows: the
+    /// second banner is drawn at random.
+    /// </summary>
+    public static string MenuWithBanner(string name)
+    {
+        for (int i = 0; i < 30 && Banner(name) == null; i++)
+        {
+            BackToTheMenu();
+        }
+        return Banner(name);
+    }
+
+    public static void BackToTheMenu()
+    {
+        Assert.True(Host.Click("menu_settingsButton"));
+        Wait(3);
+        Assert.True(Host.Click("menu_backButton"));
+        Wait(3);
+    }
+
+    /// <summary>
     /// What the game prints while the action runs.
     /// </summary>
     public static string Printed(Action action)

@@ -179,9 +179,9 @@ public class TwitterTests
     [Fact]
     public void ATweetsHashtagBecomesAThreatThatActsAndEndsAtTheBillboard()
     {
-        StartARunnerWithThreatsEvery(300);
+        StartARunnerWithThreatsEvery(300, "[{ \"id\": \"1\", \"name\": \"N\", \"screenName\": \"n\", \"text\": \"Still can't sleep #halfgravity\" }]");
         Tweet tweet = Backend.PeekTweet();
-        Assert.Equal("nightowl", tweet.screenName);
+        Assert.Equal("n", tweet.screenName);
         Vector2 gravity = Physics2D.gravity;
         Assert.True(Host.Click("menu_main_playButton"));
 
@@ -249,22 +249,6 @@ public class TwitterTests
     }
 
     /// <summary>
-    /// The menu banner that shows the text of that key with those values, or null.
-    /// </summary>
-    static string Banner(string textKey, params object[] values)
-    {
-        string text = values.Length > 0 ? I18N.CallToActions.Format(textKey, values) : I18N.CallToActions.Get(textKey);
-        for (int i = 1; i <= 2; i++)
-        {
-            if (Host.Find("menu_main_callToAction" + i).GetComponent<CallToActionController>().textRenderer.text == text)
-            {
-                return "menu_main_callToAction" + i;
-            }
-        }
-        return null;
-    }
-
-    /// <summary>
     /// The free coin box claimed just now, so that the banners below it show.
     /// </summary>
     static void ClaimedTheCoinBoxJustNow(PlayFabServer.Account account)
@@ -284,10 +268,10 @@ public class TwitterTests
     public void TheDeathCardPaysOncePerDeathAndANewHighScoreCanBeShared()
     {
         TestGame.StartAgainWith(ClaimedTheCoinBoxJustNow);
-        Assert.Null(Banner("ShareDeath"));
+        Assert.Null(TestGame.Banner("ShareDeath"));
         PlayAndDie();
         int coins = PlayFabServer.Current.Coins;
-        Assert.True(Host.Click(Banner("ShareDeath")));
+        Assert.True(Host.Click(TestGame.Banner("ShareDeath")));
         TestGame.Wait(3);
         Assert.Equal(Twitter.SampleUserName, PlayerPrefs.GetString("customID"));
         Assert.Equal(coins + 100, PlayFabServer.Current.Coins);
@@ -298,8 +282,8 @@ public class TwitterTests
         Assert.Contains("Coins Container/counter: \"" + (coins + 100).ToString("0000") + "\"", TestGame.Show());
 
         // The banner gives way until the next death; the high score's banner shows.
-        Assert.Null(Banner("ShareDeath"));
-        string printed = TestGame.Printed(delegate { Assert.True(Host.Click(Banner("NewHiScore"))); TestGame.Wait(1); });
+        Assert.Null(TestGame.Banner("ShareDeath"));
+        string printed = TestGame.Printed(delegate { Assert.True(Host.Click(TestGame.Banner("NewHiScore"))); TestGame.Wait(1); });
         Assert.Contains("Twitter composer: " + I18N.Tweets.Format("newHighscore", Player.HighScore.ToString()), printed);
         Assert.True(Player.HighScore > 0);
 
@@ -308,14 +292,14 @@ public class TwitterTests
         Assert.Equal(coins + 100, PlayFabServer.Current.Coins);
         Assert.Contains("menu_main_playButton [button]", TestGame.Show());
         PlayAndDie();
-        Assert.NotNull(Banner("ShareDeath"));
+        Assert.NotNull(TestGame.Banner("ShareDeath"));
 
         // Started again, the first run comes out the same: it only ties the best score.
         TestGame.Restart();
         TestGame.Wait(8);
         PlayAndDie();
         Assert.Equal(Player.HighScore, (int)Session.info[Session.SCORE_LAST_RUN]);
-        Assert.Null(Banner("NewHiScore"));
+        Assert.False(((CTACondition)System.Activator.CreateInstance(typeof(CTACondition).Assembly.GetType("CTACheckNewHighscore"))).CheckCondition());
     }
 
     [Fact]
@@ -326,7 +310,8 @@ public class TwitterTests
             ClaimedTheCoinBoxJustNow(account);
             account.Statistics[account.Mission.Statistic] = 1;
         });
-        Assert.True(Host.Click(Banner("MissionProgress", 1, PlayFabServer.Current.Mission.Objective)));
+        Assert.Equal(I18N.CallToActions.Format("MissionProgress", 1, PlayFabServer.Current.Mission.Objective), Host.Find("menu_main_callToAction1").GetComponent<CallToActionController>().textRenderer.text);
+        Assert.True(Host.Click(TestGame.Banner("MissionProgress")));
         TestGame.Wait(2);
         Assert.Contains("menu_dailyMissionPopUp/popupProgress", TestGame.Show());
         Assert.True(Host.Click("menu_backButton"));
@@ -334,7 +319,7 @@ public class TwitterTests
 
         Assert.True(Host.Click("menu_main_playButton"));
         TestGame.Wait(40);
-        string printed = TestGame.Printed(delegate { Assert.True(Host.Click(Banner("TwitterKilledYou", "a"))); TestGame.Wait(1); });
+        string printed = TestGame.Printed(delegate { Assert.True(Host.Click(TestGame.MenuWithBanner("TwitterKilledYou"))); TestGame.Wait(1); });
         Assert.Contains("Twitter composer: " + I18N.Tweets.Format("killedBy", "a"), printed);
     }
 }
