@@ -1321,6 +1321,9 @@ public class PlaySceneController : SceneController {
     }
 
     public void ShowDailyMissionPopUp() {
+        menu_dailyMissionPopUp_shadowImage.DOKill();
+        menu_dailyMissionPopUp.DOKill();
+
         menu_dailyMissionPopUp_shadowImage.gameObject.SetActive(true);
         menu_dailyMissionPopUp.gameObject.SetActive(true);
 
@@ -1482,6 +1485,7 @@ public class PlaySceneController : SceneController {
             controller.RefreshDailyMissionValues();
             if (!controller.RefreshDailyMissionTime() && !Player.CurrentDailyMission.Completed) {
                 controller.GoToMainMenu();
+                return;
             }
 
             controller.ShowDailyMissionPopUp();

@@ -57,7 +57,7 @@ public class DailyMissionTests
     }
 
     [Fact]
-    public void TheRewardOfACompletedMissionIsPaidOnce()
+    public void TheRewardOfACompletedMissionIsPaidOnceAndItsPopUpStaysUntilThen()
     {
         StartWithADistanceMission(20);
         PlayFabServer.Current.Mission.Completed = true;
@@ -65,6 +65,12 @@ public class DailyMissionTests
         PlayFabServer.Save();
         TestGame.Restart();
         TestGame.Wait(8);
+        // The first pop-up's close button opens it again, without that button, until claimed.
+        Assert.True(Host.Click("menu_dailyMissionPopUpCloseButton"));
+        TestGame.Wait(4);
+        string popUp = TestGame.Show();
+        Assert.Contains(POPUP + "popupTime: \"" + I18N.DailyMissions.Get("claim") + "\"", popUp);
+        Assert.DoesNotContain("menu_dailyMissionPopUpCloseButton", popUp);
         Assert.True(Host.Click("menu_dailyMissionPopUp"));
         TestGame.Wait(2);
         Assert.True(Host.Click("menu_coin_box"));
