@@ -8,11 +8,6 @@ using Xunit;
 
 public class RewardsTests
 {
-    static string Text(string banner)
-    {
-        return Host.Find(banner).GetComponent<CallToActionController>().textRenderer.text;
-    }
-
     static string Error()
     {
         return "\"" + I18N.Dialogs.Get("temporaryUnavailable", I18NBundle.CaseType.FIRST_LETTER_UPPER) + "\"";
@@ -34,11 +29,11 @@ public class RewardsTests
             HashSet<string> drawn = new HashSet<string>();
             for (int i = 0; i < 30 && drawn.Count < 3; i++)
             {
-                Assert.Equal(I18N.CallToActions.Get("ClaimCoinBoxTime"), Text("menu_main_callToAction1"));
+                Assert.Equal(I18N.CallToActions.Get("ClaimCoinBoxTime"), TestGame.BannerText("menu_main_callToAction1"));
                 string second = Host.Find("menu_main_callToAction2").GetComponent<CallToActionController>().debugCallToAction.name;
                 if (second == "NextMysteryInXCoins")
                 {
-                    Assert.Equal(I18N.CallToActions.Format("NextMisteryInXCoins", Game.MysteryBoxCost - 120), Text("menu_main_callToAction2"));
+                    Assert.Equal(I18N.CallToActions.Format("NextMisteryInXCoins", Game.MysteryBoxCost - 120), TestGame.BannerText("menu_main_callToAction2"));
                 }
                 if (second == "BuyCharacter" || second == "NextMysteryInXCoins" || second == "SendHashtag")
                 {
@@ -51,7 +46,7 @@ public class RewardsTests
             // A locked character is offered by name, and the tap asks the store for it.
             Assert.Equal("menu_main_callToAction2", TestGame.MenuWithBanner("BuyCharacter"));
             string locked = (string)Session.info[Session.RANDOM_LOCKED_CHARACTER_HANDLER];
-            Assert.Equal(I18N.CallToActions.Format("BuyCharacter", Game.Characters[locked].Name), Text("menu_main_callToAction2"));
+            Assert.Equal(I18N.CallToActions.Format("BuyCharacter", Game.Characters[locked].Name), TestGame.BannerText("menu_main_callToAction2"));
             string printed = TestGame.Printed(delegate { Assert.True(Host.Click("menu_main_callToAction2")); TestGame.Wait(3); });
             Assert.Contains("Store: purchase of " + locked + " failed", printed);
             Assert.Contains(Error(), TestGame.Show());
@@ -88,7 +83,7 @@ public class RewardsTests
         Assert.True(Host.Click("menu_coin_box"));
         TestGame.Wait(3);
         Assert.Contains("Coins Container/counter: \"0100\"", TestGame.Show());
-        Assert.StartsWith(I18N.CallToActions.Format("FreeGiftInTime", "03:5"), Text(TestGame.MenuWithBanner("FreeGiftInTime")));
+        Assert.StartsWith(I18N.CallToActions.Format("FreeGiftInTime", "03:5"), TestGame.BannerText(TestGame.MenuWithBanner("FreeGiftInTime")));
         Assert.InRange(Player.NextRewardTime, DateTime.UtcNow.AddMinutes(239), DateTime.UtcNow.AddMinutes(240));
     }
 

@@ -83,6 +83,11 @@ public static class TestGame
         return null;
     }
 
+    public static string BannerText(string banner)
+    {
+        return Host.Find(banner).GetComponent<CallToActionController>().textRenderer.text;
+    }
+
     /// <summary>
     /// Enters the main menu again (the settings, then back) until that call to action shows: the
     /// second banner is drawn at random.

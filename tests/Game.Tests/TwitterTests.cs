@@ -310,7 +310,7 @@ public class TwitterTests
             ClaimedTheCoinBoxJustNow(account);
             account.Statistics[account.Mission.Statistic] = 1;
         });
-        Assert.Equal(I18N.CallToActions.Format("MissionProgress", 1, PlayFabServer.Current.Mission.Objective), Host.Find("menu_main_callToAction1").GetComponent<CallToActionController>().textRenderer.text);
+        Assert.Equal(I18N.CallToActions.Format("MissionProgress", 1, PlayFabServer.Current.Mission.Objective), TestGame.BannerText("menu_main_callToAction1"));
         Assert.True(Host.Click(TestGame.Banner("MissionProgress")));
         TestGame.Wait(2);
         Assert.Contains("menu_dailyMissionPopUp/popupProgress", TestGame.Show());
