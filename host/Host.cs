@@ -299,7 +299,7 @@ public static class Host
                 RuntimeHelpers.RunClassConstructor(type.TypeHandle);
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!field.IsLiteral && !field.IsInitOnly)
+                    if (!field.IsLiteral && (!field.IsInitOnly || !field.FieldType.IsValueType))
                     {
                         initialStatics[field] = Copy(field.GetValue(null));
                     }
@@ -308,7 +308,22 @@ public static class Host
         }
         foreach (KeyValuePair<FieldInfo, object> initial in initialStatics)
         {
-            initial.Key.SetValue(null, Copy(initial.Value));
+            if (!initial.Key.IsInitOnly)
+            {
+                initial.Key.SetValue(null, Copy(initial.Value));
+            }
+            else if (initial.Value != null && !(initial.Value is string || initial.Value is Array || initial.Value is Type || initial.Value is UnityEngine.Object))
+            {
+                // A read-only field keeps its object: its fields are put back instead.
+                object current = initial.Key.GetValue(null);
+                for (Type type = current.GetType(); type != null; type = type.BaseType)
+                {
+                    foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        field.SetValue(current, Copy(field.GetValue(initial.Value)));
+                    }
+                }
+            }
         }
     }
 
