@@ -315,8 +315,8 @@ public class Backend : MonoBehaviour {
     public static void LoginWithTwitter() {
         // The gears stay visible until one of the two login handlers hides them.
         Dialogs.ShowGears(0.4f);
-        // These handlers are added for a single login attempt. The success path removes them
-        // again, so repeated calls to LoginWithTwitter do not stack duplicate links to the game
+        // These handlers are added for a single login attempt. Both paths remove them again, so
+        // repeated calls to LoginWithTwitter do not stack duplicate links to the game
         // server account.
         twitterBackend.successfulLoginListeners += LinkTwitterAndPlayFabAccounts;
         twitterBackend.failedLoginListeners += FailedTwitterLogin;
@@ -342,6 +342,8 @@ public class Backend : MonoBehaviour {
     private static void FailedTwitterLogin(ApiError error) {
         Debug.Log("Twitter login error: " + error.code);
         Dialogs.HideGears(0.25f);
+        twitterBackend.successfulLoginListeners -= LinkTwitterAndPlayFabAccounts;
+        twitterBackend.failedLoginListeners -= FailedTwitterLogin;
         Dialogs.ShowError(I18N.Dialogs.Get("twitterLoginError", I18NBundle.CaseType.FIRST_LETTER_UPPER), I18N.Dialogs.Get("ok", I18NBundle.CaseType.ALL_UPPER), 
             delegate {
                 Dialogs.CloseDialog(0.4f);
@@ -607,6 +609,7 @@ public class Backend : MonoBehaviour {
     /// on afterwards.
     /// </summary>
     public static void ShowAdrenalineShotVideoAd() {
+        muted = false;
         if(!AudioSnapshots.Muted) {
             AudioSnapshots.TurnOff(0f, false);
             muted = true;
@@ -647,6 +650,7 @@ public class Backend : MonoBehaviour {
     /// Uses the same mute-then-show order as the adrenaline shot ad.
     /// </summary>
     public static void ShowChestVideoAd() {
+        muted = false;
         if(!AudioSnapshots.Muted) {
             AudioSnapshots.TurnOff(0f, false);
             muted = true;
@@ -682,6 +686,7 @@ public class Backend : MonoBehaviour {
     /// Uses the same mute-then-show order as the adrenaline shot ad.
     /// </summary>
     public static void ShowRewardedVideoAd() {
+        muted = false;
         if(!AudioSnapshots.Muted) {
             AudioSnapshots.TurnOff(0f, false);
             muted = true;

@@ -282,6 +282,7 @@ public class CharacterController : MonoBehaviour
         }
 
         hittingWall = false;
+        runTime = 0f;
         this.character = character;
         // Cargar SkeletonData del personje
         string characterId = character.Handler;

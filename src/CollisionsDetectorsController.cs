@@ -97,7 +97,7 @@ public class CollisionsDetectorsController : MonoBehaviour
 			// The proxy is not parented to the character, so its world position is the character's
 			// position plus the bone's world offset.
 			boneProxy.position = new Vector3(transform.position.x + bone.worldX, transform.position.y + bone.worldY, boneProxy.position.z);
-			boneProxy.rotation = Quaternion.AngleAxis(transform.position.z + bone.WorldRotationX, Vector3.forward);
+			boneProxy.rotation = Quaternion.AngleAxis(transform.eulerAngles.z + bone.WorldRotationX, Vector3.forward);
 			// Scale is set only here and is not refreshed per frame.
 			boneProxy.localScale = new Vector3(bone.WorldScaleX, bone.WorldScaleY, 0.0f);
 
@@ -156,7 +156,7 @@ public class CollisionsDetectorsController : MonoBehaviour
 			}
 
 			boneProxy.position = new Vector3(transform.position.x + bone.worldX, transform.position.y + bone.worldY, boneProxy.position.z);
-			boneProxy.rotation = Quaternion.AngleAxis(transform.position.z + bone.WorldRotationX, Vector3.forward);
+			boneProxy.rotation = Quaternion.AngleAxis(transform.eulerAngles.z + bone.WorldRotationX, Vector3.forward);
 		}
 	}
 }

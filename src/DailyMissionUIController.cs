@@ -137,6 +137,8 @@ public class DailyMissionUIController : MonoBehaviour
 			this.hs = hs;
 
 			hsString = hs.ToString(CLOCK_STRING_FORMAT);
+
+			clockTime.text = I18N.DailyMissions.Format("clockTime", hsString, minString);
 		}
 
 		if (this.min != min)
@@ -145,8 +147,6 @@ public class DailyMissionUIController : MonoBehaviour
 
 			minString = min.ToString(CLOCK_STRING_FORMAT);
 
-			// The clock text is rebuilt only when minutes change; an hour change alone does not
-			// rebuild it until the minutes also change.
 			clockTime.text = I18N.DailyMissions.Format("clockTime", hsString, minString);
 		}
 

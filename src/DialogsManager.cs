@@ -54,10 +54,16 @@ public class DialogsManager : MonoBehaviour
 
 	void Start()
 	{
-		// Zero durations hide everything at once on load.
+		// Zero durations hide everything at once on load, but for what another Start has shown.
 		HideShadow(0);
-		CloseDialog(0);
-		HideGears(0);
+		if (!dialogShow)
+		{
+			CloseDialog(0);
+		}
+		if (!gearsShown)
+		{
+			HideGears(0);
+		}
 	}
 
 	void Update()

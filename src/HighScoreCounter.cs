@@ -36,7 +36,6 @@ public class HighScoreCounter : MonoBehaviour
 
     private void Updated()
     {
-        currentValue = SweetMeat.Player.HighScore;
         UpdateCounter();
     }
 

@@ -30,7 +30,7 @@ public class Pair<F, S> {
     }
 
     bool Equals(Pair<F, S> other) {
-        return this.first.Equals(other.first) &&
-            this.second.Equals(other.second);
+        return object.Equals(this.first, other.first) &&
+            object.Equals(this.second, other.second);
     }
 }

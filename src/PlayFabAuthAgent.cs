@@ -205,7 +205,7 @@ public class PlayFabAuthAgent
         PlayFabClientAPI.GetAccountInfo(new GetAccountInfoRequest(),
             accountInfoResult =>
             {
-                if (accountInfoResult.AccountInfo.CustomIdInfo != null)
+                if (accountInfoResult.AccountInfo.CustomIdInfo != null && !string.IsNullOrEmpty(accountInfoResult.AccountInfo.CustomIdInfo.CustomId))
                 {
                     if (twitterHandle == accountInfoResult.AccountInfo.CustomIdInfo.CustomId)
                     {
@@ -304,7 +304,9 @@ public class PlayFabAuthAgent
                 },
                 error =>
                 {
-                    // ERROR: Do Nothing, the scripts just handles that better.
+                    // The client is signed in to the other account now, so this device signs in
+                    // to its own again.
+                    LoginToPlayFab();
                 });
         }, 
             error =>
@@ -462,6 +464,9 @@ public class PlayFabAuthAgent
                 }
                 break;
         }
+
+        authError = error;
+        stateMachine.State = DISCONNECTED;
     }
 
     protected void OnPlayFabAuthComplete()

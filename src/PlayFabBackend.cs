@@ -264,6 +264,9 @@ public class PlayFabBackend : MonoBehaviour {
     void GetCatalogItemsErrorHandler (PlayFabError error) {
         Debug.LogError("Got error getting catalog items:");
         Debug.LogError(error.ErrorMessage);        
+        if (failedCatalogListeners != null) {
+            failedCatalogListeners.Invoke();
+        }
     }
 
     void GetPlayerInventory () {
@@ -520,7 +523,7 @@ public class PlayFabBackend : MonoBehaviour {
             FunctionName = "OnClaimDailyMission"
          };
          
-         PlayFabClientAPI.ExecuteCloudScript(request, ClaimDailyMissionRewardResult, CloudScriptErrorHandler, null);
+         PlayFabClientAPI.ExecuteCloudScript(request, ClaimDailyMissionRewardResult, ClaimDailyMissionRewardErrorHandler, null);
      }
 
     void ClaimDailyMissionRewardResult(ExecuteCloudScriptResult result) {
@@ -565,12 +568,17 @@ public class PlayFabBackend : MonoBehaviour {
             }
             
         } else {
-            // When there is no function result, failedRewardListeners is invoked here instead of
-            // failedDailyMissionRewardListeners.
             Debug.Log("There was a problem with the claim daily mission reward script");
-            if (failedRewardListeners != null) {
-                failedRewardListeners.Invoke("There was a problem claiming the daily mission reward.");
+            if (failedDailyMissionRewardListeners != null) {
+                failedDailyMissionRewardListeners.Invoke("There was a problem claiming the daily mission reward.");
             }
+        }
+    }
+
+    void ClaimDailyMissionRewardErrorHandler(PlayFabError error) {
+        CloudScriptErrorHandler(error);
+        if (failedDailyMissionRewardListeners != null) {
+            failedDailyMissionRewardListeners.Invoke("There was a problem claiming the daily mission reward.");
         }
     }
 

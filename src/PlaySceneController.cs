@@ -1639,11 +1639,11 @@ public class PlaySceneController : SceneController {
         }
 
         void Failed(string message) {
+            controller.stateMachine.State = MAIN_MENU;
             Dialogs.ShowError(I18N.Dialogs.Get("temporaryUnavailable", I18NBundle.CaseType.FIRST_LETTER_UPPER),
                               I18N.Dialogs.Get("tryLater", I18NBundle.CaseType.ALL_UPPER),
                               () => {
                                 Dialogs.CloseDialog();
-                                controller.stateMachine.State = MAIN_MENU;
                               });
             Dialogs.HideGears();
         }
@@ -1691,11 +1691,11 @@ public class PlaySceneController : SceneController {
         }
 
         void Failed(string message) {
+            controller.stateMachine.State = MAIN_MENU;
             Dialogs.ShowError(I18N.Dialogs.Get("temporaryUnavailable", I18NBundle.CaseType.FIRST_LETTER_UPPER),
                               I18N.Dialogs.Get("tryLater", I18NBundle.CaseType.ALL_UPPER),
                               () => {
                                 Dialogs.CloseDialog();
-                                controller.stateMachine.State = MAIN_MENU;
                               });
             Dialogs.HideGears();
         }
@@ -1725,11 +1725,11 @@ public class PlaySceneController : SceneController {
         }
 
         void Failed(string message) {
+            controller.stateMachine.State = MAIN_MENU;
             Dialogs.ShowError(I18N.Dialogs.Get("temporaryUnavailable", I18NBundle.CaseType.FIRST_LETTER_UPPER),
                               I18N.Dialogs.Get("tryLater", I18NBundle.CaseType.ALL_UPPER),
                               () => {
                                 Dialogs.CloseDialog();
-                                controller.stateMachine.State = MAIN_MENU;
                               });
             Dialogs.HideGears();
         }

@@ -42,9 +42,8 @@ public class PolaroidController : MonoBehaviour
 	/// </summary>
 	public void Animate(float delay)
 	{
-		// Killing tweens on the transform stops an earlier show or hide from fighting this
-		// animation. The sequence tweens target the RectTransform, so whether they are killed too
-		// depends on DOTween treating it as the same target.
+		// Killing tweens on the transform stops an earlier show, hide or animation from fighting
+		// this one; the sequence is targeted at the transform for that.
 		DOTween.Kill(transform);
 
 		RectTransform rt = transform as RectTransform;
@@ -54,7 +53,7 @@ public class PolaroidController : MonoBehaviour
 		rt.localEulerAngles = new Vector3(0, 0, 4);
 		rt.localScale = new Vector3(0, 0, 0);
 
-		Sequence sequence = DOTween.Sequence();
+		Sequence sequence = DOTween.Sequence().SetTarget(transform);
 
 		sequence.AppendInterval(delay);
 

@@ -156,8 +156,7 @@ public class Ragdoll : MonoBehaviour {
     boneTable.Add(b, t);
 
     t.position = new Vector3(transform.position.x + b.worldX, transform.position.y + b.worldY, t.position.z);
-    // Adds transform.position.z to the angle, not the transform's rotation.
-    t.rotation = Quaternion.AngleAxis(transform.position.z + b.WorldRotationX, Vector3.forward);
+    t.rotation = Quaternion.AngleAxis(transform.eulerAngles.z + b.WorldRotationX, Vector3.forward);
     t.localScale = new Vector3(b.WorldScaleX, b.WorldScaleY, 0);
 
     Rigidbody2D rb = go.AddComponent<Rigidbody2D>();
@@ -700,7 +699,8 @@ public class Ragdoll : MonoBehaviour {
     foreach(Bone bb in skeleton.Bones) {
       // Depends on skeleton.Bones listing every parent before its children, so a child finds its
       // parent already in freeBones; a later child of a released bone is carried along this way.
-      if(bb == b || freeBones.Contains(bb.Parent)) {
+      // A bone freed by an earlier release keeps its own velocity and entry.
+      if(!freeBones.Contains(bb) && (bb == b || freeBones.Contains(bb.Parent))) {
         // Only the released root is detached in Spine; its descendants keep their parent so their
         // local pose stays relative to it.
         if(bb == b)
@@ -788,9 +788,9 @@ public class Ragdoll : MonoBehaviour {
       // A free bone without a hinge (the released root) is placed relative to the character's own
       // transform, since its parent in Spine is now null.
       Transform controlTransform = transform;
-      if(joint != null) {
-        // Kept from the original: b.parent is cleared for a released root, so b.Parent is the way
-        // to reach the physics parent here.
+      // The released root keeps its hinge until the deferred Destroy runs, so its cleared parent
+      // also marks it.
+      if(joint != null && b.parent != null) {
         Bone parentBone = b.Parent; //Note: do not use b.parentBone. b.parentBone is set to null when parent bone is released.
         controlTransform = boneTable[parentBone];
       }

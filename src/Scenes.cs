@@ -144,7 +144,7 @@ public class Scenes : MonoBehaviour
                 {
                     desired.Load();
                 }
-                else if (preloader.IsActive() && desired.IsLoaded())
+                else if (preloader.IsActive() && preloader.PreloaderReady && desired.IsLoaded())
                 {
                     preloader.Outro();
                     desired.Intro();

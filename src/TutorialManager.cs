@@ -108,13 +108,13 @@ public class TutorialManager : MonoBehaviour {
     public void StartTap(float viewportX, float viewportY) {
         Vector2 position = new Vector2(canvasSize.x * viewportX, canvasSize.y * viewportY);
         if (state == State.TAP) {
-            if (!Mathf.Approximately(mainTransform.anchoredPosition.x, viewportX) ||
-                !Mathf.Approximately(mainTransform.anchoredPosition.y, viewportY)) {
+            if (!Mathf.Approximately(mainTransform.anchoredPosition.x, position.x) ||
+                !Mathf.Approximately(mainTransform.anchoredPosition.y, position.y)) {
 
                 DOTween.Kill(handCanvasGroup, false);
                 DOTween.Kill(labelCanvasGroup, false);
                 DOTween.Kill(labelTransform, false);
-                Sequence sequence = DOTween.Sequence();
+                Sequence sequence = DOTween.Sequence().SetTarget(handCanvasGroup);
                 // The move and the animation switch happen in OnComplete, after the fade-out. The
                 // hand is invisible then, so the jump is never seen.
                 sequence.Append(handCanvasGroup.DOFade(0, 0.3f).OnComplete(() => {
@@ -123,6 +123,11 @@ public class TutorialManager : MonoBehaviour {
                     handAnimationState.SetAnimation(0, "tap", true);
                 }));
                 sequence.Append(handCanvasGroup.DOFade(1, 0.3f));
+            } else {
+                // Already there: only a Stop still fading the hand out, as the main menu's Exit
+                // does before it enters again, is undone.
+                DOTween.Kill(handCanvasGroup, false);
+                handCanvasGroup.DOFade(1, 0.3f);
             }
         } else if (state == State.STOPPED) {
             // Nothing is visible when stopped, so alpha is zeroed and the hand moves at once, with
@@ -140,7 +145,7 @@ public class TutorialManager : MonoBehaviour {
             DOTween.Kill(handCanvasGroup, false);
             DOTween.Kill(labelCanvasGroup, false);
             DOTween.Kill(labelTransform, false);
-            Sequence sequence = DOTween.Sequence();
+            Sequence sequence = DOTween.Sequence().SetTarget(handCanvasGroup);
             sequence.Append(handCanvasGroup.DOFade(0, 0.3f).OnComplete(() => {
                 mainTransform.anchoredPosition = position;
                 handAnimationState.ClearTracks();
@@ -161,13 +166,13 @@ public class TutorialManager : MonoBehaviour {
         Debug.Log("StartJump " + new Vector2(viewportX, viewportY));
         Vector2 position = new Vector2(canvasSize.x * viewportX, canvasSize.y * viewportY);
         if (state == State.JUMP) {
-            if (!Mathf.Approximately(mainTransform.anchoredPosition.x, viewportX) ||
-                !Mathf.Approximately(mainTransform.anchoredPosition.y, viewportY)) {
+            if (!Mathf.Approximately(mainTransform.anchoredPosition.x, position.x) ||
+                !Mathf.Approximately(mainTransform.anchoredPosition.y, position.y)) {
 
                 DOTween.Kill(handCanvasGroup, false);
                 DOTween.Kill(labelCanvasGroup, false);
                 DOTween.Kill(labelTransform, false);
-                Sequence sequence = DOTween.Sequence();
+                Sequence sequence = DOTween.Sequence().SetTarget(handCanvasGroup);
                 sequence.Append(handCanvasGroup.DOFade(0, 0.3f).OnComplete(() => {
                     mainTransform.anchoredPosition = position;
                     handAnimationState.ClearTracks();
@@ -190,7 +195,7 @@ public class TutorialManager : MonoBehaviour {
             DOTween.Kill(handCanvasGroup, false);
             DOTween.Kill(labelCanvasGroup, false);
             DOTween.Kill(labelTransform, false);
-            Sequence sequence = DOTween.Sequence();
+            Sequence sequence = DOTween.Sequence().SetTarget(handCanvasGroup);
             sequence.Append(handCanvasGroup.DOFade(0, 0.3f).OnComplete(() => {
                 mainTransform.anchoredPosition = position;
                 handAnimationState.ClearTracks();
@@ -209,13 +214,13 @@ public class TutorialManager : MonoBehaviour {
         Debug.Log("StartLongTap " + new Vector2(viewportX, viewportY));
         Vector2 position = new Vector2(canvasSize.x * viewportX, canvasSize.y * viewportY);
         if (state == State.LONG_JUMP) {
-            if (!Mathf.Approximately(mainTransform.anchoredPosition.x, viewportX) ||
-                !Mathf.Approximately(mainTransform.anchoredPosition.y, viewportY)) {
+            if (!Mathf.Approximately(mainTransform.anchoredPosition.x, position.x) ||
+                !Mathf.Approximately(mainTransform.anchoredPosition.y, position.y)) {
 
                 DOTween.Kill(handCanvasGroup, false);
                 DOTween.Kill(labelCanvasGroup, false);
                 DOTween.Kill(labelTransform, false);
-                Sequence sequence = DOTween.Sequence();
+                Sequence sequence = DOTween.Sequence().SetTarget(handCanvasGroup);
                 sequence.Append(handCanvasGroup.DOFade(0, 0.3f).OnComplete(() => {
                     mainTransform.anchoredPosition = position;
                     handAnimationState.ClearTracks();
@@ -238,7 +243,7 @@ public class TutorialManager : MonoBehaviour {
             DOTween.Kill(handCanvasGroup, false);
             DOTween.Kill(labelCanvasGroup, false);
             DOTween.Kill(labelTransform, false);
-            Sequence sequence = DOTween.Sequence();
+            Sequence sequence = DOTween.Sequence().SetTarget(handCanvasGroup);
             sequence.Append(handCanvasGroup.DOFade(0, 0.3f).OnComplete(() => {
                 mainTransform.anchoredPosition = position;
                 handAnimationState.ClearTracks();

@@ -57,6 +57,7 @@ public class TwitterFeedController : MonoBehaviour {
             TweetFeed removed = tweets[tweetCount - 1];
             tweets.Remove(removed);
             Destroy(removed.gameObject);
+            tweetCount--;
         }
 
         // Each row is 129 units tall, plus spacing between rows. For example, 3 rows with spacing

@@ -15,6 +15,8 @@ public class TwitterSessionButton : MonoBehaviour {
     }
 
     void OnEnable() {
+        // The key may have changed while the button was disabled.
+        SetText();
         // A successful connection offers log out. A failure or a disconnection offers log in.
         Backend.twitterSuccessfulConnectionListeners += LogOutText;
         Backend.twitterFailedConnectionListeners += LogInText;

@@ -87,6 +87,7 @@ public class AfterDeathTests
     public void AcceptingTheAdrenalineShotRevivesTheRunnerWithAShieldAfterACountdown()
     {
         StartARun(true);
+        float speed = (float)Wiring.Get(Runner(), "speed");
         Assert.True(Runner().Kill());
         TestGame.Wait(3.2f);
         Assert.True(Host.Click("gameplay_adrenalineShotAdOffer_acceptButton"));
@@ -98,6 +99,8 @@ public class AfterDeathTests
         TestGame.Wait(2.5f);
         Assert.True(Runner().transform.position.x > x + 3);
         Assert.DoesNotContain("gameplay_countdown", TestGame.Show());
+        // The speed eases up again from the start, and has run less than before the death.
+        Assert.True((float)Wiring.Get(Runner(), "speed") < speed);
     }
 
     [Fact]

@@ -124,6 +124,17 @@ public class CharactersAndSettingsTests
     {
         TestGame.StartOnTheMainMenu(600);
         Assert.Contains("handGO [tutorial hand]", TestGame.Show());
+        // The menu entered again (a death shared without reward) keeps the hand where it is, once
+        // its banner is in.
+        CanvasGroup hand = Host.Find("handGO").GetComponent<CanvasGroup>();
+        Object.FindObjectOfType<PlaySceneController>().GoToShareDeath();
+        TestGame.Wait(1);
+        Object.FindObjectOfType<PlaySceneController>().GoToShareDeath();
+        for (int i = 0; i < 60; i++)
+        {
+            Assert.Equal(1f, hand.alpha);
+            Host.Step();
+        }
         Assert.True(Host.Click("menu_main_callToAction1"));
         TestGame.Wait(2);
         Assert.Contains("handGO [tutorial hand]", TestGame.Show());
@@ -142,5 +153,16 @@ public class CharactersAndSettingsTests
         TestGame.Wait(2);
         Assert.DoesNotContain("handGO", TestGame.Show());
         Assert.Equal("true", PlayFabServer.Current.ReadOnlyData["MysteryBoxTutorialCompleted"]);
+    }
+
+    [Fact]
+    public void ABoxOpenedWhileItsHandMovesThereLeavesNoHand()
+    {
+        TestGame.StartOnTheMainMenu(0);
+        Assert.True(Host.Click("menu_main_callToAction1"));
+        TestGame.Wait(0.4f);
+        Assert.True(Host.Click("menu_coin_box"));
+        TestGame.Wait(2);
+        Assert.DoesNotContain("handGO", TestGame.Show());
     }
 }

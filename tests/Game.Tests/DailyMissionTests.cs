@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
 using PlayFab;
 using SweetMeat;
 using Xunit;
@@ -63,6 +66,33 @@ public class DailyMissionTests
         PlayFabServer.Current.Mission.Completed = true;
         PlayFabServer.Current.Coins = 5;
         PlayFabServer.Save();
+        // A claim that the server drops, or whose script fails, shows the error and leaves the
+        // reward for later.
+        IDictionary scripts = (IDictionary)typeof(PlayFabServer).GetField("scripts", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        object claim = scripts["OnClaimDailyMission"];
+        for (int i = 0; i < 2; i++)
+        {
+            TestGame.Restart();
+            TestGame.Wait(8);
+            Assert.True(Host.Click("menu_dailyMissionPopUpCloseButton"));
+            TestGame.Wait(4);
+            Assert.True(Host.Click("menu_dailyMissionPopUp"));
+            PlayFabServer.Offline = i == 0;
+            scripts["OnClaimDailyMission"] = i == 0 ? claim : new Func<PlayFabServer.Account, JObject, object>((a, p) => { throw new InvalidOperationException("no mission"); });
+            try
+            {
+                TestGame.Wait(2);
+            }
+            finally
+            {
+                scripts["OnClaimDailyMission"] = claim;
+            }
+            Assert.Contains("\"" + I18N.Dialogs.Get("temporaryUnavailable", I18NBundle.CaseType.FIRST_LETTER_UPPER) + "\"", TestGame.Show());
+            Assert.True(Host.Click("firstButton"));
+            TestGame.Wait(3);
+            Assert.Contains("menu_main_playButton [button]", TestGame.Show());
+            Assert.False(PlayFabServer.Current.Mission.Claimed);
+        }
         TestGame.Restart();
         TestGame.Wait(8);
         // The first pop-up's close button opens it again, without that button, until claimed.

@@ -14,15 +14,13 @@ public class FlyingChestTests
             PlayerPrefs.SetInt("threatsCount", 4);
         });
         Assert.True(Host.Click("menu_main_playButton"));
-        // The run is fixed by the seed: a jump on the flat start, one over the saw at 110 m; the
-        // first threat makes five, the chest comes, and a jump at 225 m meets it.
+        // The run is fixed by the seed: a jump on the flat start, one over the saw at 90 m; the
+        // first threat makes five, and the chest comes down to the runner at about 238 m.
         TestGame.Wait(4.1f);
         Host.Tap();
-        TestGame.Wait(14.8f);
+        TestGame.Wait(11.3f);
         Host.Tap();
-        TestGame.Wait(21.2f);
-        Host.Tap();
-        TestGame.Wait(4);
+        TestGame.Wait(30);
         Assert.True(Session.isChestCollected);
         Assert.Equal(0, PlayerPrefs.GetInt("threatsCount", -1));
     }

@@ -103,6 +103,15 @@ public class RewardsTests
         Assert.False(Dialogs.DialogShow);
         Assert.Contains("menu_main_playButton [button]", TestGame.Show());
         Assert.Contains("Coins Container/counter: \"0000\"", TestGame.Show());
+
+        // The back key on the error dialog also finds the menu behind it.
+        Assert.True(Host.Click("menu_main_callToAction1"));
+        TestGame.Wait(3);
+        Assert.Contains(Error(), TestGame.Show());
+        Host.Key(KeyCode.Escape);
+        TestGame.Wait(3);
+        Assert.False(Dialogs.DialogShow);
+        Assert.Contains("menu_main_playButton [button]", TestGame.Show());
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Reflection;
 using PlayFab;
 using SweetMeat;
 using UnityEngine.SceneManagement;
@@ -27,18 +28,46 @@ public class StartTests
         Assert.False(SceneManager.GetSceneByName("Preloader Scene").isLoaded);
         Assert.True(SceneManager.GetSceneByName("Play Scene").isLoaded);
 
-        // A new load goes through the preloader again, one load at a time.
+        // A new load goes through the preloader again, one load at a time, and it holds for its
+        // three seconds.
         Assert.True(Scenes.Load("Play Scene"));
         Assert.False(Scenes.Load("Play Scene"));
-        bool preloader = false;
-        for (int i = 0; i < 6 * 60; i++)
+        int preloader = 0;
+        for (int i = 0; i < 8 * 60; i++)
         {
             Host.Step();
-            preloader = preloader || SceneManager.GetSceneByName("Preloader Scene").isLoaded;
+            preloader += SceneManager.GetSceneByName("Preloader Scene").isLoaded ? 1 : 0;
         }
-        Assert.True(preloader);
+        Assert.True(preloader >= 3 * 60);
         Assert.False(SceneManager.GetSceneByName("Preloader Scene").isLoaded);
         Assert.True(SceneManager.GetSceneByName("Play Scene").isLoaded);
+    }
+
+    [Fact]
+    public void AFailedLoginScriptOrCatalogReportsTheFailedConnection()
+    {
+        TestGame.Start();
+        bool failed = false;
+        Backend.failedConnectionListeners += () => failed = true;
+        // The server goes away between the login and its login script.
+        for (int i = 0; i < 600 && !TestGame.Printed(Host.Step).Contains("[PlayFab] Login: ok"); i++)
+        {
+        }
+        PlayFabServer.Offline = true;
+        TestGame.Wait(1);
+        Assert.True(failed);
+
+        TestGame.Start();
+        failed = false;
+        Backend.failedConnectionListeners += () => failed = true;
+        // The catalog alone cannot be read.
+        for (int i = 0; i < 600 && !TestGame.Printed(Host.Step).Contains("[PlayFab] GetTitleData: ok"); i++)
+        {
+        }
+        typeof(PlayFabServer).GetField("catalog", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        TestGame.Wait(2);
+        Assert.True(failed);
+        Assert.False(Backend.IsConnected);
     }
 
     [Fact]

@@ -101,6 +101,16 @@ public class TwitterTests
         Assert.Contains("\"" + I18N.Dialogs.Get("twitterLoginError", I18NBundle.CaseType.FIRST_LETTER_UPPER) + "\"", screen);
         Assert.Contains("menu_settings_button01/buttonText: " + LogInText, screen);
         Assert.False(PlayerPrefs.HasKey("customID"));
+
+        // The next login that works links the handle once.
+        int logins = 0;
+        Backend.twitterSuccessfulConnectionListeners += () => logins++;
+        Assert.True(Host.Click("firstButton"));
+        TestGame.Wait(1);
+        Assert.True(Host.Click("menu_settings_button01"));
+        TestGame.Wait(2);
+        Assert.Equal(1, logins);
+        Assert.Equal(Twitter.SampleUserName, PlayFabServer.Current.CustomId);
     }
 
     [Fact]
