@@ -46,7 +46,7 @@ public static class Prefabs
         foreach (string hashtag in new string[] { "chickenstorm", "anvil", "acidrain", "minefield", "chainsaw", "beartrap", "knight" })
         {
             GameObject hazard = Part(hashtag, null);
-            Trigger(hazard, 10);
+            Trigger(hazard, LayerMask.NameToLayer("Obstacle"));
             ObstacleController controller = hazard.AddComponent<ObstacleController>();
             controller.burns = hashtag == "acidrain";
             controller.burnType = BurnTypes.ACID;

@@ -19,11 +19,8 @@ namespace UnityEngine
 
     public class Object
     {
-        private static int nextId;
-
         internal bool destroyed;
         private string objectName = "";
-        private int id = ++nextId;
 
         public virtual string name
         {
@@ -36,7 +33,6 @@ namespace UnityEngine
         internal Object CloneAsset()
         {
             Object copy = (Object)MemberwiseClone();
-            copy.id = ++nextId;
             copy.name = name + "(Clone)";
             return copy;
         }

@@ -289,7 +289,6 @@ namespace UnityEngine
         Distance
     }
 
-    // Not on Android here: every call answers the default value.
     // The Java bridge answers as an Android device would for the calls the game makes: objects for
     // the activity and its content resolver, and this machine's id for Settings.Secure "android_id".
     public class AndroidJavaObject
