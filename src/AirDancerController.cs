@@ -41,7 +41,7 @@ public class AirDancerController : MonoBehaviour
         skeletonAnimation.AnimationState.Event += SpineEvent;
 
         // World x equals the score divided by the gameplay scale factor, e.g. 300 with a factor of
-        // 10 gives x = 10.
+        // 10 gives x = 30.
         transform.position = new Vector3(SweetMeat.Player.HighScore / playerGameplayStatus.ScaleFactor, 0, 0);
     }
 

@@ -109,9 +109,9 @@ public class Chunk : MonoBehaviour {
             for (int j = currentTransform.childCount - 1; j >= 0; --j) {
                 GameObject child = currentTransform.GetChild(j).gameObject;
                 //ordered pooling here
-                ChunkObject chunkGO = child.GetComponent<ChunkObject>();
-                if (chunkGO != null) {
-                    chunkGO.FreeInstance();
+                ChunkObject chunkObject = child.GetComponent<ChunkObject>();
+                if (chunkObject != null) {
+                    chunkObject.FreeInstance();
                     continue;
                 }
                 bool pooled = Pool.FreeInstance(child);
@@ -125,9 +125,9 @@ public class Chunk : MonoBehaviour {
         for (int j = transform.childCount - 1; j >= 0; --j) {
             GameObject child = transform.GetChild(j).gameObject;
             //ordered pooling here
-            ChunkObject chunkGO = child.GetComponent<ChunkObject>();
-            if (chunkGO != null) {
-                chunkGO.FreeInstance();
+            ChunkObject chunkObject = child.GetComponent<ChunkObject>();
+            if (chunkObject != null) {
+                chunkObject.FreeInstance();
                 continue;
             }
             bool pooled = Pool.FreeInstance(child);

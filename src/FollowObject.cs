@@ -23,7 +23,7 @@ public class FollowObject : MonoBehaviour{
 
 			// Each axis blends from the current position toward target plus offset by its weight.
 			// Weight 0 stays put and 1 snaps. For example, a weight of 0.5 going from 0 to 10
-			// gives 5.
+			// gives 5, before the 0.75 blend below.
 			result.x = previousPosition.x * (1.0f - translationWeights.x) + newPosition.x * translationWeights.x;
 			result.y = previousPosition.y * (1.0f - translationWeights.y) + newPosition.y * translationWeights.y;
 			result.z = previousPosition.z * (1.0f - translationWeights.z) + newPosition.z * translationWeights.z;

@@ -46,8 +46,8 @@ public class ForegroundController : MonoBehaviour {
             RaycastHit2D[] hits3 = Physics2D.RaycastAll(followObject.position + new Vector3(25, 20), Vector2.down, 50, groundLayer);
 
             Vector2 position = Vector2.zero;
-            Vector2 pos0, pos1, pos2;
-            pos0 = pos1 = pos2 = Vector2.zero;
+            Vector2 pos1, pos2;
+            pos1 = pos2 = Vector2.zero;
 
             float minY = 0;
             float maxY = 0;
@@ -55,7 +55,7 @@ public class ForegroundController : MonoBehaviour {
             if(hits0.Length == 1) {
                 position = hits0[0].point;
                 maxY = position.y;
-                pos0 = pos1 = pos2 = position;
+                pos1 = pos2 = position;
                 if(hits1.Length > 0) {
                     pos1 = hits1[hits1.Length - 1].point;
                     position.y = Mathf.Min(pos1.y, position.y);

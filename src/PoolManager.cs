@@ -56,7 +56,7 @@ public class PoolManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Gives a disabled instance of the given gameObjectName
+    /// Gives an active instance of the prefab whose name has this hash
     /// </summary>
     public GameObject GetInstance(int nameHash)
     {

@@ -25,8 +25,8 @@ public class ShadowController : MonoBehaviour {
 	void FixedUpdate () {
         Vector2 objectPosition = followedCollider.transform.position;
         Vector2 collisionOffset = followedCollider.offset;
-        Vector2 vector = objectPosition + collisionOffset;
-        RaycastHit2D[] hits = Physics2D.RaycastAll(vector, Vector2.down, maxDistance, groundLayer);
+        Vector2 origin = objectPosition + collisionOffset;
+        RaycastHit2D[] hits = Physics2D.RaycastAll(origin, Vector2.down, maxDistance, groundLayer);
 
         // With no usable hit, position stays Vector2.zero and the distance is measured to the
         // world origin.
@@ -50,7 +50,7 @@ public class ShadowController : MonoBehaviour {
             break;
         }
 
-        float distance = Mathf.Clamp(Vector2.Distance(vector, position), 0, maxDistance);
+        float distance = Mathf.Clamp(Vector2.Distance(origin, position), 0, maxDistance);
         float alpha = MathUtils.Map(distance, 0, maxDistance, 1, 0);
         float scale = MathUtils.Map(distance, 0, maxDistance, 1, maxScale);
         // A zero distance hides the shadow rather than drawing it at full size.

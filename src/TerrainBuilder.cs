@@ -426,23 +426,23 @@ public class TerrainBuilder : MonoBehaviour
                     stateMachine.State = TUTORIAL_STATE;
                 }
             }
-            Chunk lastChunk1 = chunks[0];
+            Chunk oldestChunk = chunks[0];
             // Only the oldest chunk is checked, so at most one chunk is freed per frame, once its
             // far end is 0.3 viewport widths past the left edge.
-            if (lastChunk1.VXCalculated 
-                && lastChunk1.FartherEndPointVX < -0.3f) {
-                lastChunk1.FreeObjects();
+            if (oldestChunk.VXCalculated 
+                && oldestChunk.FartherEndPointVX < -0.3f) {
+                oldestChunk.FreeObjects();
                 chunks.RemoveAt(0);
 
                 // The pool is keyed by the hash of the object name. AddChunk renames new instances
                 // to their prefab name so a recycled chunk returns to the list it came from.
                 // Initial and tutorial chunks have no pool entry and are destroyed.
-                int lastChunkHashCode = lastChunk1.gameObject.name.GetHashCode();
-                if (freeChunks.ContainsKey(lastChunkHashCode)) {
-                    freeChunks[lastChunkHashCode].Add(lastChunk1);
-                    lastChunk1.gameObject.SetActive(false);
+                int oldestChunkHashCode = oldestChunk.gameObject.name.GetHashCode();
+                if (freeChunks.ContainsKey(oldestChunkHashCode)) {
+                    freeChunks[oldestChunkHashCode].Add(oldestChunk);
+                    oldestChunk.gameObject.SetActive(false);
                 } else {
-                    Destroy(lastChunk1.gameObject);
+                    Destroy(oldestChunk.gameObject);
                 }
             }
 
@@ -487,23 +487,23 @@ public class TerrainBuilder : MonoBehaviour
     /// means nothing changed and the call is retried next frame.
     /// </summary>
     private bool AddChunk(GameObject chunkGO) {
-        Chunk lastChunk2 = chunks[chunks.Count - 1];
-        if (lastChunk2.VXCalculated
-            && lastChunk2.FartherEndPointVX <= 1.1f) {
+        Chunk lastChunk = chunks[chunks.Count - 1];
+        if (lastChunk.VXCalculated
+            && lastChunk.FartherEndPointVX <= 1.1f) {
             int chunkGOHashCode = chunkGO.name.GetHashCode();
             if (freeChunks.ContainsKey(chunkGOHashCode)
                 && freeChunks[chunkGOHashCode].Count > 0) {
-                Chunk reInstantiate = freeChunks[chunkGOHashCode][0];
+                Chunk pooledChunk = freeChunks[chunkGOHashCode][0];
                 freeChunks[chunkGOHashCode].RemoveAt(0);
-                reInstantiate.gameObject.SetActive(true);
+                pooledChunk.gameObject.SetActive(true);
                 // A pooled chunk is moved so its start meets the previous chunk's end point, the
                 // same place a new instance would go.
-                reInstantiate.transform.position = lastChunk2.transform.position + lastChunk2.endPoint;
+                pooledChunk.transform.position = lastChunk.transform.position + lastChunk.endPoint;
 
-                chunks.Add(reInstantiate);
+                chunks.Add(pooledChunk);
             } else {
                 Chunk newChunk = ((GameObject) Instantiate(chunkGO,
-                                                           lastChunk2.transform.position + lastChunk2.endPoint,
+                                                           lastChunk.transform.position + lastChunk.endPoint,
                                                            Quaternion.identity)).GetComponent<Chunk>();
                 // This overwrites the "(Clone)" name Unity gives new instances, so the name hash
                 // matches the prefab's pool key.
