@@ -580,7 +580,7 @@ public class PlaySceneController : SceneController {
     public void GoToMainMenu() {
         // These states ignore the request: the run, the death and ad flow, the end of the run, and
         // a coin box, daily mission reward or mystery box claim in progress. Escape in those
-        // states therefore does nothing.
+        // states therefore does nothing, except in the run, which it pauses (see Update).
         if (stateMachine.IsInState(RUNNING) || stateMachine.IsInState(DEAD) || stateMachine.IsInState(ADRENALINE_SHOT_AD_OFFER) || stateMachine.IsInState(ADRENALINE_SHOT_AD)
             || stateMachine.IsInState(END) || stateMachine.IsInState(COIN_BOX) || stateMachine.IsInState(COIN_BOX_DAILY_MISSION) || stateMachine.IsInState(MYSTERY_BOX)) {
             return;
@@ -849,7 +849,7 @@ public class PlaySceneController : SceneController {
     void ShowMainMenu() {
         // On the first entry after Intro, every tween below waits an extra 1.5 s. With introTime 2
         // and hideTime 0, the play button starts after 1.5 + 0.6 + 0.5 = 2.6 s and lands at 3.2 s.
-        float menuIntroDelayed = (stateMachine.GetPreviousState() == null) ? 1.5f : 0f;
+        float menuIntroDelay = (stateMachine.GetPreviousState() == null) ? 1.5f : 0f;
 
         // Exit tweens may still be running if the player comes back quickly. Killing them first
         // stops them switching the buttons off once they complete.
@@ -876,14 +876,14 @@ public class PlaySceneController : SceneController {
 
         callsToActionManager.SetCallToActions();
 
-        menu_main_callToAction1.DOAnchorPos(inPositions[menu_main_callToAction1], introTime * 0.3f).SetEase(Ease.OutBack).SetDelay(menuIntroDelayed + hideTime);
-        menu_main_callToAction2.DOAnchorPos(inPositions[menu_main_callToAction2], introTime * 0.3f).SetEase(Ease.OutBack).SetDelay(menuIntroDelayed + hideTime + introTime * 0.15f);
-        menu_main_playButton.DOAnchorPos(inPositions[menu_main_playButton], introTime * 0.3f).SetEase(Ease.OutBack).SetDelay(menuIntroDelayed + hideTime + introTime * 0.30f + 0.5f);
-        menu_main_achievementsButton.DOAnchorPos(inPositions[menu_main_achievementsButton], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelayed + hideTime + introTime * 0.25f);
-        menu_main_leaderboardButton.DOAnchorPos(inPositions[menu_main_leaderboardButton], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelayed + hideTime + introTime * 0.45f);
-        menu_main_shareButton.DOAnchorPos(inPositions[menu_main_shareButton], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelayed + hideTime + introTime * 0.65f);
-        menu_main_character_button.DOAnchorPos(inPositions[menu_main_character_button], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelayed + hideTime + introTime * 0.85f);
-        menu_main_twitterButton.DOAnchorPos(inPositions[menu_main_twitterButton], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelayed + hideTime + introTime * 0.05f).OnComplete(() => {
+        menu_main_callToAction1.DOAnchorPos(inPositions[menu_main_callToAction1], introTime * 0.3f).SetEase(Ease.OutBack).SetDelay(menuIntroDelay + hideTime);
+        menu_main_callToAction2.DOAnchorPos(inPositions[menu_main_callToAction2], introTime * 0.3f).SetEase(Ease.OutBack).SetDelay(menuIntroDelay + hideTime + introTime * 0.15f);
+        menu_main_playButton.DOAnchorPos(inPositions[menu_main_playButton], introTime * 0.3f).SetEase(Ease.OutBack).SetDelay(menuIntroDelay + hideTime + introTime * 0.30f + 0.5f);
+        menu_main_achievementsButton.DOAnchorPos(inPositions[menu_main_achievementsButton], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelay + hideTime + introTime * 0.25f);
+        menu_main_leaderboardButton.DOAnchorPos(inPositions[menu_main_leaderboardButton], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelay + hideTime + introTime * 0.45f);
+        menu_main_shareButton.DOAnchorPos(inPositions[menu_main_shareButton], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelay + hideTime + introTime * 0.65f);
+        menu_main_character_button.DOAnchorPos(inPositions[menu_main_character_button], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelay + hideTime + introTime * 0.85f);
+        menu_main_twitterButton.DOAnchorPos(inPositions[menu_main_twitterButton], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelay + hideTime + introTime * 0.05f).OnComplete(() => {
             StartCoroutine(ShowTwitterTutorialHand());
         });
         // The cast unboxes the session value, so it must be stored as an int. A last score of 0
@@ -893,16 +893,16 @@ public class PlaySceneController : SceneController {
             // Only on the first entry, and with a 15 % chance, the polaroid plays its full
             // animation instead of simply appearing.
             if (stateMachine.GetPreviousState() == null && UnityEngine.Random.value <= 0.15f) {
-                polaroidController.Animate(menuIntroDelayed + hideTime + introTime * 0.65f);
+                polaroidController.Animate(menuIntroDelay + hideTime + introTime * 0.65f);
             } else {
-                polaroidController.Show(menuIntroDelayed + hideTime + introTime * 1.1f);
+                polaroidController.Show(menuIntroDelay + hideTime + introTime * 1.1f);
             }
-            menu_lastScoreContainer.DOAnchorPos(inPositions[menu_lastScoreContainer], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelayed + introTime * 0.3f);
+            menu_lastScoreContainer.DOAnchorPos(inPositions[menu_lastScoreContainer], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelay + introTime * 0.3f);
         }
-        menu_bestScoreContainer.DOAnchorPos(inPositions[menu_bestScoreContainer], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelayed + introTime * 0.5f);
-        menu_settingsButton.DOAnchorPos(inPositions[menu_settingsButton], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelayed + introTime * 0.7f);
+        menu_bestScoreContainer.DOAnchorPos(inPositions[menu_bestScoreContainer], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelay + introTime * 0.5f);
+        menu_settingsButton.DOAnchorPos(inPositions[menu_settingsButton], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelay + introTime * 0.7f);
 
-        coinsContainer.DOAnchorPos(inPositions[coinsContainer], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelayed);
+        coinsContainer.DOAnchorPos(inPositions[coinsContainer], introTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(menuIntroDelay);
 
         characterController.Initialize();
     }
@@ -1131,7 +1131,7 @@ public class PlaySceneController : SceneController {
         // HideCoinBox slides it to its out position.
         menu_coin_box.anchoredPosition = inPositions[menu_coin_box];
         menu_coin_box.localScale = Vector3.zero;
-        menu_coin_box.DOScale(1f, outroTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(hideTime); ;
+        menu_coin_box.DOScale(1f, outroTime * 0.25f).SetEase(Ease.OutCubic).SetDelay(hideTime);
 
         coinBoxController.Set(reward);
 
@@ -1368,15 +1368,13 @@ public class PlaySceneController : SceneController {
         });
     }
 
-    void DestroyAllMenuRelated() {
-        // This deactivates the menu root after the short wait; nothing is destroyed.
+    void DeactivateMenu() {
         StartCoroutine(DeactivateGameObject(menu));
     }
 
     /// <summary>
     /// This waits 0.05 s of scaled time before deactivating, so while time scale is 0 the object
-    /// stays active. A Show that re-activates the object inside that window is undone when the wait
-    /// ends.
+    /// stays active. An object that a Show tweens again inside that window stays active.
     /// </summary>
     IEnumerator DeactivateGameObject(GameObject go) {
         yield return new WaitForSeconds(0.05f);
@@ -1433,7 +1431,7 @@ public class PlaySceneController : SceneController {
 
             if (controller.stateMachine.IsInState(RUNNING)) {
                 controller.HideMenu();
-                controller.DestroyAllMenuRelated();
+                controller.DeactivateMenu();
                 // This is called on the way into a run. DeadState later reads ScaledDistance from
                 // the same component.
                 controller.GetComponent<PlayerGameplayStatus>().Set();
@@ -1758,7 +1756,7 @@ public class PlaySceneController : SceneController {
             Session.isRunning = true;
             AudioSnapshots.SetSnapshot(1, 1f);
             controller.ShowGameplay();
-            controller.DestroyAllMenuRelated();
+            controller.DeactivateMenu();
             controller.HideCriticalVignette();
             Session.killerChunkName = string.Empty;
             Session.killerObstacle = string.Empty;
@@ -1767,17 +1765,14 @@ public class PlaySceneController : SceneController {
             // after the adrenaline shot video.
             if (controller.stateMachine.GetPreviousState() == ADRENALINE_SHOT_AD) {
                 Color initialColor = new Color(1f, 1f, 1f, 0f);
-                Color finalColor = new Color(1f, 1f, 1f, 1f);
+                Color finalColor = Color.white;
 
-                // growTime is used for the steps that scale down to 0.6 and fade out. shrinkTime
-                // is used for the steps that scale up to 1 and fade in. Go by that use, not by the
-                // names.
-                float growTime = 0.2f;
+                float fadeOutTime = 0.2f;
                 // The countdown length adds up to runTime. There is a 0.5 s delay, then three
-                // digits, each shown over shrinkTime (0.4/3 ≈ 0.133 s) and faded over growTime
+                // digits, each shown over fadeInTime (0.4/3 ≈ 0.133 s) and faded over fadeOutTime
                 // (0.2 s). That gives 0.5 + 3 × (0.133 + 0.2) = 1.5 s, the runTime set below. If
                 // one of these changes, the run starts before or after the last digit fades.
-                float shrinkTime = 0.4f / 3f;
+                float fadeInTime = 0.4f / 3f;
 
                 // The countdown is snapped on screen at 0.6 scale and fully transparent, then the
                 // sequence animates it. Its last step jumps it back out with zero duration.
@@ -1789,25 +1784,25 @@ public class PlaySceneController : SceneController {
 
                 Sequence s = DOTween.Sequence();
                 s.SetDelay(0.5f);
-                s.Append(controller.gameplay_countdown.DOScale(new Vector3(1f, 1f, 1f), shrinkTime).SetEase(Ease.OutCirc));
-                s.Join(controller.countdownText.DOColor(finalColor, shrinkTime).SetEase(Ease.Linear));
+                s.Append(controller.gameplay_countdown.DOScale(Vector3.one, fadeInTime).SetEase(Ease.OutCirc));
+                s.Join(controller.countdownText.DOColor(finalColor, fadeInTime).SetEase(Ease.Linear));
                 // A zero-duration DOText sets the digit at the start of each fade-in step.
                 s.Join(controller.countdownText.DOText(I18N.UI.Get("3"), 0f));
 
-                s.Append(controller.gameplay_countdown.DOScale(new Vector3(0.6f, 0.6f, 1f), growTime).SetEase(Ease.Flash));
-                s.Join(controller.countdownText.DOColor(initialColor, growTime).SetEase(Ease.Flash));
-                s.Append(controller.gameplay_countdown.DOScale(new Vector3(1f, 1f, 1f), shrinkTime).SetEase(Ease.OutCirc));
-                s.Join(controller.countdownText.DOColor(finalColor, shrinkTime).SetEase(Ease.Linear));
+                s.Append(controller.gameplay_countdown.DOScale(new Vector3(0.6f, 0.6f, 1f), fadeOutTime).SetEase(Ease.Flash));
+                s.Join(controller.countdownText.DOColor(initialColor, fadeOutTime).SetEase(Ease.Flash));
+                s.Append(controller.gameplay_countdown.DOScale(Vector3.one, fadeInTime).SetEase(Ease.OutCirc));
+                s.Join(controller.countdownText.DOColor(finalColor, fadeInTime).SetEase(Ease.Linear));
                 s.Join(controller.countdownText.DOText(I18N.UI.Get("2"), 0f));
 
-                s.Append(controller.gameplay_countdown.DOScale(new Vector3(0.6f, 0.6f, 1f), growTime).SetEase(Ease.Flash));
-                s.Join(controller.countdownText.DOColor(initialColor, growTime).SetEase(Ease.Flash));
-                s.Append(controller.gameplay_countdown.DOScale(new Vector3(1f, 1f, 1f), shrinkTime).SetEase(Ease.OutCirc));
-                s.Join(controller.countdownText.DOColor(finalColor, shrinkTime).SetEase(Ease.Linear));
+                s.Append(controller.gameplay_countdown.DOScale(new Vector3(0.6f, 0.6f, 1f), fadeOutTime).SetEase(Ease.Flash));
+                s.Join(controller.countdownText.DOColor(initialColor, fadeOutTime).SetEase(Ease.Flash));
+                s.Append(controller.gameplay_countdown.DOScale(Vector3.one, fadeInTime).SetEase(Ease.OutCirc));
+                s.Join(controller.countdownText.DOColor(finalColor, fadeInTime).SetEase(Ease.Linear));
                 s.Join(controller.countdownText.DOText(I18N.UI.Get("1"), 0f));
 
-                s.Append(controller.gameplay_countdown.DOScale(new Vector3(0.6f, 0.6f, 1f), growTime).SetEase(Ease.Flash));
-                s.Join(controller.countdownText.DOColor(initialColor, growTime).SetEase(Ease.Flash));
+                s.Append(controller.gameplay_countdown.DOScale(new Vector3(0.6f, 0.6f, 1f), fadeOutTime).SetEase(Ease.Flash));
+                s.Join(controller.countdownText.DOColor(initialColor, fadeOutTime).SetEase(Ease.Flash));
                 s.Append(controller.gameplay_countdown.DOAnchorPos(controller.outPositions[controller.gameplay_countdown], 0f));
                 // This equals the countdown length worked out above, so the character starts
                 // running as the last digit disappears.
