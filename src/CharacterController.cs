@@ -411,7 +411,7 @@ public class CharacterController : MonoBehaviour
             RaycastHit2D raycastHit2D = Physics2D.Raycast(castingPoint, Vector2.right, footCollider.radius * 1.15f, floorLayer);
             RaycastHit2D raycastHit2D2 = Physics2D.Raycast(castingPoint + Vector2.up * footCollider.radius * 0.8f, Vector2.right, footCollider.radius * 1.25f, floorLayer);
 
-            hittingWall = (bool)raycastHit2D || (bool)raycastHit2D2;
+            hittingWall = raycastHit2D || raycastHit2D2;
 
             if (hittingWall)
             {

@@ -149,12 +149,9 @@ public class FallState : CharacterMovementStateMachine
 
         if (damage * Mathf.Abs(Physics2D.gravity.y) / 40 >= 1 || legBroken)
         {
-            float health = 100f * damage;
-            int hp = (int)health;
-            // 7 and 8 are the leg indices, matching the left and right leg cases in
-            // CharacterParticlesController.
-            controller.HurtBodyPart(7, hp);
-            controller.HurtBodyPart(8, hp);
+            int hp = (int)(100f * damage);
+            controller.HurtBodyPart(Ragdoll.LEFT_LEG, hp);
+            controller.HurtBodyPart(Ragdoll.RIGHT_LEG, hp);
             controller.AddTrauma(damage * 2);   
         }
 

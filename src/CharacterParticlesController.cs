@@ -144,27 +144,27 @@ public class CharacterParticlesController : MonoBehaviour
         switch (bodyPart)
         {
             // #fire
-            case 1:
+            case Ragdoll.LOWER_HEAD:
                 fireParticleSys = fireParticle_head;
                 acidParticleSys = acidParticle_head;
                 break;
-            case 3:
+            case Ragdoll.MID_TORSO:
                 fireParticleSys = fireParticle_torso;
                 acidParticleSys = acidParticle_torso;
                 break;
-            case 5:
+            case Ragdoll.LEFT_ARM:
                 fireParticleSys = fireParticle_l_arm;
                 acidParticleSys = acidParticle_l_arm;
                 break;
-            case 6:
+            case Ragdoll.RIGHT_ARM:
                 fireParticleSys = fireParticle_r_arm;
                 acidParticleSys = acidParticle_r_arm;
                 break;
-            case 7:
+            case Ragdoll.LEFT_LEG:
                 fireParticleSys = fireParticle_l_leg;
                 acidParticleSys = acidParticle_l_leg;
                 break;
-             case 8:
+             case Ragdoll.RIGHT_LEG:
                 fireParticleSys = fireParticle_r_leg;
                 acidParticleSys = acidParticle_r_leg;
                 break;
@@ -195,22 +195,22 @@ public class CharacterParticlesController : MonoBehaviour
         switch (bodyPart)
         {
             // #fire
-            case 1:
+            case Ragdoll.LOWER_HEAD:
                 ps = fireParticle_head;
                 break;
-            case 3:
+            case Ragdoll.MID_TORSO:
                 ps = fireParticle_torso;
                 break;
-            case 5:
+            case Ragdoll.LEFT_ARM:
                 ps = fireParticle_l_arm;
                 break;
-            case 6:
+            case Ragdoll.RIGHT_ARM:
                 ps = fireParticle_r_arm;
                 break;
-            case 7:
+            case Ragdoll.LEFT_LEG:
                 ps = fireParticle_l_leg;
                 break;
-            case 8:
+            case Ragdoll.RIGHT_LEG:
                 ps = fireParticle_r_leg;
                 break;
             default:
@@ -230,23 +230,23 @@ public class CharacterParticlesController : MonoBehaviour
         switch (bodyPart)
         {
             // #acid
-            case 1:
+            case Ragdoll.LOWER_HEAD:
                 ps = acidParticle_head;
                 break;
-            case 3:
+            case Ragdoll.MID_TORSO:
                 ps = acidParticle_torso;
                 break;
-            case 5:
+            case Ragdoll.LEFT_ARM:
                 ps = acidParticle_l_arm;
                 break;
-            case 6:
+            case Ragdoll.RIGHT_ARM:
                 ps = acidParticle_r_arm;
                 break;
-            case 7:
+            case Ragdoll.LEFT_LEG:
                 ps = acidParticle_l_leg;
                 acidParticle_l_leg.Play();
                 break;
-            case 8:
+            case Ragdoll.RIGHT_LEG:
                 ps = acidParticle_r_leg;
                 break;
              default:

@@ -47,8 +47,8 @@ public class CollisionsDetectorsController : MonoBehaviour
 	{
 		foreach (KeyValuePair<Bone, Transform> t in boneTable)
 		{
-			Transform bone = t.Value;
-			Destroy(bone.gameObject);
+			Transform boneProxy = t.Value;
+			Destroy(boneProxy.gameObject);
 		}
 
 		boneTable.Clear();
@@ -64,20 +64,19 @@ public class CollisionsDetectorsController : MonoBehaviour
 
 		// A Ragdoll component is required. Its named bounding box is skipped so that box is never
 		// turned into a detector.
-		Ragdoll r = GetComponent<Ragdoll>();
-		ragdollBoundingBoxesName = r.boundsToAddName;
+		ragdollBoundingBoxesName = GetComponent<Ragdoll>().boundsToAddName;
 
-		// The numbers are the bodyPartIndex each detector reports, so reordering them changes
-		// which region a hit is credited to. All nine slots must exist, or s.Bone throws.
-		CreateBoneProxies(skeleton.FindSlot("bb_head_upper"), 0);
-		CreateBoneProxies(skeleton.FindSlot("bb_head_lower"), 1);
-		CreateBoneProxies(skeleton.FindSlot("bb_torso_upper"), 2);
-		CreateBoneProxies(skeleton.FindSlot("bb_torso_mid"), 3);
-		CreateBoneProxies(skeleton.FindSlot("bb_torso_lower"), 4);
-		CreateBoneProxies(skeleton.FindSlot("bb_l_arm"), 5);
-		CreateBoneProxies(skeleton.FindSlot("bb_r_arm"), 6);
-		CreateBoneProxies(skeleton.FindSlot("bb_l_leg"), 7);
-		CreateBoneProxies(skeleton.FindSlot("bb_r_leg"), 8);
+		// Each part is the bodyPartIndex its detector reports. All nine slots must exist, or s.Bone
+		// throws.
+		CreateBoneProxies(skeleton.FindSlot("bb_head_upper"), Ragdoll.UPPER_HEAD);
+		CreateBoneProxies(skeleton.FindSlot("bb_head_lower"), Ragdoll.LOWER_HEAD);
+		CreateBoneProxies(skeleton.FindSlot("bb_torso_upper"), Ragdoll.UPPER_TORSO);
+		CreateBoneProxies(skeleton.FindSlot("bb_torso_mid"), Ragdoll.MID_TORSO);
+		CreateBoneProxies(skeleton.FindSlot("bb_torso_lower"), Ragdoll.LOWER_TORSO);
+		CreateBoneProxies(skeleton.FindSlot("bb_l_arm"), Ragdoll.LEFT_ARM);
+		CreateBoneProxies(skeleton.FindSlot("bb_r_arm"), Ragdoll.RIGHT_ARM);
+		CreateBoneProxies(skeleton.FindSlot("bb_l_leg"), Ragdoll.LEFT_LEG);
+		CreateBoneProxies(skeleton.FindSlot("bb_r_leg"), Ragdoll.RIGHT_LEG);
 	}
 
 	private void CreateBoneProxies(Slot s, int bodyPartIndex)
@@ -85,8 +84,8 @@ public class CollisionsDetectorsController : MonoBehaviour
 		Bone bone = s.Bone;
 
 		// When the slot has no suitable bounding box, no detector is made for that region.
-		BoundingBoxAttachment ragdollBoundingBox = GetBoundingBox(s, bone);
-		if (ragdollBoundingBox != null)
+		BoundingBoxAttachment boundingBox = GetBoundingBox(s, bone);
+		if (boundingBox != null)
 		{
 			GameObject go = new GameObject(bone.Data.Name + " - Collisions detector");
 			go.layer = detectorsLayer;
@@ -105,7 +104,7 @@ public class CollisionsDetectorsController : MonoBehaviour
 			// A kinematic body lets the trigger report contacts while being moved only by this
 			// script.
 			rigidbody.isKinematic = true;
-			AttachBoundingBoxCollider(bone, go, ragdollBoundingBox);
+			AttachBoundingBoxCollider(bone, go, boundingBox);
 
 			var detector = go.AddComponent<CollisionsDetector>();
 			detector.bodyPartIndex = bodyPartIndex;
@@ -132,9 +131,9 @@ public class CollisionsDetectorsController : MonoBehaviour
 		return null;
 	}
 
-	private Collider2D AttachBoundingBoxCollider(Bone b, GameObject go, BoundingBoxAttachment ragdollBoundingBox)
+	private Collider2D AttachBoundingBoxCollider(Bone b, GameObject go, BoundingBoxAttachment boundingBox)
 	{
-		Collider2D c = SkeletonUtility.AddBoundingBoxAsComponent(ragdollBoundingBox, go, false);
+		Collider2D c = SkeletonUtility.AddBoundingBoxAsComponent(boundingBox, go, false);
 		// Trigger only reports overlaps and never pushes other bodies.
 		c.isTrigger = true;
 

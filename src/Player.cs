@@ -162,8 +162,7 @@ public class Player : MonoBehaviour
 
     private void OnEnable()
     {
-        // Backend must be on the same GameObject; a purchase handler string unlocks the character
-        // and notifies listeners.
+        // A purchase handler string unlocks the character and notifies listeners.
         Backend.successfulPurchaseListeners += UnlockCharacterInternal;
     }
     private void OnDisable()

@@ -239,7 +239,7 @@ public class Ragdoll : MonoBehaviour {
         joint.connectedBody = parentBody;
 
         Vector3 connectedAnchorPos = parentTransform.InverseTransformPoint(t.position);
-        connectedAnchorPos.x *= 1f * 1.0f;
+        connectedAnchorPos.x *= 1f;
 
         joint.connectedAnchor = connectedAnchorPos;
         joint.GetComponent<Rigidbody2D>().useAutoMass = false;
@@ -342,7 +342,7 @@ public class Ragdoll : MonoBehaviour {
       s = skeleton.FindSlot("head_lower_brain");
       s.Attachment = attachmentsBySlots[s];
   }
-    controller.DeactivateBodyPart(0);
+    controller.DeactivateBodyPart(UPPER_HEAD);
     ReleaseBone("head_upper");
     hurt = true;
   }
@@ -357,8 +357,8 @@ public class Ragdoll : MonoBehaviour {
       Slot s = skeleton.FindSlot("head_lower_cut");
       s.Attachment = attachmentsBySlots[s];
   }
-    controller.DeactivateBodyPart(0);
-    controller.DeactivateBodyPart(1);
+    controller.DeactivateBodyPart(UPPER_HEAD);
+    controller.DeactivateBodyPart(LOWER_HEAD);
     ReleaseBone("head_lower");
     hurt = true;
   }
@@ -373,11 +373,11 @@ public class Ragdoll : MonoBehaviour {
       s = skeleton.FindSlot("torso_upper_heart");
       s.Attachment = attachmentsBySlots[s];
   }
-    controller.DeactivateBodyPart(0);
-    controller.DeactivateBodyPart(1);
-    controller.DeactivateBodyPart(2);
-    controller.DeactivateBodyPart(5);
-    controller.DeactivateBodyPart(6);
+    controller.DeactivateBodyPart(UPPER_HEAD);
+    controller.DeactivateBodyPart(LOWER_HEAD);
+    controller.DeactivateBodyPart(UPPER_TORSO);
+    controller.DeactivateBodyPart(LEFT_ARM);
+    controller.DeactivateBodyPart(RIGHT_ARM);
     ReleaseBone("torso_upper");
     hurt = true;
   }
@@ -390,10 +390,10 @@ public class Ragdoll : MonoBehaviour {
       Slot s = skeleton.FindSlot("torso_lower_cut");
       s.Attachment = attachmentsBySlots[s];
   }
-    controller.DeactivateBodyPart(3);
-    controller.DeactivateBodyPart(4);
-    controller.DeactivateBodyPart(7);
-    controller.DeactivateBodyPart(8);
+    controller.DeactivateBodyPart(MID_TORSO);
+    controller.DeactivateBodyPart(LOWER_TORSO);
+    controller.DeactivateBodyPart(LEFT_LEG);
+    controller.DeactivateBodyPart(RIGHT_LEG);
     ReleaseBone("torso_mid");
     hurt = true;
   }
@@ -407,9 +407,9 @@ public class Ragdoll : MonoBehaviour {
       Slot s = skeleton.FindSlot("torso_lower_cut");
       s.Attachment = attachmentsBySlots[s];
   }
-    controller.DeactivateBodyPart(4);
-    controller.DeactivateBodyPart(7);
-    controller.DeactivateBodyPart(8);
+    controller.DeactivateBodyPart(LOWER_TORSO);
+    controller.DeactivateBodyPart(LEFT_LEG);
+    controller.DeactivateBodyPart(RIGHT_LEG);
     ReleaseBone("torso_lower");
     hurt = true;
   }
@@ -422,7 +422,7 @@ public class Ragdoll : MonoBehaviour {
       s.Attachment = attachmentsBySlots[s];
       skeleton.FindSlot("l_arm_upper_skin").Attachment = null;
   }
-    controller.DeactivateBodyPart(5);
+    controller.DeactivateBodyPart(LEFT_ARM);
     skeleton.FindSlot("bb_l_arm").Attachment = null;
     ReleaseBone("l_arm_lower");
     hurt = true;
@@ -436,7 +436,7 @@ public class Ragdoll : MonoBehaviour {
       s.Attachment = attachmentsBySlots[s];
       skeleton.FindSlot("r_arm_upper_skin").Attachment = null;
   }
-    controller.DeactivateBodyPart(6);
+    controller.DeactivateBodyPart(RIGHT_ARM);
     skeleton.FindSlot("bb_r_arm").Attachment = null;
     ReleaseBone("r_arm_lower");
     hurt = true;
@@ -457,7 +457,7 @@ public class Ragdoll : MonoBehaviour {
       s.Attachment = attachmentsBySlots[s];
       skeleton.FindSlot("l_leg_upper_skin").Attachment = null;
   }
-    controller.DeactivateBodyPart(7);
+    controller.DeactivateBodyPart(LEFT_LEG);
     skeleton.FindSlot("bb_l_leg").Attachment = null;
     ReleaseBone("l_leg_lower");
     hurt = true;
@@ -471,7 +471,7 @@ public class Ragdoll : MonoBehaviour {
       s.Attachment = attachmentsBySlots[s];
       skeleton.FindSlot("r_leg_upper_skin").Attachment = null;
     }
-    controller.DeactivateBodyPart(8);
+    controller.DeactivateBodyPart(RIGHT_LEG);
     skeleton.FindSlot("bb_r_leg").Attachment = null;
     ReleaseBone("r_leg_lower");
     hurt = true;
@@ -499,14 +499,14 @@ public class Ragdoll : MonoBehaviour {
     skeleton.FindSlot("head_lower_face_normal").Attachment = null;
     skeleton.FindSlot("head_lower_face_oh").Attachment = null;
     skeleton.FindSlot("head_lower_face_pain").Attachment = null;
-    bodyPartsToHurtOverTime.Add(0);
+    bodyPartsToHurtOverTime.Add(UPPER_HEAD);
     hurt = true;
   }
 
   public void BurnLowerHead()
   {
     BurnUpperHead();
-    bodyPartsToHurtOverTime.Add(1);
+    bodyPartsToHurtOverTime.Add(LOWER_HEAD);
     hurt = true;
   }
 
@@ -532,14 +532,14 @@ public class Ragdoll : MonoBehaviour {
     skeleton.FindSlot("torso_upper_skin").Attachment = null;
     skeleton.FindSlot("l_arm_upper_cut").Attachment = null;
     skeleton.FindSlot("r_upper_arm_skin_cut").Attachment = null;
-    bodyPartsToHurtOverTime.Add(2);
+    bodyPartsToHurtOverTime.Add(UPPER_TORSO);
     hurt = true;
   }
 
   public void BurnMidTorso() 
   {
     BurnLowerTorso();
-    bodyPartsToHurtOverTime.Add(3);
+    bodyPartsToHurtOverTime.Add(MID_TORSO);
     hurt = true;
   }
 
@@ -570,7 +570,7 @@ public class Ragdoll : MonoBehaviour {
     skeleton.FindSlot("r_leg_upper_skin_cut").Attachment = null;
     skeleton.FindSlot("torso_lower_skin").Attachment = null;
     skeleton.FindSlot("torso_mid_skin").Attachment = null;
-    bodyPartsToHurtOverTime.Add(4);
+    bodyPartsToHurtOverTime.Add(LOWER_TORSO);
     hurt = true;
   }
 
@@ -584,7 +584,7 @@ public class Ragdoll : MonoBehaviour {
     s.Attachment = attachmentsBySlots[s];
     skeleton.FindSlot("l_arm_lower_skin").Attachment = null;
     skeleton.FindSlot("l_arm_upper_skin").Attachment = null;
-    bodyPartsToHurtOverTime.Add(5);
+    bodyPartsToHurtOverTime.Add(LEFT_ARM);
     hurt = true;
   }
 
@@ -596,7 +596,7 @@ public class Ragdoll : MonoBehaviour {
     s.Attachment = attachmentsBySlots[s];
     skeleton.FindSlot("r_arm_lower_skin").Attachment = null;
     skeleton.FindSlot("r_arm_upper_skin").Attachment = null;
-    bodyPartsToHurtOverTime.Add(6);
+    bodyPartsToHurtOverTime.Add(RIGHT_ARM);
     hurt = true;
   }
 
@@ -611,7 +611,7 @@ public class Ragdoll : MonoBehaviour {
     skeleton.FindSlot("l_leg_feet_skin").Attachment = null;
     skeleton.FindSlot("l_leg_lower_skin").Attachment = null;
     skeleton.FindSlot("l_leg_upper_skin").Attachment = null;
-    bodyPartsToHurtOverTime.Add(7);
+    bodyPartsToHurtOverTime.Add(LEFT_LEG);
     hurt = true;
   }
 
@@ -628,7 +628,7 @@ public class Ragdoll : MonoBehaviour {
     skeleton.FindSlot("r_leg_feet_skin").Attachment = null;
     skeleton.FindSlot("r_leg_lower_skin").Attachment = null;
     skeleton.FindSlot("r_leg_upper_skin").Attachment = null;
-    bodyPartsToHurtOverTime.Add(8);
+    bodyPartsToHurtOverTime.Add(RIGHT_LEG);
     hurt = true;
   }
 
