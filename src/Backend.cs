@@ -354,7 +354,7 @@ public class Backend : MonoBehaviour {
     }
 
     /// <summary>
-    /// Logs out locally first, then clears the link on the game server, then notifies listeners.
+    /// Logs out of Twitter, then forgets the stored custom ID, then notifies listeners.
     /// </summary>
     public static void DisconnectFromTwitter() {
         twitterBackend.LogOut();

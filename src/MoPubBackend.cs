@@ -30,17 +30,17 @@ public class MoPubBackend : MonoBehaviour {
 	/// </summary>
 	public bool AdrenalineShotVideoReady {
 		get {
-			return this.adrenalineShotVideoSFM.IsReady();
+			return this.adrenalineShotVideoFSM.IsReady();
 		}
 	}
 	public bool ChestVideoReady {
 		get {
-			return this.adrenalineShotVideoSFM.IsReady();
+			return this.adrenalineShotVideoFSM.IsReady();
 		}
 	}
 	public bool RewardedVideoReady {
 		get {
-			return this.adrenalineShotVideoSFM.IsReady();
+			return this.adrenalineShotVideoFSM.IsReady();
 		}
 	}
 	public bool EndScreenInterstitialReady {
@@ -72,7 +72,7 @@ public class MoPubBackend : MonoBehaviour {
 	private List<MoPubMediationSetting> mediationSettings;
 	
 	// Underlying FSMs
-	private RewardedVideoAdFSM adrenalineShotVideoSFM;		
+	private RewardedVideoAdFSM adrenalineShotVideoFSM;		
 	private InterstitialAdFSM endScreenInterstitialFSM;
 
 
@@ -89,7 +89,7 @@ public class MoPubBackend : MonoBehaviour {
         SetupEndScreenInterstitialAdUnitId();
 		// The FSM needs mediationSettings and formFactor set first, so GetMediationSettings and
 		// GetFormFactor must stay ahead of this line.
-		this.adrenalineShotVideoSFM = new RewardedVideoAdFSM(adrenalineShotAdUnitIds[formFactor], mediationSettings);
+		this.adrenalineShotVideoFSM = new RewardedVideoAdFSM(adrenalineShotAdUnitIds[formFactor], mediationSettings);
 		this.endScreenInterstitialFSM = new InterstitialAdFSM(endScreenInterstitialAdUnitIds[formFactor]);
         ReportAplicationOpen();
         // Only the ad unit for the detected form factor gets its plugins loaded; the other form
@@ -106,22 +106,22 @@ public class MoPubBackend : MonoBehaviour {
 	void OnEnable() {
 		// One rewarded-video FSM serves adrenaline shot, chest and generic rewarded videos, so
 		// every seen or failed event reaches all three listener sets.
-		adrenalineShotVideoSFM.seenRewardVideoListeners += OnAdrenalineShotVideoSeen;
-        adrenalineShotVideoSFM.failedRewardVideoListeners += OnAdrenalineShotVideoFailed;
-		adrenalineShotVideoSFM.seenRewardVideoListeners += OnChestVideoSeen;
-        adrenalineShotVideoSFM.failedRewardVideoListeners += OnChestVideoFailed;
-		adrenalineShotVideoSFM.seenRewardVideoListeners += OnRewardedVideoSeen;
-        adrenalineShotVideoSFM.failedRewardVideoListeners += OnRewardedVideoFailed;
+		adrenalineShotVideoFSM.seenRewardVideoListeners += OnAdrenalineShotVideoSeen;
+        adrenalineShotVideoFSM.failedRewardVideoListeners += OnAdrenalineShotVideoFailed;
+		adrenalineShotVideoFSM.seenRewardVideoListeners += OnChestVideoSeen;
+        adrenalineShotVideoFSM.failedRewardVideoListeners += OnChestVideoFailed;
+		adrenalineShotVideoFSM.seenRewardVideoListeners += OnRewardedVideoSeen;
+        adrenalineShotVideoFSM.failedRewardVideoListeners += OnRewardedVideoFailed;
 		endScreenInterstitialFSM.seenInterstitialListeners += OnEndscreenInterstitialAdSeen;
 	}
 
 	void OnDisable() {
-		adrenalineShotVideoSFM.seenRewardVideoListeners -= OnAdrenalineShotVideoSeen;
-        adrenalineShotVideoSFM.failedRewardVideoListeners -= OnAdrenalineShotVideoFailed;
-		adrenalineShotVideoSFM.seenRewardVideoListeners -= OnChestVideoSeen;
-        adrenalineShotVideoSFM.failedRewardVideoListeners -= OnChestVideoFailed;
-		adrenalineShotVideoSFM.seenRewardVideoListeners -= OnRewardedVideoSeen;
-        adrenalineShotVideoSFM.failedRewardVideoListeners -= OnRewardedVideoFailed;
+		adrenalineShotVideoFSM.seenRewardVideoListeners -= OnAdrenalineShotVideoSeen;
+        adrenalineShotVideoFSM.failedRewardVideoListeners -= OnAdrenalineShotVideoFailed;
+		adrenalineShotVideoFSM.seenRewardVideoListeners -= OnChestVideoSeen;
+        adrenalineShotVideoFSM.failedRewardVideoListeners -= OnChestVideoFailed;
+		adrenalineShotVideoFSM.seenRewardVideoListeners -= OnRewardedVideoSeen;
+        adrenalineShotVideoFSM.failedRewardVideoListeners -= OnRewardedVideoFailed;
 		endScreenInterstitialFSM.seenInterstitialListeners -= OnEndscreenInterstitialAdSeen;
 	}
 	
@@ -129,7 +129,7 @@ public class MoPubBackend : MonoBehaviour {
 	void Start()  { 
 		// Start runs after OnEnable, so the forwarding handlers are attached before the first load
 		// finishes.
-		adrenalineShotVideoSFM.RequestRewardedVideo();
+		adrenalineShotVideoFSM.RequestRewardedVideo();
 		endScreenInterstitialFSM.RequestInterstitial();
 	}
 
@@ -237,21 +237,21 @@ public class MoPubBackend : MonoBehaviour {
 	/// The FSMs advance only through this call, so disabling the component pauses them.
 	/// </summary>
 	void Update() {
-		adrenalineShotVideoSFM.Update();
+		adrenalineShotVideoFSM.Update();
 		endScreenInterstitialFSM.Update();
 	}
 	
 	// Forwarding
 	public void ShowAdrenalineShotVideoAd() {
-		if(!this.adrenalineShotVideoSFM.IsReady()) {
-            if (this.adrenalineShotVideoSFM.failedRewardVideoListeners != null) {
+		if(!this.adrenalineShotVideoFSM.IsReady()) {
+            if (this.adrenalineShotVideoFSM.failedRewardVideoListeners != null) {
                 // The failure goes through the FSM's own failed listeners, so all three failure
                 // events fire with "Ad not ready" in place of an ad unit ID.
-                this.adrenalineShotVideoSFM.failedRewardVideoListeners("Ad not ready");
+                this.adrenalineShotVideoFSM.failedRewardVideoListeners("Ad not ready");
             }
             return;
         }
-		adrenalineShotVideoSFM.ShowRewardedVideo();
+		adrenalineShotVideoFSM.ShowRewardedVideo();
 	}
 
 	public void ShowRewardedVideoAd() {

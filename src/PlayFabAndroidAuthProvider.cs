@@ -65,7 +65,6 @@ public class PlayFabAndroidAuthProvider : IPlayFabAuthProvider
         AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
         AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
         AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
-        var deviceId = secure.CallStatic<string>("getString", contentResolver, "android_id");
-        return deviceId;
+        return secure.CallStatic<string>("getString", contentResolver, "android_id");
     }
 }

@@ -273,14 +273,14 @@ public class PlayFabAuthAgent
     {
         Debug.Log("Start Merging Accounts");
         PlayFabSessionData secondaryAccountSession = sessionData;
-        LoginWithCustomIDRequest testLogin =
+        LoginWithCustomIDRequest customIdLogin =
             new LoginWithCustomIDRequest()
             {
                 TitleId = PlayFabSettings.TitleId,
                 CustomId = twitterHandle, //< the result handles for the other user
                 CreateAccount = false
             };
-        PlayFabClientAPI.LoginWithCustomID(testLogin, (LoginResult result) =>
+        PlayFabClientAPI.LoginWithCustomID(customIdLogin, (LoginResult result) =>
         {
             
             Debug.Log("Logged into primary account using CustomID");

@@ -313,11 +313,10 @@ public class PlayFabBackend : MonoBehaviour {
         // minutes. For example, a claim at 1,000,000 ms with a 5-minute wait gives 1,000,000 + 5 ×
         // 60 × 1000 = 1,300,000 ms.
         double previousClaimTimestamp = double.Parse(result.Data[REWARD_PREVIOUS_CLAIM_TIMESTAMP_KEY].Value);
-        // Despite its name, this is the wait until the next reward, converted from minutes to
-        // milliseconds.
-        double timeSinceLastClaim = double.Parse(result.Data[PLAYER_WAIT_TIME_UNTIL_NEXT_REWARD_KEY].Value) * 60F * 1000F;
+        // The wait until the next reward, converted from minutes to milliseconds.
+        double timeUntilNextReward = double.Parse(result.Data[PLAYER_WAIT_TIME_UNTIL_NEXT_REWARD_KEY].Value) * 60F * 1000F;
 
-        double nextRewardTimestamp = previousClaimTimestamp + timeSinceLastClaim;
+        double nextRewardTimestamp = previousClaimTimestamp + timeUntilNextReward;
 
         DateTime nextRewardTime = new DateTime(1970, 1, 1, 0 , 0, 0, DateTimeKind.Utc).AddMilliseconds(nextRewardTimestamp);
 
@@ -333,8 +332,8 @@ public class PlayFabBackend : MonoBehaviour {
 
         // The last video ad time uses the same epoch-millisecond format as the reward timestamps.
         double videoAdWatchedTimestamp = double.Parse(result.Data["videoAdWatchedTimestamp"].Value);
-        DateTime videoAdWatchedTimeStamp = new DateTime(1970, 1, 1, 0 , 0, 0, DateTimeKind.Utc).AddMilliseconds(videoAdWatchedTimestamp);
-        Player.SetLastVideoAdSeenTime(videoAdWatchedTimeStamp);
+        DateTime videoAdWatchedTime = new DateTime(1970, 1, 1, 0 , 0, 0, DateTimeKind.Utc).AddMilliseconds(videoAdWatchedTimestamp);
+        Player.SetLastVideoAdSeenTime(videoAdWatchedTime);
 
         playerReadOnlySuccess = true;
         if (successfulPlayerReadOnlyListeners != null) {

@@ -155,63 +155,63 @@ public class RewardedVideoAdFSM
 
     private class RequestingState : StateAdapter<RewardedVideoAdFSM>
     {
-        private RewardedVideoAdFSM backend;
+        private RewardedVideoAdFSM fsm;
         
-        public override void Enter(RewardedVideoAdFSM backend)
+        public override void Enter(RewardedVideoAdFSM fsm)
         {
             if (Debug.isDebugBuild)
             {
-                Debug.Log("Requesting Rewarded Video for AdUnit " + backend.adUnitId);
+                Debug.Log("Requesting Rewarded Video for AdUnit " + fsm.adUnitId);
             }
 
             // Subscribed before the request is sent, so a reply is not missed. Exit removes these
             // handlers, so load results count only while requesting.
-            MoPubManager.onRewardedVideoLoadedEvent += backend.Loaded;
-            MoPubManager.onRewardedVideoFailedEvent += backend.FailedToLoad;
-            MoPub.requestRewardedVideo(backend.adUnitId, backend.mediationSettings);
+            MoPubManager.onRewardedVideoLoadedEvent += fsm.Loaded;
+            MoPubManager.onRewardedVideoFailedEvent += fsm.FailedToLoad;
+            MoPub.requestRewardedVideo(fsm.adUnitId, fsm.mediationSettings);
         }
-        public override void Exit(RewardedVideoAdFSM backend)
+        public override void Exit(RewardedVideoAdFSM fsm)
         {
-            MoPubManager.onRewardedVideoLoadedEvent -= backend.Loaded;
-            MoPubManager.onRewardedVideoFailedEvent -= backend.FailedToLoad;
+            MoPubManager.onRewardedVideoLoadedEvent -= fsm.Loaded;
+            MoPubManager.onRewardedVideoFailedEvent -= fsm.FailedToLoad;
         }
     }
 
     private class ReadyState : StateAdapter<RewardedVideoAdFSM>
     {
-        public override void Enter(RewardedVideoAdFSM backend)
+        public override void Enter(RewardedVideoAdFSM fsm)
         {
             if (Debug.isDebugBuild)
             {
-                Debug.Log("Rewarded Video for AdUnit " + backend.adUnitId + " ready!");
+                Debug.Log("Rewarded Video for AdUnit " + fsm.adUnitId + " ready!");
             }
 
-            MoPubManager.onRewardedVideoExpiredEvent += backend.Expired;
+            MoPubManager.onRewardedVideoExpiredEvent += fsm.Expired;
         }
-        public override void Exit(RewardedVideoAdFSM backend)
+        public override void Exit(RewardedVideoAdFSM fsm)
         {
-            MoPubManager.onRewardedVideoExpiredEvent -= backend.Expired;
+            MoPubManager.onRewardedVideoExpiredEvent -= fsm.Expired;
         }
     }
 
     private class ShowingState : StateAdapter<RewardedVideoAdFSM>
     {
-        public override void Enter(RewardedVideoAdFSM backend)
+        public override void Enter(RewardedVideoAdFSM fsm)
         {
-            MoPubManager.onRewardedVideoShownEvent += backend.Shown;
-            MoPubManager.onRewardedVideoFailedToPlayEvent += backend.FailedToPlay;
+            MoPubManager.onRewardedVideoShownEvent += fsm.Shown;
+            MoPubManager.onRewardedVideoFailedToPlayEvent += fsm.FailedToPlay;
             // This state object is shared, so Exit removes the same delegate that was added here.
             MoPubManager.onRewardedVideoReceivedRewardEvent += RewardReceived;
-            MoPubManager.onRewardedVideoClosedEvent += backend.Closed;
+            MoPubManager.onRewardedVideoClosedEvent += fsm.Closed;
 
-            MoPub.showRewardedVideo(backend.adUnitId);
+            MoPub.showRewardedVideo(fsm.adUnitId);
         }
-        public override void Exit(RewardedVideoAdFSM backend)
+        public override void Exit(RewardedVideoAdFSM fsm)
         {
-            MoPubManager.onRewardedVideoShownEvent -= backend.Shown;
-            MoPubManager.onRewardedVideoFailedToPlayEvent -= backend.FailedToPlay;
+            MoPubManager.onRewardedVideoShownEvent -= fsm.Shown;
+            MoPubManager.onRewardedVideoFailedToPlayEvent -= fsm.FailedToPlay;
             MoPubManager.onRewardedVideoReceivedRewardEvent -= RewardReceived;
-            MoPubManager.onRewardedVideoClosedEvent -= backend.Closed;
+            MoPubManager.onRewardedVideoClosedEvent -= fsm.Closed;
         }
 
         private void RewardReceived(MoPubManager.RewardedVideoData rewardedVideoData)
@@ -229,18 +229,18 @@ public class RewardedVideoAdFSM
         /// The single error instance resets this on each Enter.
         /// </summary>
         float enterTime;
-        public override void Enter(RewardedVideoAdFSM backend)
+        public override void Enter(RewardedVideoAdFSM fsm)
         {
             enterTime = Time.time;
         }
 
-        public override void Update(RewardedVideoAdFSM backend)
+        public override void Update(RewardedVideoAdFSM fsm)
         {
             // Time.time is scaled game time, so a zero timeScale halts the wait. Example: entered
             // at 10 s, the retry comes on the first Update at 100 s or later.
             if (Time.time-enterTime >= 90)
             {
-                backend.stateMachine.State = backend.REQUESTING_STATE;
+                fsm.stateMachine.State = fsm.REQUESTING_STATE;
             }
         }
     }

@@ -53,10 +53,10 @@ public class TweetFeed : MonoBehaviour {
     }
 
     //Auxiliar
-    string ParseTweetText(string tweet) {
+    string ParseTweetText(string tweetText) {
         // Split() with no arguments breaks on any whitespace. Each whitespace character comes back
         // as a single space, so tabs and newlines become spaces.
-        string[] words = tweet.Split();
+        string[] words = tweetText.Split();
         StringBuilder builder = new StringBuilder();
         foreach (string word in words) {
             // The whole word is colored, including any punctuation stuck to it.

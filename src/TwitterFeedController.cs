@@ -46,7 +46,7 @@ public class TwitterFeedController : MonoBehaviour {
         tweetTransform.SetAsFirstSibling();
         // Resets z and scale after parenting under the canvas content.
         tweetTransform.anchoredPosition3D = new Vector3(tweetTransform.anchoredPosition3D.x, tweetTransform.anchoredPosition3D.y, 0);
-        tweetTransform.localScale = new Vector3(1, 1, 1);
+        tweetTransform.localScale = Vector3.one;
         TweetFeed tweetFeed = tweetGO.GetComponent<TweetFeed>();
         tweetFeed.Set(tweet);
         // This list stays in the same order as the rows on screen.
