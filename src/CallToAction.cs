@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Serializable data for one banner; the controller reads every field when the banner is applied,
-/// so a renamed field empties existing saved configs.
+/// Serializable data for one banner; saved configs are read into it by field name, so a renamed
+/// field empties existing saved configs.
 /// </summary>
 [System.Serializable]
 public class CallToAction

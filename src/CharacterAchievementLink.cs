@@ -6,11 +6,8 @@ public class CharacterAchievementLink : MonoBehaviour {
     private void OnEnable() {
         // Shared through Achievements, so the most recently enabled character is the one it sees.
         Achievements.characterController = GetComponent<CharacterController>();
-        var onDeadListener = GetComponent<CharacterController>().OnDead;
-        onDeadListener.AddListener(Achievements.CharacterDead);
-
-        var onDeadUpdateListener = GetComponent<CharacterController>().OnDeadUpdate;
-        onDeadUpdateListener.AddListener(Achievements.CharacterDeadUpdate);
+        GetComponent<CharacterController>().OnDead.AddListener(Achievements.CharacterDead);
+        GetComponent<CharacterController>().OnDeadUpdate.AddListener(Achievements.CharacterDeadUpdate);
     }
 
     /// <summary>
@@ -18,10 +15,7 @@ public class CharacterAchievementLink : MonoBehaviour {
     /// handlers.
     /// </summary>
     private void OnDisable() {
-        var onDeadListener = GetComponent<CharacterController>().OnDead;
-        onDeadListener.RemoveListener(Achievements.CharacterDead);
-
-        var onDeadUpdateListener = GetComponent<CharacterController>().OnDeadUpdate;
-        onDeadUpdateListener.RemoveListener(Achievements.CharacterDeadUpdate);
+        GetComponent<CharacterController>().OnDead.RemoveListener(Achievements.CharacterDead);
+        GetComponent<CharacterController>().OnDeadUpdate.RemoveListener(Achievements.CharacterDeadUpdate);
     }
 }

@@ -31,11 +31,11 @@ public class CharacterDailyMissionLink : MonoBehaviour {
     /// <summary>
     /// Only the new state is recorded. Missions read the latest state, not the transitions.
     /// </summary>
-    public void CharacterBodyStateMachineChangedState(CharacterBodyStateMachine oldState, CharacterBodyStateMachine nuevoSate) {
-        SweetMeat.DailyMission.characterBodyState = nuevoSate;
+    public void CharacterBodyStateMachineChangedState(CharacterBodyStateMachine oldState, CharacterBodyStateMachine newState) {
+        SweetMeat.DailyMission.characterBodyState = newState;
     }
 
-    public void CharacterMovementStateMachineChangedState(CharacterMovementStateMachine oldState, CharacterMovementStateMachine nuevoSate) { 
-        SweetMeat.DailyMission.characterMovementState = nuevoSate;
+    public void CharacterMovementStateMachineChangedState(CharacterMovementStateMachine oldState, CharacterMovementStateMachine newState) { 
+        SweetMeat.DailyMission.characterMovementState = newState;
     }
 }

@@ -54,7 +54,7 @@ public class DailyMissionUIController : MonoBehaviour
 		popupExit.gameObject.SetActive(true);
 		descriptionPopUpImg.gameObject.SetActive(true);
 
-		object missionObject = SweetMeat.Session.info[Session.MISSION_OBJECTIVE];
+		object missionObjective = SweetMeat.Session.info[Session.MISSION_OBJECTIVE];
 		object missionStatistic = SweetMeat.Session.info[Session.MISSION_STATISTIC_VALUE];
 		object missionType = SweetMeat.Session.info[Session.MISSION_TYPE];
 
@@ -62,19 +62,19 @@ public class DailyMissionUIController : MonoBehaviour
 
 		// The condition value is either a character key or literal text; known keys are replaced
 		// by the character's display name.
-		string missionCharacterType = (string)SweetMeat.Session.info[Session.MISSION_CONDITION_VALUE];
+		string missionConditionValue = (string)SweetMeat.Session.info[Session.MISSION_CONDITION_VALUE];
 
-		if (Game.Characters.ContainsKey(missionCharacterType))
+		if (Game.Characters.ContainsKey(missionConditionValue))
 		{
-			popupDescription.text = I18N.DailyMissions.Format(missionType + "-description", missionObject, Game.Characters[missionCharacterType].Name);
+			popupDescription.text = I18N.DailyMissions.Format(missionType + "-description", missionObjective, Game.Characters[missionConditionValue].Name);
 		}
 		else
 		{
-			popupDescription.text = I18N.DailyMissions.Format(missionType + "-description", missionObject, missionCharacterType);
+			popupDescription.text = I18N.DailyMissions.Format(missionType + "-description", missionObjective, missionConditionValue);
 		}
 
 		descriptionPopUpText.text = popupDescription.text;
-		popupProgress.text = I18N.DailyMissions.Format(missionType + "-progress", missionObject, missionStatistic);
+		popupProgress.text = I18N.DailyMissions.Format(missionType + "-progress", missionObjective, missionStatistic);
 		popupReward.text = I18N.DailyMissions.Format("reward", SweetMeat.Session.info[Session.MISSION_REWARD]);
 
 		// Session info values are cast directly, so each must hold the type cast here or the cast
